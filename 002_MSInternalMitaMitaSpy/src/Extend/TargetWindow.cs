@@ -1,0 +1,243 @@
+using System;
+using System.Text;
+using System.Data;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using System.Collections;
+using System.Collections.Specialized;
+using DCMaker.Data;
+
+namespace MS.Internal.Mita.MitaSpy.Extend
+{
+    /// <summary>
+    /// TargetWindow contains information about a single window that the user has
+    /// chosen to 'dissect'.  It has a list of the child controls in the window.
+    /// </summary>
+    internal class TargetWindow
+    {
+        public ArrayList		supportedControls;
+        public int				winHandle;					// Parent window's hwnd
+		public string			winClassName;		// Parent window's Class Name
+		public string			winCaption;		// Parent window's Caption
+		private ArrayList		controls;					// List of control text strings
+		private StringDictionary		dictRoles;					// MSAA role id to 'friendly' name for common windows controls
+		public bool				managedWindow = false;		// Is this a managed (winforms/hybrid) or non-managed (native) window?
+		/// <summary>
+		/// Set to 0 here; nothing in this class changes it.
+		/// </summary>
+		public int				_hwndDialog = 0;				// hwnd of target window (can be NULL)
+		public int				processID = 0;					// process ID of winform window
+
+		// our custom winform win32 message for querying for control metadata.
+		private int WM_GETCONTROLNAME = 0;
+
+		#region Initialization
+
+		/// <summary>
+		/// This constructor sets up data for a new TargetWindow objected and is
+		/// usually called when a new window is chosen from the user.
+		/// </summary>
+		public TargetWindow(int hwnd, string strClassName, string strCaption)
+		{
+			winHandle =  hwnd;
+			winCaption = strCaption;
+			winClassName = strClassName;
+			controls = new ArrayList();
+
+			// Register our message for winforms AUTs.
+			WM_GETCONTROLNAME		= Win32API.RegisterWindowMessage("WM_GETCONTROLNAME");
+
+			dictRoles = new StringDictionary();
+			// Keys are role numbers written as decimal strings, so 0x14 is stored as "20";
+			// StringDictionary lowercases keys, which leaves these digit keys unchanged, and a
+			// duplicate key would throw.
+			dictRoles.Add( ((int)0x14).ToString(), "InternalGroupBox");		// Group Box (container)
+			dictRoles.Add( ((int)0x16).ToString(), "Toolbar");				// Toolbar
+			dictRoles.Add( ((int)0x17).ToString(), "StatusBar");			// Statusbar
+			dictRoles.Add( ((int)0x18).ToString(), "PropertyGridView");		// property grid
+			dictRoles.Add( ((int)0x19).ToString(), "ColumnHeader");			// column header
+			dictRoles.Add( ((int)0x1A).ToString(), "RowHeader");			// row header
+			dictRoles.Add( ((int)0x2C).ToString(), "CheckBox");				// Checkbox
+			dictRoles.Add( ((int)0x2D).ToString(), "RadioButton");			// Radio button
+			dictRoles.Add( ((int)0x2E).ToString(), "EditComboBox");			// editable combo
+			dictRoles.Add( ((int)0x2F).ToString(), "ComboBox");				// combo
+			dictRoles.Add( ((int)0x33).ToString(), "Slider");				// slider
+			dictRoles.Add( ((int)0x34).ToString(), "Spinner");				// spinner
+			dictRoles.Add( ((int)0x2B).ToString(), "Button");				// Button
+			dictRoles.Add( ((int)0x2A).ToString(), "Edit");					// Text box
+			dictRoles.Add( ((int)0x23).ToString(), "TreeView");				// Treeview
+			dictRoles.Add( ((int)0x21).ToString(), "ListBox");				// Listbox
+			dictRoles.Add( ((int)0x29).ToString(), "StaticControl");		// Static text
+			// Why is this 0x3C?  tab is supposed to be page tab list (0x28), page tab (0x3c), and property page (0x25)
+			dictRoles.Add( ((int)0x3C).ToString(), "Tab");					// Tab control
+
+			// These names are matched as exact strings, so they must keep the spelling used as the
+			// friendly names above.
+			supportedControls = new ArrayList();
+			supportedControls.Add("Edit");
+			supportedControls.Add("Button");
+			supportedControls.Add("CheckBox");
+			supportedControls.Add("RadioButton");
+			supportedControls.Add("EditComboBox");
+			supportedControls.Add("ComboBox");
+			supportedControls.Add("ListView");
+			supportedControls.Add("ListBox");
+			supportedControls.Add("IPAddress");
+			supportedControls.Add("Tab");
+
+			// processID is filled from the parent window's handle, and GetControlID later opens
+			// that process for every control it queries.
+			Win32API.GetWindowThreadProcessId(winHandle, ref processID);
+		}
+		#endregion
+
+		#region Control ID
+		/// <summary>
+		/// Get the ID for this control.  The ID is determiend by the automation method and is
+		/// typically either a uid for winforms or 'name' for a native win32 control.
+		/// </summary>
+		/// <param name="hwndControl">hwnd for the control.</param>
+		/// <param name="managedControl">Is this a hybrid/managed/winforms control?  This will be set if
+		/// this is being passed a non-managed control that you know is part of a managed/hybrid win.</param>
+		/// <returns>The control ID, or an empty string if it could not be read.</returns>
+		public string GetControlID(int hwndControl, ref bool managedControl)
+		{
+			// Set the return value to managedWindow meaning that all
+			// controls in this window will be managed controls.
+			managedControl = managedWindow;
+
+			// Then, determine if the class name is in the list of
+			// known managed class names.
+			if(!managedWindow)
+			{
+				StringBuilder sbClassName = new StringBuilder(256);
+				Win32API.GetClassName(hwndControl, sbClassName, 256);
+				string strClassName = sbClassName.ToString();
+				// A class name containing either substring counts as managed; this check is
+				// skipped when the whole window is already known to be managed.
+				if(strClassName.IndexOf("WindowsForms")>=0 || strClassName.IndexOf("WinForms")>=0)
+				{
+					managedControl = true;
+				}
+			}
+
+			// Native Control?  Get and return the ID that is set in the
+			// resource file.
+			if (!managedControl)
+			{
+				// Native controls answer with the numeric control ID from GWL_ID, as a decimal
+				// string.
+				return Win32API.GetWindowLong(hwndControl, Win32API.GWL_ID).ToString();
+			}
+			else // managed control - need to do some
+			{    // fun IPC stuff to get the name.
+
+				// Each process has its own memory space.  Creating this
+				// control for us will be in the process of the control itself.
+
+				// We need to external marshal a buffer into that process memory
+				// pass it with the message, and then extract the value from the
+				// buffer back in our process's context.
+
+				string strBA = "";
+				string strError = "";
+				int err = 0, hreturn = 0, hmem = 0;
+				// One fixed 1024-byte buffer is used for allocation, message and read, so these
+				// three sizes always stay equal.
+				int procIdChild = 0, preAlocatedBufferLength = 1024;
+
+				// Open the control's process.
+				hreturn = Win32API.OpenProcess(Win32API.PROCESS_VM_READ |
+										 Win32API.PROCESS_VM_OPERATION,
+										 0, processID);
+				// On failure each later step is skipped by testing strError, so only the first
+				// error is reported.
+				if ( hreturn == 0 )  // that didn't work...
+				{
+					err = Win32API.GetLastError();
+					strError = String.Format("WinformID[get] : Error {0} occurred during in call to OpenProcess.", err);
+				}
+				
+				// We are reading stuff into child process memory, so
+				// we have to allocate that memory in the control's process space.
+				if ( strError.Length == 0 )
+				{
+					// The buffer must live in the target's address space, because a pointer into
+					// this process means nothing to the receiving window.
+					hmem = Win32API.VirtualAllocEx(hreturn, 
+												   0, 
+												   preAlocatedBufferLength, 
+												   Win32API.MEM_RESERVE|Win32API.MEM_COMMIT, 
+												   Win32API.PAGE_READWRITE);
+					if ( hmem == 0 )
+					{
+						err = Win32API.GetLastError();
+						strError = String.Format("WinformID[get] : Error {0} occurred during call to VirtualAllocEx.", err);
+					}
+				}
+								
+				// Ask the control to write its ID into the allocated memory.
+				if ( strError.Length == 0 )
+				{
+					int  numOfBytes = 0, err2 = 0;
+					byte[] rcBuffer = new byte[preAlocatedBufferLength];
+
+					// The buffer size in bytes goes in wParam and the address inside the target
+					// process goes in lParam, so the target writes its name straight into memory
+					// allocated there; the return value is overwritten unread.
+					err2 = Win32API.SendMessage(hwndControl, 
+											 WM_GETCONTROLNAME, 
+											 preAlocatedBufferLength, 
+											 hmem);
+
+					// This call reads the data on the child memory address
+					// and copies it into our rcBuffer for reading.
+					err2 = Win32API.ReadProcessMemory(hreturn, 
+													  hmem, 
+													  rcBuffer, 
+													  preAlocatedBufferLength, 
+													  ref numOfBytes);
+					if ( err2 == 0 )  // death...
+					{
+						err = Win32API.GetLastError();
+						strError = String.Format("WinformID[get] : Error {0} occurred when calling ReadProcessMemory.", err);
+					}
+ 					else
+					{
+						// All 1024 bytes are decoded, 512 UTF-16 characters, whatever the control
+						// actually wrote; numOfBytes is not used to limit it.
+						strBA = System.Text.Encoding.Unicode.GetString(rcBuffer);
+						// The reply is read as UTF-16 and cut at the first NUL; if the buffer
+						// holds no NUL, IndexOf returns -1 and Substring throws.
+						strBA = strBA.Substring(0, strBA.IndexOf('\0'));
+						strBA = strBA.Trim();
+					}
+				}
+
+				// Close the handles we're using.
+				if ( hmem != 0 ) Win32API.VirtualFreeEx(hreturn, hmem, 0, Win32API.MEM_RELEASE);
+				// Handles are released whether or not a step failed; the memory is freed before
+				// the process handle that owns it is closed.
+				if ( hreturn != 0 ) Win32API.CloseHandle(hreturn);
+
+				// Display the error if there is one.
+				if ( strError.Length > 0 )
+				{
+					// Any failure here shows a message and then ends the whole application rather
+					// than returning an empty ID.
+					System.Windows.Forms.MessageBox.Show(strError, "Dialog Class Maker - Error", System.Windows.Forms.MessageBoxButtons.OK);
+					System.Windows.Forms.Application.Exit();
+				}
+
+				return strBA;
+			}
+		}
+		
+		#endregion 
+
+		#region IID and GUID Coded values
+		protected static Guid _riidAccessible = new System.Guid("{618736E0-3C3D-11CF-810C-00AA00389B71}");
+
+		#endregion
+	}
+}
