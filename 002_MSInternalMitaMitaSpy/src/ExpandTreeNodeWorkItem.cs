@@ -1,6 +1,5 @@
 using System.Windows.Automation;
 using MS.Internal.Mita.Foundation;
-using MS.Internal.Mita.Foundation.Controls;
 
 namespace MS.Internal.Mita.MitaSpy
 {

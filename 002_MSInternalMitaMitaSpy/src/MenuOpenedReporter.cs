@@ -2,7 +2,6 @@ using System.Windows.Automation;
 
 using MS.Internal.Mita.Foundation;
 using MS.Internal.Mita.Foundation.Waiters;
-using MS.Internal.Mita.Foundation.Controls;
 
 namespace MS.Internal.Mita.MitaSpy
 {

@@ -7,7 +7,6 @@ namespace MS.Internal.Mita.MitaSpy
 
     using MS.Internal.Mita.Foundation;
 
-    using MS.Internal.Mita.MitaSpy.UIObjectXMLInfo;
 
     // Merge an entire subtree into an existing one
     // Handling two cases

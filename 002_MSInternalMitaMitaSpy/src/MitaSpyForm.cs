@@ -241,7 +241,6 @@ namespace MS.Internal.Mita.MitaSpy
             this.permissionStatusLabel.Margin = new System.Windows.Forms.Padding(0, 1, 1, 1);
             this.permissionStatusLabel.Name = "permissionStatusLabel";
             this.permissionStatusLabel.Size = new System.Drawing.Size(164, 20);
-            this.permissionStatusLabel.Text = "Elevated = N/A UIAccess = N/A";
             this.permissionStatusLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // extendStatusBarItem
@@ -788,7 +787,7 @@ namespace MS.Internal.Mita.MitaSpy
             aboutMenuItem.Text = SR.Get("AboutMenuItemText");
 
             importXMLToolBarItem.Text = SR.Get("ToolBarItemImportText");
-            importXMLToolBarItem.ToolTipText = SR.Get("ToolBaritemImportToolTipText");
+            importXMLToolBarItem.ToolTipText = SR.Get("ToolBarItemImportToolTipText");
             exportXMLToolBarItem.Text = SR.Get("ToolBarItemExportText");
             exportXMLToolBarItem.ToolTipText = SR.Get("ToolBarItemExportToolTipText");
             toolStripButton1.Text = SR.Get("ToolBarItemExpandAllText");

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Automation;
 using System.Windows.Forms;
 using MS.Internal.Mita.Foundation;
-using MS.Internal.Mita.Foundation.Controls;
 using MS.Internal.Mita.Foundation.Utilities;
 
 namespace MS.Internal.Mita.MitaSpy

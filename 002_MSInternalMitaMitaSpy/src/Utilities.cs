@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Text;
 using MS.Internal.Mita.Foundation;
-using MS.Internal.Mita.Foundation.Controls;
 using MS.Internal.Mita.Foundation.Waiters;
 
 namespace MS.Internal.Mita.MitaSpy

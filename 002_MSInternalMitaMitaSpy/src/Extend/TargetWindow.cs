@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Collections;
 using System.Collections.Specialized;
-using DCMaker.Data;
 
 namespace MS.Internal.Mita.MitaSpy.Extend
 {
