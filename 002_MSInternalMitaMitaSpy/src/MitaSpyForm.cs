@@ -1433,7 +1433,7 @@ namespace MS.Internal.Mita.MitaSpy
             mitaTreeView.SelectedNode = mitaNode;
             // Only a left-button drag of a node without a UIObject can be moved. Every other drag
             // starts with effect None, so it can never be dropped.
-            if(e.Button != MouseButtons.Left || mitaNode.UIObject != null)
+            if(e.Button != System.Windows.Forms.MouseButtons.Left || mitaNode.UIObject != null)
             {
                 mitaTreeView.DoDragDrop(e.Item, DragDropEffects.None);
             }

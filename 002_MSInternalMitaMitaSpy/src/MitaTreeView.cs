@@ -480,7 +480,7 @@ namespace MS.Internal.Mita.MitaSpy
         private void MitaTreeView_MouseClick(object sender, MouseEventArgs e)
         {
             // Left-click on the state image checks and unchecks nodes
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
                 // Check for mouse to node selection
                 TreeViewHitTestInfo hitTestInfo = HitTest(e.X, e.Y);
@@ -492,7 +492,7 @@ namespace MS.Internal.Mita.MitaSpy
                 }
             }
             // Right-click selects the node under the mouse for the context menu
-            else if (e.Button == MouseButtons.Right)
+            else if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
                 // Make sure that the label is the one right-clicked before setting as selected
                 TreeViewHitTestInfo hitTestInfo = HitTest(e.X, e.Y);
