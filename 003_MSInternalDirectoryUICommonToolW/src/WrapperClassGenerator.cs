@@ -12,6 +12,7 @@ using MS.Internal.Directory.Common.CommandLineParser;
 using MS.Internal.Directory.Common;
 using MS.Internal.Directory.UI.Common;
 using MS.Internal.Directory.UI.Framework;
+using MS.Internal.Mita.MitaSpy;
 
 
 namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
@@ -189,12 +190,14 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 						s_VariableDeclBuilder = new StringBuilder();
 						s_PubPropDeclBuilder = new StringBuilder();
 						s_CtrlInitBuilder = new StringBuilder();
+						s_NoOfChildren = 0;
 
 						GenerateFile( child );
 					}
 				}
 
 				s_TemplateSourcesFile = FileUtil.ReadResourceFileInString( Assembly.GetExecutingAssembly(), SOURCE_TMPL_FILE_NAME );
+				GenerateSourcesFile();
 
 			}
 			catch ( Exception e )
@@ -338,8 +341,8 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 				cs = cs.Replace( s_Tmpl_This_Type, SchemaUtil.GetControlDSType( cmd.Identifier ).ToString() );
 			}
 
-			// s_NoOfChildren is never reset, so this is the running total across all files
-			// generated so far.
+			// s_NoOfChildren is reset with the other buffers, so this counts this component's
+			// controls only.
 			cs = cs.Replace( s_Tmpl_NoOfCtrls, s_NoOfChildren.ToString() );
 
 			string helperFileName = Path.Combine( s_Output, cmd.ID + ".cs" );
