@@ -6,6 +6,11 @@ namespace MS.Internal.Mita.Foundation
     public enum Scope
     {
         /// <summary>
+        /// The element itself.
+        /// </summary>
+        Element = 1,
+
+        /// <summary>
         /// The element itself and its children, e.g. the windows a window opens.
         /// </summary>
         WindowElementChildren = 3,

@@ -128,8 +128,8 @@ namespace MS.Internal.Mita.Foundation.Waiters
         }
 
         /// <summary>
-        /// Raises Notify for an event about the element (sender), unless the filter leaves it out;
-        /// an element that is already gone cannot be checked and is left out too.
+        /// Raises Notify for an event about the element (sender), unless the filter leaves it out.
+        /// An element that is already gone (closed, removed) cannot be checked and is let through.
         /// </summary>
         protected void Raise(object sender, EventArgs e)
         {
@@ -145,7 +145,6 @@ namespace MS.Internal.Mita.Foundation.Waiters
                 }
                 catch (ElementNotAvailableException)
                 {
-                    return;
                 }
             }
             EventHandler<WaiterEventArgs> handler = notify;
@@ -251,6 +250,28 @@ namespace MS.Internal.Mita.Foundation.Waiters
     {
         public ToolTipOpenedWaiter(UIObject root, Scope scope, UICondition filter)
             : base(AutomationElement.ToolTipOpenedEvent, root, scope, filter)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Notifies when a tooltip closes in the scope, for tooltips that match the filter.
+    /// </summary>
+    public class ToolTipClosedWaiter : AutomationEventWaiter
+    {
+        public ToolTipClosedWaiter(UIObject root, Scope scope, UICondition filter)
+            : base(AutomationElement.ToolTipClosedEvent, root, scope, filter)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Notifies when a window closes in the scope, for windows that match the filter.
+    /// </summary>
+    public class WindowClosedWaiter : AutomationEventWaiter
+    {
+        public WindowClosedWaiter(UIObject root, Scope scope, UICondition filter)
+            : base(WindowPattern.WindowClosedEvent, root, scope, filter)
         {
         }
     }
