@@ -124,7 +124,8 @@ namespace MS.Internal.Mita.Foundation
                 string text;
                 if (value is string)
                 {
-                    text = "'" + value + "'";
+                    char quote = ((string)value).IndexOf('\'') < 0 ? '\'' : '"';
+                    text = quote + (string)value + quote;
                 }
                 else if (value is bool)
                 {
@@ -348,6 +349,7 @@ namespace MS.Internal.Mita.Foundation
                     throw Error("a value must follow '='");
                 }
                 Token valueKind = kind;
+                int valueStart = start;
                 Next();
                 try
                 {
@@ -383,6 +385,7 @@ namespace MS.Internal.Mita.Foundation
                 catch (OverflowException)
                 {
                 }
+                start = valueStart;
                 throw Error("'" + value + "' is not a value of @" + property.Name);
             }
 
