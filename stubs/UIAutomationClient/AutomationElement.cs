@@ -264,10 +264,18 @@ namespace System.Windows.Automation
 		{
 			if (w != null)
 				return new Rect(w.L, w.T, Math.Max(0, w.R - w.L), Math.Max(0, w.B - w.T));
-			Rect r = Rect.Empty;
-			foreach (Win top in s.Children(0))
-				r.Union(Bounds(s, top));
-			return r.IsEmpty ? new Rect() : r;
+			List<Win> tops = s.Children(0);
+			if (tops.Count == 0)
+				return new Rect();
+			int l = int.MaxValue, t = int.MaxValue, r = int.MinValue, b = int.MinValue;
+			foreach (Win top in tops)
+			{
+				l = Math.Min(l, top.L);
+				t = Math.Min(t, top.T);
+				r = Math.Max(r, top.R);
+				b = Math.Max(b, top.B);
+			}
+			return new Rect(l, t, Math.Max(0, r - l), Math.Max(0, b - t));
 		}
 
 		static readonly string[] classes = {
