@@ -144,6 +144,7 @@ namespace MS.Internal.Mita.MitaSpy
             if (disposing && (components != null))
             {
                 components.Dispose();
+                captureHotkey.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -655,6 +656,8 @@ namespace MS.Internal.Mita.MitaSpy
             // The static instance is set first, so code reached during construction already sees
             // this form through Instance.
             instance = this;
+            if (workQueue == null)
+                workQueue = new WorkQueue();
 
             InitializeComponent();
 
