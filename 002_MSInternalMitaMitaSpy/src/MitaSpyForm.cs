@@ -760,6 +760,7 @@ namespace MS.Internal.Mita.MitaSpy
             highLightForm.TransparencyKey = Color.White;
             highLightForm.FormBorderStyle = FormBorderStyle.None;
             highLightForm.ShowInTaskbar = false;
+            highLightForm.StartPosition = FormStartPosition.Manual;
 
             // The panel must remain Controls[0], because the mouse-move handler fetches it by that
             // index.

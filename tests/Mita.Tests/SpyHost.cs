@@ -10,13 +10,14 @@ namespace Mita.Tests
 {
     /// <summary>
     /// Starts the spy as Program.Main does, on a stand-in desktop file of its own (PID in the text
-    /// is this process, APP a child process the spy may look at), and closes it on Dispose.
+    /// is this process, APP and OTHER two child processes the spy may look at), and closes it on Dispose.
     /// </summary>
     internal sealed class SpyHost : IDisposable
     {
         public readonly string Dir;
         public readonly string Desktop;
         public readonly Process App;
+        public readonly Process Other;
         public MitaSpyForm Form;
         private Thread ui;
         private Exception failure;
@@ -28,6 +29,7 @@ namespace Mita.Tests
             Directory.CreateDirectory(Dir);
             Desktop = Path.Combine(Dir, "desktop.txt");
             App = Process.Start(new ProcessStartInfo("sleep", "300") { UseShellExecute = false });
+            Other = Process.Start(new ProcessStartInfo("sleep", "300") { UseShellExecute = false });
             WriteDesktop(desktop);
             Environment.SetEnvironmentVariable("MITA_DESKTOP", Desktop);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
@@ -60,7 +62,7 @@ namespace Mita.Tests
         public void WriteDesktop(string desktop)
         {
             Thread.Sleep(20);
-            File.WriteAllText(Desktop, desktop.Replace("APP", App.Id.ToString()).Replace("PID", Process.GetCurrentProcess().Id.ToString()));
+            File.WriteAllText(Desktop, desktop.Replace("APP", App.Id.ToString()).Replace("OTHER", Other.Id.ToString()).Replace("PID", Process.GetCurrentProcess().Id.ToString()));
             File.SetLastWriteTime(Desktop, DateTime.Now.AddSeconds(++writes));
         }
 
@@ -129,10 +131,8 @@ namespace Mita.Tests
                 Form.BeginInvoke(new MethodInvoker(Form.Close));
             }
             ui.Join(30000);
-            if (!App.HasExited)
-            {
-                App.Kill();
-            }
+            App.Kill();
+            Other.Kill();
         }
     }
 }

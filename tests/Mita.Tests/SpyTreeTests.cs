@@ -1,0 +1,140 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using MS.Internal.Mita.MitaSpy;
+using Xunit;
+
+namespace Mita.Tests
+{
+    [Collection("Spy")]
+    public class SpyTreeTests
+    {
+        // APP: a window of nested controls and a second window; OTHER: one window; PID: the spy itself.
+        private const string Desktop =
+            "200 0 APP Main WindowsForms10.Window.8.app.0.1 100 100 400 300 - Main window\n" +
+            "201 200 APP panel WindowsForms10.Window.8.app.0.2 110 130 390 290 - Panel\n" +
+            "202 201 APP okButton WindowsForms10.BUTTON.app.0.3 120 140 200 170 - OK\n" +
+            "203 201 APP 0 Edit 120 180 300 200 - some text\n" +
+            "210 0 APP 0 Notepad 420 100 600 200 - Second window\n" +
+            "300 0 OTHER 0 Calc 420 250 600 400 - Other process\n" +
+            "400 0 PID 0 Spy 10 10 50 50 - the spy's own window\n";
+
+        private static void Drop(SpyHost host, Point point)
+        {
+            PictureBox finder = host.Field<PictureBox>("intelligencePictureBox");
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+            host.Ui(delegate
+            {
+                Cursor.Position = point;
+                SpyHost.Call(finder, "OnMouseDown", e);
+                SpyHost.Call(finder, "OnMouseMove", e);
+            });
+            Assert.Equal(new Rectangle(100, 100, 300, 200), host.Ui(() => host.Field<Form>("highLightForm").Bounds));
+            host.Ui(() => SpyHost.Call(finder, "OnMouseUp", e));
+            host.WaitIdle();
+        }
+
+        /// <summary>A click on a toolbar button, as the toolbar reports it.</summary>
+        internal static void ClickToolBar(SpyHost host, string button)
+        {
+            ToolStrip toolBar = host.Field<ToolStrip>("toolBar");
+            host.Ui(() => SpyHost.Call(toolBar, "OnItemClicked", new ToolStripItemClickedEventArgs(host.Field<ToolStripItem>(button))));
+        }
+
+        private static string[] Texts(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+        }
+
+        /// <summary>
+        /// Dropping the finder on a control of a window: the red frame follows the top-level
+        /// window, the process's top-level windows become the roots, the status bar shows the pid.
+        /// </summary>
+        [Fact]
+        public void FinderDropLoadsTheProcessWindowsAsRoots()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
+                Drop(host, new Point(150, 150));
+
+                Assert.Equal(new string[] { "ControlTypeWindow_WindowsForms10Window8app01_Main", "ControlTypeWindow_Notepad_" }, host.Ui(() => Texts(tree.Nodes)));
+                Assert.True(host.Ui(() => ((MitaTreeNode)tree.Nodes[0]).IsRoot));
+                Assert.Equal(host.App.Id, tree.ProcessID);
+                Assert.Equal("Windows Process ID:" + host.App.Id, host.Ui(() => host.Field<ToolStripStatusLabel>("extendStatusBarItem").Text));
+            }
+        }
+
+        /// <summary>
+        /// Selecting populates one level (shown in the Output tab), Expand All loads and expands
+        /// the subtree, and Refresh merges a changed desktop: kept nodes stay, gone ones go, new
+        /// ones come; an element without AutomationId is coloured as an error.
+        /// </summary>
+        [Fact]
+        public void SelectExpandAllAndRefreshPopulateAndMergeTheTree()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
+                Drop(host, new Point(150, 150));
+                MitaTreeNode main = host.Ui(() => (MitaTreeNode)tree.Nodes[0]);
+
+                host.Ui(() => tree.SelectedNode = main);
+                host.WaitIdle();
+                Assert.Equal(1, host.Ui(() => main.Nodes.Count));
+                Assert.Contains("depth = 1", host.Ui(() => host.Field<RichTextBox>("richTextBoxOutput").Text));
+
+                ClickToolBar(host, "toolStripButton1");
+                host.WaitIdle();
+                MitaTreeNode panel = host.Ui(() => (MitaTreeNode)main.Nodes[0]);
+                MitaTreeNode ok = host.Ui(() => (MitaTreeNode)panel.Nodes[0]);
+                Assert.True(host.Ui(() => main.IsExpanded && panel.IsExpanded));
+                Assert.Equal(MitaTreeNodeState.VeryClean, panel.NodeState);
+                Assert.Equal(Color.Red, host.Ui(() => panel.Nodes[1].ForeColor));
+
+                host.WriteDesktop(Desktop.Replace("203 201 APP 0 Edit 120 180 300 200 - some text", "204 201 APP check WindowsForms10.BUTTON.app.0.3 120 210 300 230 - Check"));
+                host.Ui(() => tree.SelectedNode = panel);
+                host.Ui(() => tree.ContextMenu.MenuItems[2].PerformClick());
+                host.WaitIdle();
+                Assert.Same(ok, host.Ui(() => panel.Nodes[0]));
+                Assert.Equal(new string[] { ok.Text, "ControlTypeButton_WindowsForms10BUTTONapp03_check" }, host.Ui(() => Texts(panel.Nodes)));
+            }
+        }
+
+        /// <summary>
+        /// Selecting a node lists its properties (name, value, type); Copy puts the selected rows
+        /// on the clipboard; once the element is gone its rows fail and Details shows why.
+        /// </summary>
+        [Fact]
+        public void PropertyListShowsCopiesAndDetailsFailedProperties()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
+                MitaPropertyView view = host.Field<MitaPropertyView>("mitaPropertyView");
+                Drop(host, new Point(150, 150));
+                host.Ui(() => tree.SelectedNode = tree.Nodes[0]);
+                host.WaitIdle();
+
+                ListViewItem name = host.Ui(() => view.Items.Cast<ListViewItem>().First(i => i.Text == "Name"));
+                Assert.Equal("Name Main window System.String ", name.ToString());
+                host.Ui(delegate
+                {
+                    name.Selected = true;
+                    SpyHost.Call(view, "Copy_Click", null, EventArgs.Empty);
+                });
+                Assert.Equal("Name Main window System.String \r\n", host.Ui(() => Clipboard.GetText()));
+
+                host.WriteDesktop(Desktop.Replace("200 0 APP Main", "# gone"));
+                host.Ui(() => view.Update(tree.SelectedUIObject));
+                host.WaitIdle();
+                host.Ui(() => view.Items.Cast<ListViewItem>().First(i => i.Text == "Name").Selected = true);
+                host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(view, "Details_Click", null, EventArgs.Empty)));
+                Assert.True(host.WaitFor(() => DetailsWindow.Instance.Visible));
+                Assert.Contains("InvalidOperationException", host.Ui(() => DetailsWindow.Instance.DetailText));
+                host.Ui(() => DetailsWindow.Instance.Close());
+            }
+        }
+    }
+}
