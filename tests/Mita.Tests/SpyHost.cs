@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -19,7 +20,9 @@ namespace Mita.Tests
         public readonly Process App;
         public readonly Process Other;
         public MitaSpyForm Form;
-        private Thread ui;
+        private static Thread ui;
+        private static BlockingCollection<Action> runs = new BlockingCollection<Action>();
+        private ManualResetEvent closed = new ManualResetEvent(false);
         private Exception failure;
         private int writes;
 
@@ -35,11 +38,29 @@ namespace Mita.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
 
             ManualResetEvent shown = new ManualResetEvent(false);
-            ui = new Thread(delegate()
+            lock (runs)
+            {
+                if (ui == null)
+                {
+                    // One UI thread for every spy the tests start: the spy's dialogs and
+                    // highlighter are singletons that stay bound to the thread that made them.
+                    ui = new Thread(delegate()
+                    {
+                        Application.EnableVisualStyles();
+                        while (true)
+                        {
+                            runs.Take()();
+                        }
+                    });
+                    ui.IsBackground = true;
+                    ui.SetApartmentState(ApartmentState.STA);
+                    ui.Start();
+                }
+            }
+            runs.Add(delegate
             {
                 try
                 {
-                    Application.EnableVisualStyles();
                     Form = new MitaSpyForm();
                     Form.Shown += delegate { shown.Set(); };
                     Application.Run(Form);
@@ -49,9 +70,8 @@ namespace Mita.Tests
                     failure = e;
                     shown.Set();
                 }
+                closed.Set();
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
             if (!shown.WaitOne(60000) || failure != null)
             {
                 throw new InvalidOperationException("the spy did not start", failure);
@@ -130,7 +150,7 @@ namespace Mita.Tests
             {
                 Form.BeginInvoke(new MethodInvoker(Form.Close));
             }
-            ui.Join(30000);
+            closed.WaitOne(30000);
             App.Kill();
             Other.Kill();
         }
