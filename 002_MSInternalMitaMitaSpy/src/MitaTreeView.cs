@@ -174,6 +174,22 @@ namespace MS.Internal.Mita.MitaSpy
 
             // There is always a desktop UI node on top of the stack, therefore pop it off
             uiObjects.Pop();
+            // The next one is the top-level window: the search starts at its root node.
+            MitaTreeNode root = (MitaTreeNode)Nodes[0];
+            foreach (MitaTreeNode node in Nodes)
+            {
+                if (uiObjects.Peek().Equals(node.UIObject))
+                {
+                    root = node;
+                    uiObjects.Pop();
+                    break;
+                }
+            }
+            if (uiObjects.Count == 0)
+            {
+                SelectedNode = root;
+                return;
+            }
 
             // Drawing stays suspended until endUpdateWorkItem runs; its low priority places it
             // after the search work.
@@ -182,7 +198,7 @@ namespace MS.Internal.Mita.MitaSpy
             // Nodes[0] is assumed to be the root under the desktop; an empty tree would throw
             // here.
             WorkQueue.Enqueue(
-                new SearchWorkItem(WorkQueue, (MitaTreeNode)Nodes[0], uiObjects)
+                new SearchWorkItem(WorkQueue, root, uiObjects)
             );
 
             WorkQueue.Enqueue(

@@ -150,7 +150,10 @@ namespace Mita.Tests
             {
                 Form.BeginInvoke(new MethodInvoker(Form.Close));
             }
-            closed.WaitOne(30000);
+            if (!closed.WaitOne(30000))
+            {
+                throw new TimeoutException("the spy did not close");
+            }
             App.Kill();
             Other.Kill();
         }

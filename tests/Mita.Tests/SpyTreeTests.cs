@@ -136,5 +136,153 @@ namespace Mita.Tests
                 host.Ui(() => DetailsWindow.Instance.Close());
             }
         }
+
+        /// <summary>Loads APP's windows, selects the main window and waits.</summary>
+        private static MitaTreeView LoadAndSelect(SpyHost host)
+        {
+            MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
+            Drop(host, new Point(150, 150));
+            host.Ui(() => tree.SelectedNode = tree.Nodes[0]);
+            host.WaitIdle();
+            return tree;
+        }
+
+        /// <summary>Opens a dialog as its menu does and answers it on the UI thread once shown.</summary>
+        private static void Dialog(SpyHost host, Action open, Form dialog, Action answer)
+        {
+            host.Form.BeginInvoke(open);
+            Assert.True(host.WaitFor(() => dialog.Visible));
+            host.Ui(answer);
+            Assert.True(host.WaitFor(() => !dialog.Visible));
+            host.WaitIdle();
+        }
+
+        private static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+        }
+
+        /// <summary>
+        /// Choose Tree: the content view shows in the status bar and, refreshed, leaves the pane
+        /// out of the tree so its children come up a level.
+        /// </summary>
+        [Fact]
+        public void ChooseTreeChangesTheConditionAndTheTree()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = LoadAndSelect(host);
+                TreeChooser chooser = TreeChooser.Instance;
+                Dialog(host, () => host.Field<ToolStripMenuItem>("chooseTreeMenuItem").PerformClick(), chooser, delegate
+                {
+                    Get<RadioButton>(chooser, "contentButton").Checked = true;
+                    chooser.AcceptButton.PerformClick();
+                });
+                Assert.Equal(chooser.TreeCondition.ToString(), host.Ui(() => host.Field<ToolStripStatusLabel>("currentTreeStatusPanel").Text));
+                Assert.Contains("IsContentElement", chooser.TreeCondition.ToString());
+
+                host.Ui(() => tree.ContextMenu.MenuItems[2].PerformClick());
+                host.WaitIdle();
+                Assert.Equal(new string[] { "ControlTypeButton_WindowsForms10BUTTONapp03_okButton", "ControlTypeEdit_Edit_" }, host.Ui(() => Texts(tree.Nodes[0].Nodes)));
+                Dialog(host, () => host.Field<ToolStripMenuItem>("chooseTreeMenuItem").PerformClick(), chooser, delegate
+                {
+                    Get<RadioButton>(chooser, "controlButton").Checked = true;
+                    chooser.AcceptButton.PerformClick();
+                });
+            }
+        }
+
+        /// <summary>
+        /// Find...: an invalid query is refused with the dialog left open; a valid one colours
+        /// the matching loaded nodes.
+        /// </summary>
+        [Fact]
+        public void FindColoursMatchingNodesAndRefusesAnInvalidQuery()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = LoadAndSelect(host);
+                ClickToolBar(host, "toolStripButton1");
+                host.WaitIdle();
+                ConditionForm find = ConditionForm.Instance;
+                ComboBox query = Get<ComboBox>(find, "comboBox");
+                Dialog(host, () => tree.ContextMenu.MenuItems[6].PerformClick(), find, delegate
+                {
+                    query.Text = "@AutomationId = 'okButton'";
+                    find.AcceptButton.PerformClick();
+                });
+                MitaTreeNode panel = host.Ui(() => (MitaTreeNode)tree.Nodes[0].Nodes[0]);
+                Assert.Equal(new Color[] { Color.White, Settings.Instance.IndicationColor, Color.White }, host.Ui(() => new Color[] { panel.BackColor, panel.Nodes[0].BackColor, panel.Nodes[1].BackColor }));
+
+                host.Form.BeginInvoke(new MethodInvoker(() => tree.ContextMenu.MenuItems[6].PerformClick()));
+                Assert.True(host.WaitFor(() => find.Visible));
+                host.Ui(() => query.Text = "@AutomationId = ");
+                host.Form.BeginInvoke(new MethodInvoker(find.AcceptButton.PerformClick));
+                Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "&Edit Search Condition... ")));
+                Assert.True(host.Ui(() => find.Visible && find.QueryString == "@AutomationId = 'okButton'"));
+                host.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == "&Edit Search Condition... ").Controls.OfType<Button>().First().PerformClick());
+                Assert.True(host.WaitFor(() => !find.Visible));
+            }
+        }
+
+        /// <summary>
+        /// With highlighting on the selected element is framed where it is; switching it off
+        /// hides the frame.
+        /// </summary>
+        [Fact]
+        public void HighlightingFramesTheSelectedElement()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = LoadAndSelect(host);
+                Assert.True(host.Ui(() => HighlightWorkItem.Highlighter.Visible && HighlightWorkItem.Highlighter.Bounds.IntersectsWith(new Rectangle(100, 100, 300, 200))));
+                host.Ui(() => host.Field<ToolStripMenuItem>("enableHighlightingMenuItem").PerformClick());
+                Assert.False(host.Ui(() => HighlightWorkItem.Highlighter.Visible));
+                Assert.False(Settings.Instance.HighlightEnabled);
+                host.Ui(() => host.Field<ToolStripMenuItem>("enableHighlightingMenuItem").PerformClick());
+            }
+        }
+
+        /// <summary>Identify Objects marks the nodes whose element has gone.</summary>
+        [Fact]
+        public void IdentifyMarksNodesWhoseElementIsGone()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = LoadAndSelect(host);
+                ClickToolBar(host, "toolStripButton1");
+                host.WaitIdle();
+                host.WriteDesktop(Desktop.Replace("203 201 APP 0 Edit", "# gone"));
+                host.Ui(() => host.Field<ToolStripMenuItem>("identifyUIObjMenuItem").PerformClick());
+                host.WaitIdle();
+                MitaTreeNode panel = host.Ui(() => (MitaTreeNode)tree.Nodes[0].Nodes[0]);
+                Assert.Equal(new bool[] { true, true, false }, new bool[] { panel.IsExist, ((MitaTreeNode)panel.Nodes[0]).IsExist, ((MitaTreeNode)panel.Nodes[1]).IsExist });
+                Assert.Equal(Color.Gray, host.Ui(() => panel.Nodes[1].ForeColor));
+                host.Ui(() => host.Field<ToolStripMenuItem>("identifyUIObjMenuItem").PerformClick());
+            }
+        }
+
+        /// <summary>
+        /// The capture hotkey's WM_HOTKEY with the cursor over a control finds it in a tree not
+        /// yet populated below the root: each level is repopulated once and the node selected.
+        /// </summary>
+        [Fact]
+        public void CaptureHotkeySelectsTheElementUnderTheCursor()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
+                Drop(host, new Point(150, 150));
+                ushort id = Get<ushort>(host.Field<Hotkey>("captureHotkey"), "id");
+                host.Ui(delegate
+                {
+                    Cursor.Position = new Point(150, 150);
+                    Message m = Message.Create(host.Form.Handle, 0x0312, (IntPtr)id, IntPtr.Zero);
+                    SpyHost.Call(host.Form, "WndProc", m);
+                });
+                host.WaitIdle();
+                Assert.Equal("ControlTypeButton_WindowsForms10BUTTONapp03_okButton", host.Ui(() => tree.SelectedNode.Text));
+            }
+        }
     }
 }
