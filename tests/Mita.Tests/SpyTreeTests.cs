@@ -130,10 +130,13 @@ namespace Mita.Tests
                 host.Ui(() => view.Update(tree.SelectedUIObject));
                 host.WaitIdle();
                 host.Ui(() => view.Items.Cast<ListViewItem>().First(i => i.Text == "Name").Selected = true);
-                host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(view, "Details_Click", null, EventArgs.Empty)));
-                Assert.True(host.WaitFor(() => DetailsWindow.Instance.Visible));
-                Assert.Contains("InvalidOperationException", host.Ui(() => DetailsWindow.Instance.DetailText));
-                host.Ui(() => DetailsWindow.Instance.Close());
+                string detail = null;
+                Dialog(host, () => SpyHost.Call(view, "Details_Click", null, EventArgs.Empty), DetailsWindow.Instance, delegate
+                {
+                    detail = DetailsWindow.Instance.DetailText;
+                    DetailsWindow.Instance.AcceptButton.PerformClick();
+                });
+                Assert.Contains("InvalidOperationException", detail);
             }
         }
 
