@@ -63,6 +63,16 @@ namespace Mita.Tests
                 Assert.True(host.Ui(() => ((MitaTreeNode)tree.Nodes[0]).IsRoot));
                 Assert.Equal(host.App.Id, tree.ProcessID);
                 Assert.Equal("Windows Process ID:" + host.App.Id, host.Ui(() => host.Field<ToolStripStatusLabel>("extendStatusBarItem").Text));
+
+                // A drop on another process first offers to export the old tree (Cancel: dropped).
+                PictureBox finder = host.Field<PictureBox>("intelligencePictureBox");
+                MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+                host.Ui(() => Cursor.Position = new Point(500, 300));
+                host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(finder, "OnMouseUp", e)));
+                Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "Export Dialog")));
+                host.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == "Export Dialog").Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick());
+                host.WaitIdle();
+                Assert.Equal(new string[] { "ControlTypeWindow_Calc_" }, host.Ui(() => Texts(tree.Nodes)));
             }
         }
 
