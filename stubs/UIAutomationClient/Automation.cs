@@ -1,6 +1,8 @@
 // A stand-in for UI Automation's Automation class: the view conditions and the events. While a handler is
 // registered, a background thread watches the stand-in desktop; when it changed, the old and the new tree are
-// compared and what changed is raised. Nothing is raised that no change caused.
+// compared and what changed is raised. Nothing is raised that no change caused. Structure changes are
+// windows added or removed; a window, menu or tooltip opens when it appears or is shown and closes when it
+// goes or is hidden.
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -131,29 +133,29 @@ namespace System.Windows.Automation
 			Dictionary<int, bool> loaded = new Dictionary<int, bool>();
 			foreach (Win w in now.All)
 			{
-				if (old.Find(w.Hwnd) != null)
-					continue;
+				Win o = old.Find(w.Hwnd);
 				AutomationElement e = new AutomationElement(w.Hwnd);
-				if (old.Find(w.Parent) != null || w.Parent == 0)
+				if (o == null && (old.Find(w.Parent) != null || w.Parent == 0))
 				{
 					Raise(current, now, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildAdded, new int[] { 42, w.Hwnd }));
 					if (w.Parent != 0)
 						loaded[w.Parent] = true;
 				}
-				Kind(current, now, w, e, WindowPattern.WindowOpenedEvent, AutomationElement.MenuOpenedEvent, AutomationElement.ToolTipOpenedEvent, null);
+				if (!w.Hidden && (o == null || o.Hidden))
+					Kind(current, now, w, e, WindowPattern.WindowOpenedEvent, AutomationElement.MenuOpenedEvent, AutomationElement.ToolTipOpenedEvent, null);
 			}
 			foreach (int parent in loaded.Keys)
 				Raise(current, now, now.Find(parent), AutomationElement.AsyncContentLoadedEvent, new AutomationElement(parent),
 					new AsyncContentLoadedEventArgs(AsyncContentLoadedState.Completed, 100));
 			foreach (Win w in old.All)
 			{
-				if (now.Find(w.Hwnd) != null)
-					continue;
+				Win n = now.Find(w.Hwnd);
 				AutomationElement e = new AutomationElement(w.Hwnd);
-				if (now.Find(w.Parent) != null || w.Parent == 0)
+				if (n == null && (now.Find(w.Parent) != null || w.Parent == 0))
 					Raise(current, old, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildRemoved, new int[] { 42, w.Hwnd }));
-				Kind(current, old, w, e, WindowPattern.WindowClosedEvent, AutomationElement.MenuClosedEvent, AutomationElement.ToolTipClosedEvent,
-					new WindowClosedEventArgs(new int[] { 42, w.Hwnd }));
+				if (!w.Hidden && (n == null || n.Hidden))
+					Kind(current, old, w, e, WindowPattern.WindowClosedEvent, AutomationElement.MenuClosedEvent, AutomationElement.ToolTipClosedEvent,
+						new WindowClosedEventArgs(new int[] { 42, w.Hwnd }));
 			}
 			Win focus = Focused(now), before = Focused(old);
 			if (focus != null && (before == null || before.Hwnd != focus.Hwnd))
@@ -177,7 +179,7 @@ namespace System.Windows.Automation
 			}
 		}
 
-		// The window, menu or tooltip event of w coming or going.
+		// The window, menu or tooltip event of w coming or going (appearing or disappearing, shown or hidden).
 		static void Kind(Reg[] current, Snapshot s, Win w, AutomationElement e, AutomationEvent window, AutomationEvent menu, AutomationEvent tip, AutomationEventArgs windowArgs)
 		{
 			ControlType t = AutomationElement.TypeOf(w);

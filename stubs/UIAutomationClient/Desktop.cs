@@ -53,12 +53,13 @@ namespace System.Windows.Automation
 		internal struct POINT { public int x, y; }
 
 		[DllImport("user32.dll")]
-		static extern int mita_dump(byte[] buffer, int size, out int stamp);
+		static extern int mita_dump(byte[] buffer, int size, int known, out int stamp);
 
 		[DllImport("user32.dll")]
 		internal static extern int WindowFromPoint(POINT point);
 
 		static Snapshot last;
+		static byte[] buf = new byte[1 << 16];
 		static readonly object gate = new object();
 
 		// The desktop as it is now (read again when the file changed).
@@ -66,11 +67,10 @@ namespace System.Windows.Automation
 		{
 			lock (gate)
 			{
-				byte[] buf = new byte[1 << 16];
 				int stamp, n;
-				while ((n = mita_dump(buf, buf.Length, out stamp)) > buf.Length)
+				while ((n = mita_dump(buf, buf.Length, last == null ? 0 : last.Stamp, out stamp)) > buf.Length)
 					buf = new byte[n];
-				if (last != null && last.Stamp == stamp)
+				if (n < 0)
 					return last;
 				Snapshot s = new Snapshot();
 				s.Stamp = stamp;

@@ -206,12 +206,19 @@ void desktop_set_text(int hwnd, const char *utf8)
 }
 
 /* For the UI Automation stand-in: the whole desktop as lines of tab-separated fields
-   (handle parent pid id class l t r b flag-bits text); returns the length needed. */
-int mita_dump(char *buf, int size, int *stamp)
+   (handle parent pid id class l t r b flag-bits text); returns the length needed, or -1 when the desktop is
+   still the one numbered known. */
+int mita_dump(char *buf, int size, int known, int *stamp)
 {
 	int i, len = 0, n;
 	char line[1400];
 	LOCK;
+	*stamp = generation;
+	if (known == generation)
+	{
+		UNLOCK;
+		return -1;
+	}
 	for (i = 0; i < nwins; i++)
 	{
 		win_t *w = &wins[i];
@@ -221,7 +228,6 @@ int mita_dump(char *buf, int size, int *stamp)
 			memcpy(buf + len, line, n);
 		len += n;
 	}
-	*stamp = generation;
 	UNLOCK;
 	return len;
 }
