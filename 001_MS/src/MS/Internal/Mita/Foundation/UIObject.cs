@@ -206,7 +206,7 @@ namespace MS.Internal.Mita.Foundation
             }
             catch (ElementNotAvailableException)
             {
-                return "(not available) " + RuntimeId;
+                return "(element not available)";
             }
         }
 
