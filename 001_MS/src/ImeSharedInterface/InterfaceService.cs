@@ -25,6 +25,22 @@ namespace ImeSharedInterface
         public const int ISI_O12IME_KOR = 7;
         public const int ISI_O12IME_JPN = 8;
 
+        /// <summary>
+        /// The UI language (and IME generation) IsiInitialize attaches to: the Vista IMEs take the
+        /// ISI_LHIME_* values, the Office 12 IMEs the ISI_O12IME_* ones.
+        /// </summary>
+        public enum IsiUiLanguage
+        {
+            EAIME_UILANG_PRC_VISTA = ISI_LHIME_CHS,
+            EAIME_UILANG_TAIWAN_4 = ISI_LHIME_CHT,
+            EAIME_UILANG_KOREAN_VISTA = ISI_LHIME_KOR,
+            EAIME_UILANG_JAPANESE_VISTA = ISI_LHIME_JPN,
+            EAIME_UILANG_PRC = ISI_O12IME_CHS,
+            EAIME_UILANG_TAIWAN = ISI_O12IME_CHT,
+            EAIME_UILANG_KOREAN = ISI_O12IME_KOR,
+            EAIME_UILANG_JAPANESE = ISI_O12IME_JPN,
+        }
+
         public const int ISI_MAXCOMPSTR = 512;
         public const int ISI_MAXCOMPCLAUSE = 128;
         public const int ISI_MAXPROFDESC = 128;

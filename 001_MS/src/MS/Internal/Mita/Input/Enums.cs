@@ -51,9 +51,66 @@ namespace  MS.Internal.Mita.Input
     }
     
     // Summary:
+    //     The Microsoft IMEs the automation knows: generic names (a language's default IME, an IME
+    //     family) and the releases they expand to.
+    public enum MicrosoftIme
+    {
+        Null = 0,
+        JapaneseDefaultIme,
+        JapaneseMicrosoftImeStandard,
+        JapaneseMicrosoftNaturalInput,
+        JapaneseMicrosoftImeOffice12,
+        JapaneseMicrosoftImeLonghorn,
+        JapaneseMicrosoftImeStandard2003,
+        JapaneseMicrosoftNaturalInput2003,
+        JapaneseMicrosoftImeStandard200281,
+        JapaneseMicrosoftNaturalInput200281,
+        JapaneseMicrosoftImeStandard200280,
+        JapaneseMicrosoftNaturalInput200280,
+        KoreanDefaultIme,
+        KoreanKoreanInputSystem,
+        KoreanMicrosoftImeOffice12,
+        KoreanMicrosoftImeLonghorn,
+        KoreanMicrosoftIme2003,
+        KoreanMicrosoftIme200261,
+        KoreanMicrosoftIme200260,
+        ChineseSimplifiedDefaultIme,
+        ChineseSimplifiedMicrosoftPinyinIme,
+        ChineseSimplifiedMicrosoftABCIme,
+        ChineseSimplifiedMicrosoftPinyinImeOffice12,
+        ChineseSimplifiedMicrosoftABCImeOffice12,
+        ChineseSimplifiedMicrosoftPinyinIme50,
+        ChineseSimplifiedMicrosoftABCImeLonghorn,
+        ChineseSimplifiedMicrosoftPinyinIme2003,
+        ChineseSimplifiedMicrosoftPinyinIme30,
+        ChineseTraditionalDefaultIme,
+        ChineseTraditionalMicrosoftNewPhoneticIme,
+        ChineseTraditionalMicrosoftNewChangJieIme,
+        ChineseTraditionalMicrosoftNewQuickChangJieIme,
+        ChineseTraditionalMicrosoftNewCantoneseIme,
+        ChineseTraditionalMicrosoftNewPhoneticImeOffice12,
+        ChineseTraditionalMicrosoftNewChangJieImeOffice12,
+        ChineseTraditionalMicrosoftNewQuickChangJieImeOffice12,
+        ChineseTraditionalMicrosoftNewCantoneseImeOffice12,
+        ChineseTraditionalMicrosoftNewPhoneticIme70,
+        ChineseTraditionalMicrosoftNewChangJieIme70,
+        ChineseTraditionalMicrosoftNewQuickChangJieIme70,
+        ChineseTraditionalMicrosoftPhoneticIme70,
+        ChineseTraditionalMicrosoftChangJieIme70,
+        ChineseTraditionalMicrosoftQuickChangJieIme70,
+        ChineseTraditionalMicrosoftNewPhoneticIme2003,
+        ChineseTraditionalMicrosoftNewChangJieIme2003,
+        ChineseTraditionalMicrosoftNewPhoneticIme2002a,
+        ChineseTraditionalMicrosoftNewPhoneticIme2002,
+    }
+
+    // Summary:
     //     Specifies the execution behavior of the time action.
     public enum ExecutionBehavior
     {
+        // Summary:
+        //     No behavior chosen; every IME operation throws.
+        Empty = 0,
         // Summary:
         //     Default.
         RegularProgrammatic = 1,
