@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Automation;
 using ImeAutoInternal;
 using MS.Internal.Mita.Foundation;
-using MS.Internal.Mita.Foundation.Controls;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 
