@@ -19,6 +19,7 @@
 #include <string.h>
 #include <strings.h>
 #include <stdint.h>
+#include <sys/stat.h>
 #include "desktop.h"
 
 typedef unsigned short wchar;
@@ -101,17 +102,33 @@ static int parse_guid(const char *s, unsigned char *g)
 }
 
 /* ---- configuration from the desktop file ---- */
+static int ime_line(const char *s) { return !strncmp(s, "profile ", 8) || !strncmp(s, "dict ", 5) || !strncmp(s, "langbar ", 8); }
+
+/* Reads the IME lines again, and starts afresh, when the file is another one or its IME lines changed. */
 static void sync(void)
 {
+	static struct timespec mtime;
+	static off_t size;
+	static unsigned long hash;
+	struct stat st;
+	char line[2048], a[256], b[256], rest[1024];
 	desktop_refresh();
 	const char *p = desktop_path();
 	if (!p) p = "";
-	if (!strcmp(p, cur_path)) return;
+	int same = !strcmp(p, cur_path);
+	if (stat(p, &st)) memset(&st, 0, sizeof st);
+	if (same && st.st_mtim.tv_sec == mtime.tv_sec && st.st_mtim.tv_nsec == mtime.tv_nsec && st.st_size == size) return;
+	mtime = st.st_mtim; size = st.st_size;
+	FILE *f = fopen(p, "r");
+	unsigned long h = 5381;
+	while (f && fgets(line, sizeof line, f))
+		for (char *c = line; ime_line(line) && *c; c++) h = h * 33 + (unsigned char)*c;
+	if (same && h == hash) { if (f) fclose(f); return; }
+	hash = h;
+	if (f) rewind(f);
 	snprintf(cur_path, sizeof cur_path, "%s", p);
 	nprof = ndict = nlearn = nuw = nlbi = nwins = 0;
 	lbflags = 1; menu_item = -1; cand_hwnd = 0;
-	FILE *f = fopen(p, "r");
-	char line[2048], a[256], b[256], rest[1024];
 	while (f && fgets(line, sizeof line, f)) {
 		line[strcspn(line, "\r\n")] = 0;
 		int n = 0;
