@@ -291,6 +291,16 @@ static int comp_text(ws_t *w, wchar *t)
 	t[n] = 0; return n;
 }
 
+static void append_text(int hwnd, const char *u)
+{
+	win_t *win = desktop_find(hwnd);
+	char buf[sizeof win->text];
+	size_t l = win ? strlen(win->text) : 0, n = strlen(u);
+	if (l + n >= sizeof buf) n = sizeof buf - 1 - l;
+	memcpy(buf, win ? win->text : "", l); memcpy(buf + l, u, n); buf[l + n] = 0;
+	desktop_set_text(hwnd, buf);
+}
+
 static void learn_choice(const wchar *r, int n, const wchar *d)
 {
 	entry_t e;
@@ -313,11 +323,8 @@ static void comp_commit(ws_t *w)
 	if (n) {
 		for (int i = 0; i < w->ncl && w->converted; i++)
 			if (w->cl[i].sel) learn_choice(w->rd + w->cl[i].r0, w->cl[i].r1 - w->cl[i].r0, w->cl[i].d);
-		win_t *win = desktop_find(w->hwnd);
-		char buf[sizeof win->text];
 		wtou8(t, n, u, sizeof u);
-		snprintf(buf, sizeof buf, "%s%s", win ? win->text : "", u);
-		desktop_set_text(w->hwnd, buf);
+		append_text(w->hwnd, u);
 		wcpyn(w->last.r, w->rd, w->nrd, MAXW); wcpyn(w->last.d, t, n, MAXW);
 	}
 	comp_clear(w);
@@ -855,11 +862,9 @@ BOOL IsiSendKeys(void *h, const wchar *text)
 	ISI(h);
 	for (; *text; text++)
 		if (!ime_key(w, 0, *text)) {
-			win_t *win = desktop_find(w->hwnd);
-			char buf[sizeof win->text], u[8];
+			char u[8];
 			wtou8(text, 1, u, sizeof u);
-			snprintf(buf, sizeof buf, "%s%s", win->text, u);
-			desktop_set_text(w->hwnd, buf);
+			append_text(w->hwnd, u);
 		}
 	return 1;
 }
