@@ -251,6 +251,9 @@ namespace Mita.Tests
             Assert.Equal(new Rectangle(600, 700, 160, 24), LanguageBar.BoundingRectangle);
             LanguageBar.Move(10, 20);
             Assert.Equal(new Rectangle(10, 20, 160, 24), LanguageBar.BoundingRectangle);
+            LanguageBar.Move(LanguageBarAlignment.TopLeft);
+            Assert.Equal(new Point(0, 0), LanguageBar.BoundingRectangle.Location);
+            LanguageBar.Move(10, 20);
 
             LanguageBarItems items = LanguageBar.Items;
             Assert.Equal(2, items.Count);

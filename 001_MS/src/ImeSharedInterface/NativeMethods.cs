@@ -183,14 +183,16 @@ namespace ImeAutoInternal
             return (h & unchecked((int)0xf0000000)) == unchecked((int)0xe0000000) ? h : (h >> 16) & 0xffff;
         }
 
-        /// <summary>The work area of the screen that holds the point (x, y).</summary>
+        [DllImport("user32.dll")]
+        static extern int GetSystemMetrics(int index);
+
+        /// <summary>The work area of the screen that holds the point (x, y): the one screen, whole.</summary>
         public static void GetDesktopWorkAreaRect(int x, int y, out RECT rect)
         {
-            System.Drawing.Rectangle r = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point(x, y)).WorkingArea;
-            rect.left = r.Left;
-            rect.top = r.Top;
-            rect.right = r.Right;
-            rect.bottom = r.Bottom;
+            rect.left = 0;
+            rect.top = 0;
+            rect.right = GetSystemMetrics(0);       // SM_CXSCREEN
+            rect.bottom = GetSystemMetrics(1);      // SM_CYSCREEN
         }
 
         // IME automation helper: IME state
