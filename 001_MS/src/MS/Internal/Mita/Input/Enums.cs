@@ -109,7 +109,7 @@ namespace  MS.Internal.Mita.Input
     public enum ExecutionBehavior
     {
         // Summary:
-        //     No behavior chosen; every IME operation throws.
+        //     No behavior chosen; the IME operations reject it.
         Empty = 0,
         // Summary:
         //     Default.
