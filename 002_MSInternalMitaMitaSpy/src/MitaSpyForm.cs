@@ -144,6 +144,7 @@ namespace MS.Internal.Mita.MitaSpy
             if (disposing && (components != null))
             {
                 components.Dispose();
+                captureHotkey.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -241,7 +242,6 @@ namespace MS.Internal.Mita.MitaSpy
             this.permissionStatusLabel.Margin = new System.Windows.Forms.Padding(0, 1, 1, 1);
             this.permissionStatusLabel.Name = "permissionStatusLabel";
             this.permissionStatusLabel.Size = new System.Drawing.Size(164, 20);
-            this.permissionStatusLabel.Text = "Elevated = N/A UIAccess = N/A";
             this.permissionStatusLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // extendStatusBarItem
@@ -656,6 +656,8 @@ namespace MS.Internal.Mita.MitaSpy
             // The static instance is set first, so code reached during construction already sees
             // this form through Instance.
             instance = this;
+            if (workQueue == null)
+                workQueue = new WorkQueue();
 
             InitializeComponent();
 
@@ -758,6 +760,7 @@ namespace MS.Internal.Mita.MitaSpy
             highLightForm.TransparencyKey = Color.White;
             highLightForm.FormBorderStyle = FormBorderStyle.None;
             highLightForm.ShowInTaskbar = false;
+            highLightForm.StartPosition = FormStartPosition.Manual;
 
             // The panel must remain Controls[0], because the mouse-move handler fetches it by that
             // index.
@@ -788,7 +791,7 @@ namespace MS.Internal.Mita.MitaSpy
             aboutMenuItem.Text = SR.Get("AboutMenuItemText");
 
             importXMLToolBarItem.Text = SR.Get("ToolBarItemImportText");
-            importXMLToolBarItem.ToolTipText = SR.Get("ToolBaritemImportToolTipText");
+            importXMLToolBarItem.ToolTipText = SR.Get("ToolBarItemImportToolTipText");
             exportXMLToolBarItem.Text = SR.Get("ToolBarItemExportText");
             exportXMLToolBarItem.ToolTipText = SR.Get("ToolBarItemExportToolTipText");
             toolStripButton1.Text = SR.Get("ToolBarItemExpandAllText");
