@@ -66,10 +66,7 @@ namespace System.Windows.Automation
 
 		public static AutomationElement FromPoint(Point pt)
 		{
-			Desktop.POINT p;
-			p.x = (int)Math.Floor(pt.X);
-			p.y = (int)Math.Floor(pt.Y);
-			return new AutomationElement(Desktop.WindowFromPoint(p));
+			return new AutomationElement(Desktop.mita_from_point((int)Math.Floor(pt.X), (int)Math.Floor(pt.Y)));
 		}
 
 		public static AutomationElement FromHandle(IntPtr hwnd)

@@ -49,14 +49,11 @@ namespace System.Windows.Automation
 
 	internal static class Desktop
 	{
-		[StructLayout(LayoutKind.Sequential)]
-		internal struct POINT { public int x, y; }
-
 		[DllImport("user32.dll")]
 		static extern int mita_dump(byte[] buffer, int size, int known, out int stamp);
 
 		[DllImport("user32.dll")]
-		internal static extern int WindowFromPoint(POINT point);
+		internal static extern int mita_from_point(int x, int y);
 
 		static Snapshot last;
 		static byte[] buf = new byte[1 << 16];

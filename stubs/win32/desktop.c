@@ -259,26 +259,38 @@ static int visible(win_t *w)
 	return 1;
 }
 
-/* The deepest visible window below parent that holds the point; earlier lines lie on top. */
-static int deepest(int parent, int x, int y, int depth)
+/* The deepest visible (and, if asked, enabled) window below parent that holds the point; earlier lines lie on top. */
+static int deepest(int parent, int x, int y, int enabled, int depth)
 {
 	int i, c;
 	for (i = 0; i < nwins && depth < 64; i++)
 	{
 		win_t *w = &wins[i];
-		if (w->parent == parent && w->hwnd != parent && !w->hidden && x >= w->l && x < w->r && y >= w->t && y < w->b)
-			return (c = deepest(w->hwnd, x, y, depth + 1)) ? c : w->hwnd;
+		if (w->parent == parent && w->hwnd != parent && !w->hidden && !(enabled && w->disabled)
+			&& x >= w->l && x < w->r && y >= w->t && y < w->b)
+			return (c = deepest(w->hwnd, x, y, enabled, depth + 1)) ? c : w->hwnd;
 	}
 	return 0;
 }
 
 typedef struct { int x, y; } POINT;
 
+/* Hidden and disabled windows are passed over, as Windows does. */
 int WindowFromPoint(POINT p)
 {
 	int r;
 	LOCK;
-	r = deepest(0, p.x, p.y, 0);
+	r = deepest(0, p.x, p.y, 1, 0);
+	UNLOCK;
+	return r;
+}
+
+/* For the UI Automation stand-in: the element under the point, disabled ones included. */
+int mita_from_point(int x, int y)
+{
+	int r;
+	LOCK;
+	r = deepest(0, x, y, 0, 0);
 	UNLOCK;
 	return r;
 }
@@ -930,7 +942,7 @@ static void mouse_event(MOUSEINPUT *m)
 	keys[2] = m->flags & 8 ? 0x80 : m->flags & 0x10 ? 0 : keys[2];
 	if (!(m->flags & 2) || (ime_click_hook && ime_click_hook(cursor_x, cursor_y)))
 		return;
-	if ((hwnd = deepest(0, cursor_x, cursor_y, 0)) && !desktop_find(hwnd)->disabled)
+	if ((hwnd = deepest(0, cursor_x, cursor_y, 0, 0)) && !desktop_find(hwnd)->disabled)
 		desktop_set_focus(hwnd);
 }
 
