@@ -1,6 +1,6 @@
 /* A stand-in for the Windows desktop: the windows listed in the text file that MITA_DESKTOP names
-   (one window a line: handle parent pid id class left top right bottom flags text). desktop.c reads it,
-   ime.c (the IME host) adds its own line kinds to the same file. */
+   (one window a line: handle parent pid id class left top right bottom flags text; earlier lines lie on top of
+   later ones). desktop.c reads it, ime.c (the IME host) adds its own line kinds to the same file. */
 #ifndef DESKTOP_H
 #define DESKTOP_H
 
