@@ -43,7 +43,7 @@ const char *desktop_path(void)
 static void parse_line(char *p)
 {
 	win_t w;
-	char id[64], flags[128], *text, *f;
+	char id[64], flags[128], *text, *f, *save;
 	int n = 0;
 	while (*p == ' ' || *p == '\t')
 		p++;
@@ -54,7 +54,7 @@ static void parse_line(char *p)
 			&w.l, &w.t, &w.r, &w.b, flags, &n) < 10)
 		return;
 	strcpy(w.id, strcmp(id, "-") ? id : "");
-	for (f = strtok(flags, ","); f; f = strtok(NULL, ","))
+	for (f = strtok_r(flags, ",", &save); f; f = strtok_r(NULL, ",", &save))
 	{
 		w.focus |= !strcmp(f, "focus");
 		w.hidden |= !strcmp(f, "hidden");
