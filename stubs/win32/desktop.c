@@ -28,6 +28,7 @@ static pthread_mutex_t mu = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 static win_t *wins;
 static int nwins, capwins, generation;
 static struct stat seen;
+static char seen_path[4096];
 static int dirty[64], ndirty;
 static __thread int last_error;
 
@@ -71,6 +72,7 @@ static void parse_line(char *p)
 	wins[nwins++] = w;
 }
 
+/* Reads the file again when it or the MITA_DESKTOP path changed. */
 void desktop_refresh(void)
 {
 	const char *path = desktop_path();
@@ -81,9 +83,10 @@ void desktop_refresh(void)
 	if (!path || stat(path, &st))
 		memset(&st, 0, sizeof st);
 	if (st.st_mtim.tv_sec != seen.st_mtim.tv_sec || st.st_mtim.tv_nsec != seen.st_mtim.tv_nsec
-		|| st.st_size != seen.st_size || st.st_ino != seen.st_ino || !generation)
+		|| st.st_size != seen.st_size || st.st_ino != seen.st_ino || strcmp(path ? path : "", seen_path) || !generation)
 	{
 		seen = st;
+		snprintf(seen_path, sizeof seen_path, "%s", path ? path : "");
 		nwins = 0;
 		generation++;
 		if (path && (fp = fopen(path, "r")))
