@@ -20,7 +20,7 @@ namespace Mita.Tests
             "300 0 OTHER 0 Calc 420 250 600 400 - Other process\n" +
             "400 0 PID 0 Spy 10 10 50 50 - the spy's own window\n";
 
-        private static void Drop(SpyHost host, Point point)
+        internal static void Drop(SpyHost host, Point point)
         {
             PictureBox finder = host.Field<PictureBox>("intelligencePictureBox");
             MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
