@@ -80,7 +80,7 @@ namespace MS.Internal.Mita.MitaSpy
 
                     // Example: "C:\a\App.xml" gives pos 4 and pos2 8, so the name is Substring(5,
                     // 3), "App".
-                    int pos = metaDataFileName.LastIndexOf('\\');
+                    int pos = metaDataFileName.LastIndexOfAny(new char[] { '\\', '/' });
                     int pos2 = metaDataFileName.LastIndexOf('.');
                     metaDataXMLDoc.Append("<Name>");
                     metaDataXMLDoc.Append(metaDataFileName.Substring(pos + 1, pos2 - pos - 1));
