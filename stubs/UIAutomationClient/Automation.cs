@@ -2,7 +2,7 @@
 // registered, a background thread watches the stand-in desktop; when it changed, the old and the new tree are
 // compared and what changed is raised. Nothing is raised that no change caused. Structure changes are
 // windows added or removed; a window, menu or tooltip opens when it appears or is shown and closes when it
-// goes or is hidden.
+// goes or is hidden. The sender of an event about a window that went answers its properties as they were.
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -150,7 +150,7 @@ namespace System.Windows.Automation
 			foreach (Win w in old.All)
 			{
 				Win n = now.Find(w.Hwnd);
-				AutomationElement e = new AutomationElement(w.Hwnd);
+				AutomationElement e = new AutomationElement(w.Hwnd, old);
 				if (n == null && (now.Find(w.Parent) != null || w.Parent == 0))
 					Raise(current, old, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildRemoved, new int[] { 42, w.Hwnd }));
 				if (!w.Hidden && (n == null || n.Hidden))

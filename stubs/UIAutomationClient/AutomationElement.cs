@@ -42,10 +42,17 @@ namespace System.Windows.Automation
 			NativeWindowHandleProperty, IsOffscreenProperty, FrameworkIdProperty };
 
 		internal readonly int hwnd;
+		readonly Snapshot known;   // for the sender of an event about a window that went: the desktop it was in
 
 		internal AutomationElement(int hwnd)
 		{
 			this.hwnd = hwnd;
+		}
+
+		internal AutomationElement(int hwnd, Snapshot known)
+		{
+			this.hwnd = hwnd;
+			this.known = known;
 		}
 
 		public static AutomationElement RootElement
@@ -92,6 +99,8 @@ namespace System.Windows.Automation
 		{
 			Snapshot s = Desktop.Now();
 			Win w = s.Find(hwnd);
+			if (w == null && known != null)
+				w = (s = known).Find(hwnd);
 			if (hwnd != 0 && w == null)
 				throw new ElementNotAvailableException();
 			return Value(s, w, property);
