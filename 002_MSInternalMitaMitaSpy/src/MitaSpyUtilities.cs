@@ -78,9 +78,9 @@ namespace MS.Internal.Mita.MitaSpy
                     metaDataXMLDoc.Append("<Application>");
                     metaDataXMLDoc.Append(System.Environment.NewLine);
 
-                    // Example: "C:\a\App.xml" gives pos 4 and pos2 8, so the name is Substring(5,
-                    // 3), "App".
-                    int pos = metaDataFileName.LastIndexOf('\\');
+                    // The name runs from the last '\' or '/' to the last '.': "C:\a\App.xml" and
+                    // "/a/App.xml" both give "App".
+                    int pos = metaDataFileName.LastIndexOfAny(new char[] { '\\', '/' });
                     int pos2 = metaDataFileName.LastIndexOf('.');
                     metaDataXMLDoc.Append("<Name>");
                     metaDataXMLDoc.Append(metaDataFileName.Substring(pos + 1, pos2 - pos - 1));
