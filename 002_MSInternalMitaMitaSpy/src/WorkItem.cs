@@ -427,7 +427,8 @@ namespace MS.Internal.Mita.MitaSpy
                 {
                     descendantNodes.Enqueue(childTreeNode);
                 }
-                bool match = true;
+                // A forked copy stands in for its root-level original; only the original matches.
+                bool match = !node.Forked;
 
                 // IsPassword is always compared; the other fields are compared only when the
                 // meta-data sets them, so an entry with every field empty matches any node with
