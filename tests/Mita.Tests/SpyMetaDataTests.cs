@@ -24,7 +24,7 @@ namespace Mita.Tests
             "204 201 APP 0 Button 120 240 200 260 - A\n" +
             "205 201 APP 0 Button 210 240 290 260 - B\n";
 
-        private const int Rename = 0, Fork = 8, SelectAll = 10, DeselectAll = 11;
+        private const int Fork = 8, SelectAll = 10, DeselectAll = 11;
 
         /// <summary>Loads the process's windows as the finder does and expands the first root fully.</summary>
         private static MitaTreeNode Load(SpyHost host, MitaTreeView tree)
@@ -94,16 +94,12 @@ namespace Mita.Tests
             });
         }
 
-        /// <summary>Export from the toolbar into a file; the answer is for the question a failed check raises.</summary>
+        /// <summary>Export from the toolbar into a file, answering the message box that follows.</summary>
         private static string Export(SpyHost host, string path, string answer)
         {
             Later(host, () => SpyTreeTests.ClickToolBar(host, "exportXMLToolBarItem"));
             ChooseFile(host, path);
             string message = Answer(host, answer);
-            if (answer == "Yes")
-            {
-                message = Answer(host, "OK");
-            }
             host.WaitIdle();
             return message;
         }
