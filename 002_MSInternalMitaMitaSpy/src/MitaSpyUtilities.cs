@@ -488,7 +488,17 @@ namespace MS.Internal.Mita.MitaSpy
 			get
 			{
                 if (Sender != null)
-                    return Sender.Name;
+                {
+                    try
+                    {
+                        return Sender.Name;
+                    }
+                    catch (ElementNotAvailableException)
+                    {
+                        // A closed or removed element can no longer be read.
+                        return Sender.ToString();
+                    }
+                }
                 else return string.Empty;
 			}
 		}

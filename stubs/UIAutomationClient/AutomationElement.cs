@@ -88,7 +88,7 @@ namespace System.Windows.Automation
 
 		public int[] GetRuntimeId()
 		{
-			return (int[])GetCurrentPropertyValue(RuntimeIdProperty);
+			return new int[] { 42, hwnd }; // as UI Automation does, also once the element is gone
 		}
 
 		public object GetCurrentPropertyValue(AutomationProperty property)
