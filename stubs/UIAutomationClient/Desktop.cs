@@ -49,16 +49,14 @@ namespace System.Windows.Automation
 
 	internal static class Desktop
 	{
-		[StructLayout(LayoutKind.Sequential)]
-		internal struct POINT { public int x, y; }
+		[DllImport("user32.dll")]
+		static extern int mita_dump(byte[] buffer, int size, int known, out int stamp);
 
 		[DllImport("user32.dll")]
-		static extern int mita_dump(byte[] buffer, int size, out int stamp);
-
-		[DllImport("user32.dll")]
-		internal static extern int WindowFromPoint(POINT point);
+		internal static extern int mita_from_point(int x, int y);
 
 		static Snapshot last;
+		static byte[] buf = new byte[1 << 16];
 		static readonly object gate = new object();
 
 		// The desktop as it is now (read again when the file changed).
@@ -66,11 +64,10 @@ namespace System.Windows.Automation
 		{
 			lock (gate)
 			{
-				byte[] buf = new byte[1 << 16];
 				int stamp, n;
-				while ((n = mita_dump(buf, buf.Length, out stamp)) > buf.Length)
+				while ((n = mita_dump(buf, buf.Length, last == null ? 0 : last.Stamp, out stamp)) > buf.Length)
 					buf = new byte[n];
-				if (last != null && last.Stamp == stamp)
+				if (n < 0)
 					return last;
 				Snapshot s = new Snapshot();
 				s.Stamp = stamp;

@@ -28,6 +28,7 @@ static pthread_mutex_t mu = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 static win_t *wins;
 static int nwins, capwins, generation;
 static struct stat seen;
+static char seen_path[4096];
 static int dirty[64], ndirty;
 static __thread int last_error;
 
@@ -43,7 +44,7 @@ const char *desktop_path(void)
 static void parse_line(char *p)
 {
 	win_t w;
-	char id[64], flags[128], *text, *f;
+	char id[64], flags[128], *text, *f, *save;
 	int n = 0;
 	while (*p == ' ' || *p == '\t')
 		p++;
@@ -54,7 +55,7 @@ static void parse_line(char *p)
 			&w.l, &w.t, &w.r, &w.b, flags, &n) < 10)
 		return;
 	strcpy(w.id, strcmp(id, "-") ? id : "");
-	for (f = strtok(flags, ","); f; f = strtok(NULL, ","))
+	for (f = strtok_r(flags, ",", &save); f; f = strtok_r(NULL, ",", &save))
 	{
 		w.focus |= !strcmp(f, "focus");
 		w.hidden |= !strcmp(f, "hidden");
@@ -71,6 +72,7 @@ static void parse_line(char *p)
 	wins[nwins++] = w;
 }
 
+/* Reads the file again when it or the MITA_DESKTOP path changed. */
 void desktop_refresh(void)
 {
 	const char *path = desktop_path();
@@ -81,9 +83,10 @@ void desktop_refresh(void)
 	if (!path || stat(path, &st))
 		memset(&st, 0, sizeof st);
 	if (st.st_mtim.tv_sec != seen.st_mtim.tv_sec || st.st_mtim.tv_nsec != seen.st_mtim.tv_nsec
-		|| st.st_size != seen.st_size || st.st_ino != seen.st_ino || !generation)
+		|| st.st_size != seen.st_size || st.st_ino != seen.st_ino || strcmp(path ? path : "", seen_path) || !generation)
 	{
 		seen = st;
+		snprintf(seen_path, sizeof seen_path, "%s", path ? path : "");
 		nwins = 0;
 		generation++;
 		if (path && (fp = fopen(path, "r")))
@@ -206,12 +209,19 @@ void desktop_set_text(int hwnd, const char *utf8)
 }
 
 /* For the UI Automation stand-in: the whole desktop as lines of tab-separated fields
-   (handle parent pid id class l t r b flag-bits text); returns the length needed. */
-int mita_dump(char *buf, int size, int *stamp)
+   (handle parent pid id class l t r b flag-bits text); returns the length needed, or -1 when the desktop is
+   still the one numbered known. */
+int mita_dump(char *buf, int size, int known, int *stamp)
 {
 	int i, len = 0, n;
 	char line[1400];
 	LOCK;
+	*stamp = generation;
+	if (known == generation)
+	{
+		UNLOCK;
+		return -1;
+	}
 	for (i = 0; i < nwins; i++)
 	{
 		win_t *w = &wins[i];
@@ -221,7 +231,6 @@ int mita_dump(char *buf, int size, int *stamp)
 			memcpy(buf + len, line, n);
 		len += n;
 	}
-	*stamp = generation;
 	UNLOCK;
 	return len;
 }
@@ -253,26 +262,38 @@ static int visible(win_t *w)
 	return 1;
 }
 
-/* The deepest visible window below parent that holds the point; earlier lines lie on top. */
-static int deepest(int parent, int x, int y, int depth)
+/* The deepest visible (and, if asked, enabled) window below parent that holds the point; earlier lines lie on top. */
+static int deepest(int parent, int x, int y, int enabled, int depth)
 {
 	int i, c;
 	for (i = 0; i < nwins && depth < 64; i++)
 	{
 		win_t *w = &wins[i];
-		if (w->parent == parent && w->hwnd != parent && !w->hidden && x >= w->l && x < w->r && y >= w->t && y < w->b)
-			return (c = deepest(w->hwnd, x, y, depth + 1)) ? c : w->hwnd;
+		if (w->parent == parent && w->hwnd != parent && !w->hidden && !(enabled && w->disabled)
+			&& x >= w->l && x < w->r && y >= w->t && y < w->b)
+			return (c = deepest(w->hwnd, x, y, enabled, depth + 1)) ? c : w->hwnd;
 	}
 	return 0;
 }
 
 typedef struct { int x, y; } POINT;
 
+/* Hidden and disabled windows are passed over, as Windows does. */
 int WindowFromPoint(POINT p)
 {
 	int r;
 	LOCK;
-	r = deepest(0, p.x, p.y, 0);
+	r = deepest(0, p.x, p.y, 1, 0);
+	UNLOCK;
+	return r;
+}
+
+/* For the UI Automation stand-in: the element under the point, disabled ones included. */
+int mita_from_point(int x, int y)
+{
+	int r;
+	LOCK;
+	r = deepest(0, x, y, 0, 0);
 	UNLOCK;
 	return r;
 }
@@ -924,7 +945,7 @@ static void mouse_event(MOUSEINPUT *m)
 	keys[2] = m->flags & 8 ? 0x80 : m->flags & 0x10 ? 0 : keys[2];
 	if (!(m->flags & 2) || (ime_click_hook && ime_click_hook(cursor_x, cursor_y)))
 		return;
-	if ((hwnd = deepest(0, cursor_x, cursor_y, 0)) && !desktop_find(hwnd)->disabled)
+	if ((hwnd = deepest(0, cursor_x, cursor_y, 0, 0)) && !desktop_find(hwnd)->disabled)
 		desktop_set_focus(hwnd);
 }
 
