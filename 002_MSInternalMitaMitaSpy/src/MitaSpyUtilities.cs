@@ -488,17 +488,7 @@ namespace MS.Internal.Mita.MitaSpy
 			get
 			{
                 if (Sender != null)
-                {
-                    try
-                    {
-                        return Sender.Name;
-                    }
-                    catch (ElementNotAvailableException)
-                    {
-                        // A closed or removed element can no longer be read.
-                        return Sender.ToString();
-                    }
-                }
+                    return Sender.Name;
                 else return string.Empty;
 			}
 		}

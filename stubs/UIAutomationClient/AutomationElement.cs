@@ -92,7 +92,7 @@ namespace System.Windows.Automation
 
 		public int[] GetRuntimeId()
 		{
-			return new int[] { 42, hwnd }; // as UI Automation does, also once the element is gone
+			return (int[])GetCurrentPropertyValue(RuntimeIdProperty);
 		}
 
 		public object GetCurrentPropertyValue(AutomationProperty property)

@@ -60,14 +60,20 @@ namespace Mita.Tests
                 .Concat(n.Nodes.Cast<TreeNode>().Select(c => "  " + c.Text))).ToArray());
         }
 
-        /// <summary>Waits a few seconds at most for the window to list a report.</summary>
-        private static string[] Until(SpyHost host, Events events, int count)
+        /// <summary>Waits a few seconds at most for a condition checked on the UI thread.</summary>
+        private static void Poll(SpyHost host, Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddSeconds(5);
-            while (host.Ui(() => Get<TreeView>(events, "eventList").Nodes.Count) < count && DateTime.Now < end)
+            while (!host.Ui(condition) && DateTime.Now < end)
             {
                 Thread.Sleep(100);
             }
+        }
+
+        /// <summary>Waits for the window to list the reports, then a little for any more.</summary>
+        private static string[] Until(SpyHost host, Events events, int count)
+        {
+            Poll(host, () => Get<TreeView>(events, "eventList").Nodes.Count >= count);
             Thread.Sleep(400);
             return Rows(host, events);
         }
@@ -114,8 +120,8 @@ namespace Mita.Tests
         }
 
         /// <summary>
-        /// Element Removed (a structure waiter): a control removed below the root is listed although
-        /// it is gone and can no longer be read.
+        /// Element Removed (a structure waiter without filter): a control removed below the root is
+        /// listed as it was.
         /// </summary>
         [Fact]
         public void ElementRemovedListsAGoneElement()
@@ -124,7 +130,7 @@ namespace Mita.Tests
             {
                 Events events = Start(host, ElementRemoved);
                 host.WriteDesktop(Desktop.Replace("203 201 APP 0 Edit", "# 203"));
-                Assert.Equal(new string[] { "(not available) 42.203", "  (not available) 42.203" }, Until(host, events, 1));
+                Assert.Equal(new string[] { "some text", "  edit \"some text\" (Edit, , 42.203)" }, Until(host, events, 1));
                 host.Ui(() => events.Close());
             }
         }
@@ -178,6 +184,47 @@ namespace Mita.Tests
                 Assert.Equal(new string[] { "other text", "  edit \"other text\" (Edit, , 42.203)", "  Property = AutomationElementIdentifiers.NameProperty", "  OldValue = some text", "  NewValue = other text" }, Until(host, events, 1));
                 host.Ui(() => events.Close());
             }
+        }
+    
+        /// <summary>
+        /// Real Time Extraction (toolbar): while on, a control added below the root rebuilds the
+        /// tree and repopulates the selected node, and with Identify on marks nodes that are gone;
+        /// off removes the handler; closing the spy turns it off.
+        /// </summary>
+        [Fact]
+        public void RealTimeExtractionFollowsStructureChangesWhileOn()
+        {
+            string desktop = Desktop + "205 200 APP 0 #32770 120 210 300 280 - A dialog\n";
+            SpyHost host = new SpyHost(desktop);
+            using (host)
+            {
+                MitaTreeView tree = Load(host);
+                MitaTreeNode main = host.Ui(() => (MitaTreeNode)tree.Nodes[0]);
+                MitaTreeNode panel = host.Ui(() => (MitaTreeNode)main.Nodes[0]), dialog = host.Ui(() => (MitaTreeNode)main.Nodes[1]);
+                host.Ui(() => tree.SelectedNode = panel);
+                host.WaitIdle();
+                SpyTreeTests.ClickToolBar(host, "identifyToolBarItem");
+                SpyTreeTests.ClickToolBar(host, "realTimeToolBarItem");
+                host.WaitIdle();
+                Assert.Equal(1, Handlers());
+
+                host.WriteDesktop(Desktop + "204 201 APP 0 Button 120 210 200 230 - New\n");
+                Poll(host, () => panel.Nodes.Count == 3 && !dialog.IsExist);
+                Assert.Equal(new string[] { "OK", "some text", "New" }, host.Ui(() => panel.Nodes.Cast<MitaTreeNode>().Select(n => n.UIObject.Name).ToArray()));
+                Assert.False(dialog.IsExist);
+                Assert.Same(main, host.Ui(() => tree.Nodes[0]));
+                SpyTreeTests.ClickToolBar(host, "identifyToolBarItem");
+
+                SpyTreeTests.ClickToolBar(host, "realTimeToolBarItem");
+                Assert.Equal(0, Handlers());
+                host.WriteDesktop(Desktop);
+                Thread.Sleep(1000);
+                host.WaitIdle();
+                Assert.Equal(3, host.Ui(() => panel.Nodes.Count));
+                SpyTreeTests.ClickToolBar(host, "realTimeToolBarItem");
+                Assert.Equal(1, Handlers());
+            }
+            Assert.Equal(0, Handlers());
         }
     }
 }
