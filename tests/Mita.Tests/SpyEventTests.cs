@@ -78,6 +78,23 @@ namespace Mita.Tests
             return Rows(host, events);
         }
 
+        /// <summary>Runs a test on a spy, closing the Events windows it left open (and their handlers).</summary>
+        private static void OnSpy(string desktop, Action<SpyHost> test)
+        {
+            using (SpyHost host = new SpyHost(desktop))
+            {
+                try
+                {
+                    test(host);
+                }
+                finally
+                {
+                    host.Ui(() => Application.OpenForms.OfType<Events>().ToList().ForEach(e => e.Close()));
+                }
+            }
+            Assert.Equal(0, Handlers());
+        }
+
         /// <summary>The handlers registered with UI Automation.</summary>
         private static int Handlers()
         {
@@ -96,7 +113,7 @@ namespace Mita.Tests
         [Fact]
         public void WindowOpenedListsChangesUntilStoppedAndClosingStops()
         {
-            using (SpyHost host = new SpyHost(Desktop))
+            OnSpy(Desktop, delegate(SpyHost host)
             {
                 Events events = Start(host, WindowOpened);
                 Assert.StartsWith("Window Opened events for window \"Main window\"", host.Ui(() => events.Text));
@@ -116,7 +133,7 @@ namespace Mita.Tests
                 Assert.Equal(1, Handlers());
                 host.Ui(() => events.Close());
                 Assert.Equal(0, Handlers());
-            }
+            });
         }
 
         /// <summary>
@@ -126,13 +143,12 @@ namespace Mita.Tests
         [Fact]
         public void ElementRemovedListsAGoneElement()
         {
-            using (SpyHost host = new SpyHost(Desktop))
+            OnSpy(Desktop, delegate(SpyHost host)
             {
                 Events events = Start(host, ElementRemoved);
                 host.WriteDesktop(Desktop.Replace("203 201 APP 0 Edit", "# 203"));
                 Assert.Equal(new string[] { "some text", "  edit \"some text\" (Edit, , 42.203)" }, Until(host, events, 1));
-                host.Ui(() => events.Close());
-            }
+            });
         }
 
         /// <summary>
@@ -142,13 +158,12 @@ namespace Mita.Tests
         [Fact]
         public void ContentLoadedListsTheLoadedParentWithItsPercentage()
         {
-            using (SpyHost host = new SpyHost(Desktop))
+            OnSpy(Desktop, delegate(SpyHost host)
             {
                 Events events = Start(host, ContentLoaded);
                 host.WriteDesktop(Desktop + "204 201 APP 0 Button 120 210 200 230 - New\n");
                 Assert.Equal(new string[] { "Panel", "  pane \"Panel\" (WindowsForms10.Window.8.app.0.2, panel, 42.201)", "  PercentComplete = 100" }, Until(host, events, 1));
-                host.Ui(() => events.Close());
-            }
+            });
         }
 
         /// <summary>
@@ -158,7 +173,7 @@ namespace Mita.Tests
         [Fact]
         public void FocusAcquiredListsFocusBelowTheRoot()
         {
-            using (SpyHost host = new SpyHost(Desktop + "210 0 APP 0 Notepad 420 100 600 200 - Second window\n"))
+            OnSpy(Desktop + "210 0 APP 0 Notepad 420 100 600 200 - Second window\n", delegate(SpyHost host)
             {
                 Events events = Start(host, FocusAcquired);
                 host.WriteDesktop(Desktop.Replace(" focus OK", " - OK").Replace("- some text", "focus some text") + "210 0 APP 0 Notepad 420 100 600 200 - Second window\n");
@@ -166,8 +181,7 @@ namespace Mita.Tests
                 host.WriteDesktop(Desktop.Replace(" focus OK", " - OK") + "210 0 APP 0 Notepad 420 100 600 200 focus Second window\n");
                 Thread.Sleep(1000);
                 Assert.Equal(2, Rows(host, events).Length);
-                host.Ui(() => events.Close());
-            }
+            });
         }
 
         /// <summary>
@@ -177,13 +191,12 @@ namespace Mita.Tests
         [Fact]
         public void PropertyChangedListsPropertyOldAndNewValue()
         {
-            using (SpyHost host = new SpyHost(Desktop))
+            OnSpy(Desktop, delegate(SpyHost host)
             {
                 Events events = Start(host, PropertyChanged);
                 host.WriteDesktop(Desktop.Replace("- some text", "- other text"));
                 Assert.Equal(new string[] { "other text", "  edit \"other text\" (Edit, , 42.203)", "  Property = AutomationElementIdentifiers.NameProperty", "  OldValue = some text", "  NewValue = other text" }, Until(host, events, 1));
-                host.Ui(() => events.Close());
-            }
+            });
         }
     
         /// <summary>
