@@ -149,7 +149,7 @@ namespace MS.Internal.Mita.MitaSpy
 
         protected override UIEventWaiter CreateWaiter()
         {
-            return new AutomationEventWaiter(AutomationElement.ToolTipClosedEvent, _root, Scope.Descendants);
+            return new ToolTipClosedWaiter(_root, Scope.Descendants, MitaSpyForm.Exclusions);
         }
 
         private class FactoryImplementation : IReporterFactory
@@ -193,7 +193,7 @@ namespace MS.Internal.Mita.MitaSpy
 
         protected override UIEventWaiter CreateWaiter()
         {
-            return new AutomationEventWaiter(WindowPattern.WindowClosedEvent, _root, Scope.WindowElementChildren);
+            return new WindowClosedWaiter(_root, Scope.WindowElementChildren, MitaSpyForm.Exclusions);
         }
 
         private class FactoryImplementation : IReporterFactory

@@ -21,7 +21,7 @@ namespace Mita.Tests
             "203 201 APP 0 Edit 120 180 300 200 - some text\n";
 
         // The kinds in the order of the tree's Events menu.
-        private const int ContentLoaded = 0, ElementRemoved = 2, FocusAcquired = 3, PropertyChanged = 5, WindowOpened = 9;
+        private const int ContentLoaded = 0, ElementRemoved = 2, FocusAcquired = 3, PropertyChanged = 5, WindowClosed = 8, WindowOpened = 9;
 
         /// <summary>Loads APP's windows as the tree's roots (as a finder drop does) and selects Main.</summary>
         private static MitaTreeView Load(SpyHost host)
@@ -148,6 +148,22 @@ namespace Mita.Tests
                 Events events = Start(host, ElementRemoved);
                 host.WriteDesktop(Desktop.Replace("203 201 APP 0 Edit", "# 203"));
                 Assert.Equal(new string[] { "some text", "  edit \"some text\" (Edit, , 42.203)" }, Until(host, events, 1));
+            });
+        }
+
+        /// <summary>
+        /// Window Closed (a waiter with the spy's filter, on an element that is gone): the closed
+        /// window of the application is listed as it was, the spy's own one is left out.
+        /// </summary>
+        [Fact]
+        public void WindowClosedListsAGoneWindowButNotTheSpysOwn()
+        {
+            string dialogs = "204 200 PID 0 #32770 120 140 300 200 - Spy dialog\n205 200 APP 0 #32770 120 140 300 200 - A dialog\n";
+            OnSpy(Desktop + dialogs, delegate(SpyHost host)
+            {
+                Events events = Start(host, WindowClosed);
+                host.WriteDesktop(Desktop);
+                Assert.Equal(new string[] { "A dialog", "  window \"A dialog\" (#32770, , 42.205)" }, Until(host, events, 1));
             });
         }
 
