@@ -20,7 +20,7 @@ namespace Mita.Tests
             "300 0 OTHER 0 Calc 420 250 600 400 - Other process\n" +
             "400 0 PID 0 Spy 10 10 50 50 - the spy's own window\n";
 
-        private static void Drop(SpyHost host, Point point)
+        internal static void Drop(SpyHost host, Point point)
         {
             PictureBox finder = host.Field<PictureBox>("intelligencePictureBox");
             MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
@@ -63,6 +63,16 @@ namespace Mita.Tests
                 Assert.True(host.Ui(() => ((MitaTreeNode)tree.Nodes[0]).IsRoot));
                 Assert.Equal(host.App.Id, tree.ProcessID);
                 Assert.Equal("Windows Process ID:" + host.App.Id, host.Ui(() => host.Field<ToolStripStatusLabel>("extendStatusBarItem").Text));
+
+                // A drop on another process first offers to export the old tree (Cancel: dropped).
+                PictureBox finder = host.Field<PictureBox>("intelligencePictureBox");
+                MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+                host.Ui(() => Cursor.Position = new Point(500, 300));
+                host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(finder, "OnMouseUp", e)));
+                Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "Export Dialog")));
+                host.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == "Export Dialog").Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick());
+                host.WaitIdle();
+                Assert.Equal(new string[] { "ControlTypeWindow_Calc_" }, host.Ui(() => Texts(tree.Nodes)));
             }
         }
 
@@ -130,10 +140,13 @@ namespace Mita.Tests
                 host.Ui(() => view.Update(tree.SelectedUIObject));
                 host.WaitIdle();
                 host.Ui(() => view.Items.Cast<ListViewItem>().First(i => i.Text == "Name").Selected = true);
-                host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(view, "Details_Click", null, EventArgs.Empty)));
-                Assert.True(host.WaitFor(() => DetailsWindow.Instance.Visible));
-                Assert.Contains("InvalidOperationException", host.Ui(() => DetailsWindow.Instance.DetailText));
-                host.Ui(() => DetailsWindow.Instance.Close());
+                string detail = null;
+                Dialog(host, () => SpyHost.Call(view, "Details_Click", null, EventArgs.Empty), DetailsWindow.Instance, delegate
+                {
+                    detail = DetailsWindow.Instance.DetailText;
+                    DetailsWindow.Instance.AcceptButton.PerformClick();
+                });
+                Assert.Contains("InvalidOperationException", detail);
             }
         }
 
