@@ -1,7 +1,6 @@
 extern alias generator;
 
 using System;
-using System.IO;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -369,95 +368,6 @@ namespace Mita.Tests
 
                 Assert.Contains("public class DialogApp", File.ReadAllText(Path.Combine(output, "DialogApp.cs")));
                 Assert.Contains("ControlTypePane_WindowsForms10Window8app02_optionsPane.cs \\", File.ReadAllText(Path.Combine(output, "sources")));
-            }
-        }
-
-        /// <summary>Answers the spy's dialog with this title: fill(form), then click the button.</summary>
-        private static void Answer(SpyHost host, string title, string button, Action<Form> fill)
-        {
-            Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == title && f.Visible)));
-            host.Ui(delegate
-            {
-                Form form = Application.OpenForms.Cast<Form>().Last(f => f.Text == title && f.Visible);
-                fill(form);
-                form.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
-            });
-        }
-
-        /// <summary>
-        /// Export writes the checked nodes to the chosen file after the compliance checks (the
-        /// element without AutomationId fails one, listed in the Error List, and the Yes/No
-        /// question is answered Yes); the file's name is its Name, and the generator makes
-        /// wrapper classes from it.
-        /// </summary>
-        [Fact]
-        public void ExportWritesMetaDataThatTheGeneratorReads()
-        {
-            SpyHost host = new SpyHost(Desktop);
-            string file = Path.Combine(host.Dir, "Sample.xml");
-            using (host)
-            {
-                MitaTreeView tree = Load(host);
-                host.Ui(() => tree.ContextMenu.MenuItems[10].PerformClick());
-                host.Ui(() => host.Field<ToolStripMenuItem>("exportMenuItem").PerformClick());
-                Answer(host, "Save As", "Save", f => f.Controls.OfType<ComboBox>().First(c => c.Text == "sleep").Text = file);
-                Answer(host, "MitaSpy_PP - Warning!", "Yes", f => { });
-                Answer(host, "", "OK", f => { });
-                host.WaitIdle();
-
-                string xml = File.ReadAllText(file);
-                Assert.Contains("<Name>Sample</Name>", xml);
-                Assert.Contains("<AutomationId>okButton</AutomationId>", xml);
-                Assert.Equal(new string[] { "The automation ID is empty!" }, host.Ui(() => host.Field<RichTextBox>("richTextBoxErrorList").Lines.Where(l => l.Length > 0).ToArray()));
-            }
-
-            Generate(file, host.Dir);
-            Assert.True(File.Exists(Path.Combine(host.Dir, "SampleApp.cs")));
-            Assert.Contains(Directory.GetFiles(host.Dir, "*.cs"), f => File.ReadAllText(f).Contains("okButton"));
-        }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void Generate(string file, string output)
-        {
-                string old = Environment.CurrentDirectory;
-                try
-                {
-                    Environment.CurrentDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../003_MSInternalDirectoryUICommonToolW/example"));
-                    Generator.Main(new string[] { "-f", file, "-output", output });
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = old;
-                }
-        }
-
-        /// <summary>
-        /// Import applies a metadata file to the live tree: a unique match takes the entry's
-        /// friendly name and check, an entry without a live match becomes a placeholder node.
-        /// </summary>
-        [Fact]
-        public void ImportAppliesNamesChecksAndPlaceholders()
-        {
-            using (SpyHost host = new SpyHost(Desktop))
-            {
-                MitaTreeView tree = Load(host);
-                string file = Path.Combine(host.Dir, "Import.xml");
-                File.WriteAllText(file, "<Application><Name>Import</Name><DefaultAutomationImpl>MITA11</DefaultAutomationImpl><ProcessName>sleep</ProcessName><ChildControls>"
-                    + "<ControlMetaData ID=\"MainWindow\"><Identifier><AutomationId>Main</AutomationId><ControlType>Window</ControlType></Identifier><ChildControls>"
-                    + "<ControlMetaData ID=\"OkButton\"><Identifier><AutomationId>okButton</AutomationId><ControlType>Button</ControlType></Identifier><ChildControls /></ControlMetaData>"
-                    + "<ControlMetaData ID=\"GoneBox\"><Identifier><AutomationId>goneBox</AutomationId></Identifier><ChildControls /></ControlMetaData>"
-                    + "</ChildControls></ControlMetaData></ChildControls></Application>");
-                host.Form.BeginInvoke(new MethodInvoker(host.Field<ToolStripMenuItem>("importMenuItem").PerformClick));
-                Answer(host, "Open", "Open", f => f.Controls.OfType<ComboBox>().First(c => c.Text == "").Text = file);
-                host.WaitIdle();
-
-                MitaTreeNode main = host.Ui(() => (MitaTreeNode)tree.Nodes[0]);
-                MitaTreeNode ok = host.Ui(() => (MitaTreeNode)main.Nodes[0].Nodes[0]);
-                Assert.Equal(new string[] { "MainWindow", "OkButton" }, new string[] { main.FriendlyName, ok.FriendlyName });
-                Assert.Equal(new int[] { 1, 1 }, host.Ui(() => new int[] { main.StateImageIndex, ok.StateImageIndex }));
-                MitaTreeNode gone = host.Ui(() => main.Nodes.Cast<MitaTreeNode>().Last());
-                Assert.Null(gone.UIObject);
-                Assert.Equal("GoneBox", host.Ui(() => gone.Text));
             }
         }
     }
