@@ -297,5 +297,31 @@ namespace Mita.Tests
                 Assert.Equal("ControlTypeButton_WindowsForms10BUTTONapp03_okButton", host.Ui(() => tree.SelectedNode.Text));
             }
         }
+
+        /// <summary>With Scroll Lock on, selecting a node does not populate it.</summary>
+        [Fact]
+        public void ScrollLockKeepsSelectionFromPopulating()
+        {
+            using (SpyHost host = new SpyHost(Desktop))
+            {
+                MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
+                Drop(host, new Point(150, 150));
+                ((MitaTreeNode)tree.Nodes[0]).UIObject.SendKeys("{SCROLLLOCK}");
+                try
+                {
+                    host.Ui(() => tree.SelectedNode = tree.Nodes[0]);
+                    host.WaitIdle();
+                    Assert.Equal(0, host.Ui(() => tree.Nodes[0].Nodes.Count));
+                }
+                finally
+                {
+                    ((MitaTreeNode)tree.Nodes[0]).UIObject.SendKeys("{SCROLLLOCK}");
+                }
+                host.Ui(() => tree.SelectedNode = tree.Nodes[1]);
+                host.Ui(() => tree.SelectedNode = tree.Nodes[0]);
+                host.WaitIdle();
+                Assert.Equal(1, host.Ui(() => tree.Nodes[0].Nodes.Count));
+            }
+        }
     }
 }
