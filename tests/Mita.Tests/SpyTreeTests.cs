@@ -248,7 +248,8 @@ namespace Mita.Tests
             using (SpyHost host = new SpyHost(Desktop))
             {
                 MitaTreeView tree = LoadAndSelect(host);
-                Assert.True(host.Ui(() => HighlightWorkItem.Highlighter.Visible && HighlightWorkItem.Highlighter.Bounds.IntersectsWith(new Rectangle(100, 100, 300, 200))));
+                // The highlighter form is the frame's top edge, just outside the element at 100,100 300x200.
+                Assert.True(host.Ui(() => HighlightWorkItem.Highlighter.Visible && HighlightWorkItem.Highlighter.Bounds == new Rectangle(97, 97, 306, 3)));
                 host.Ui(() => host.Field<ToolStripMenuItem>("enableHighlightingMenuItem").PerformClick());
                 Assert.False(host.Ui(() => HighlightWorkItem.Highlighter.Visible));
                 Assert.False(Settings.Instance.HighlightEnabled);

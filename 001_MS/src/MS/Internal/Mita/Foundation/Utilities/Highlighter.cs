@@ -27,18 +27,28 @@ namespace MS.Internal.Mita.Foundation.Utilities
     }
 
     /// <summary>
-    /// A frame drawn around a rectangle of the screen: a borderless topmost window whose region
-    /// is only its edges, in BackColor. Use it from the UI thread.
+    /// A frame drawn around a rectangle of the screen: four borderless topmost windows, one an
+    /// edge, in BackColor (this form is the top edge and shows, hides and colours the others with
+    /// it). Use it from the UI thread.
     /// </summary>
     public class Highlighter : Form
     {
         public Highlighter()
         {
-            FormBorderStyle = FormBorderStyle.None;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.Manual;
-            TopMost = true;
-            BackColor = HighlighterProperties.Default.Color;
+            edges = new Form[] { this, new Highlighter(false), new Highlighter(false), new Highlighter(false) };
+            for (int i = 0; i < edges.Length; i++)
+            {
+                edges[i].FormBorderStyle = FormBorderStyle.None;
+                edges[i].ShowInTaskbar = false;
+                edges[i].StartPosition = FormStartPosition.Manual;
+                edges[i].TopMost = true;
+                edges[i].BackColor = HighlighterProperties.Default.Color;
+            }
+        }
+
+        private Highlighter(bool edge)
+        {
+            edges = new Form[] { this };
         }
 
         /// <summary>
@@ -46,11 +56,29 @@ namespace MS.Internal.Mita.Foundation.Utilities
         /// </summary>
         public void SetLocation(Rectangle rectangle)
         {
-            Rectangle outer = Rectangle.Inflate(rectangle, Thickness, Thickness);
-            Bounds = outer;
-            Region region = new Region(new Rectangle(Point.Empty, outer.Size));
-            region.Exclude(new Rectangle(Thickness, Thickness, rectangle.Width, rectangle.Height));
-            Region = region;
+            Rectangle o = Rectangle.Inflate(rectangle, Thickness, Thickness);
+            edges[0].Bounds = new Rectangle(o.Left, o.Top, o.Width, Thickness);
+            edges[1].Bounds = new Rectangle(o.Left, o.Bottom - Thickness, o.Width, Thickness);
+            edges[2].Bounds = new Rectangle(o.Left, o.Top, Thickness, o.Height);
+            edges[3].Bounds = new Rectangle(o.Right - Thickness, o.Top, Thickness, o.Height);
+        }
+
+        protected override void OnVisibleChanged(System.EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            for (int i = 1; i < edges.Length; i++)
+            {
+                edges[i].Visible = Visible;
+            }
+        }
+
+        protected override void OnBackColorChanged(System.EventArgs e)
+        {
+            base.OnBackColorChanged(e);
+            for (int i = 1; i < edges.Length; i++)
+            {
+                edges[i].BackColor = BackColor;
+            }
         }
 
         protected override bool ShowWithoutActivation
@@ -58,6 +86,7 @@ namespace MS.Internal.Mita.Foundation.Utilities
             get { return true; }
         }
 
+        private readonly Form[] edges;
         private const int Thickness = 3;
     }
 }
