@@ -115,7 +115,7 @@ namespace  MS.Internal.Mita.Input
         //     Default.
         RegularProgrammatic = 1,
         /// <summary>
-        /// Members start at 1, so default(ExecutionBehavior), which is 0, matches no named member.
+        /// The chosen behaviours start at 1, so default(ExecutionBehavior), which is 0, is Empty.
         /// </summary>
         DirectDrive = 2,
     }
