@@ -36,6 +36,8 @@ namespace Mita.Tests
             WriteDesktop(desktop);
             Environment.SetEnvironmentVariable("MITA_DESKTOP", Desktop);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
+            // Mono's file dialogs start on the desktop folder and refuse a name while it is missing.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 
             ManualResetEvent shown = new ManualResetEvent(false);
             lock (runs)

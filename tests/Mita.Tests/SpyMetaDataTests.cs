@@ -89,7 +89,8 @@ namespace Mita.Tests
             {
                 object dialog = Field(form, form.GetType(), "owner");
                 ((ComboBox)Field(dialog, typeof(FileDialog), "fileNameComboBox")).Text = path;
-                ((Button)Field(dialog, typeof(FileDialog), "openSaveButton")).PerformClick();
+                // Clicked later, so that a message box of the file dialog's own cannot block this thread.
+                Later(host, ((Button)Field(dialog, typeof(FileDialog), "openSaveButton")).PerformClick);
                 return 0;
             });
         }
