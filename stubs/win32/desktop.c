@@ -401,32 +401,12 @@ int GetWindowText(int hwnd, char *buf, int n)
 	return r;
 }
 
-int GetWindowTextW(int hwnd, unsigned short *buf, int n)
-{
-	win_t *w;
-	int r;
-	LOCK;
-	r = (w = window(hwnd)) ? copy_utf16(buf, n, w->text) : 0;
-	UNLOCK;
-	return r;
-}
-
 int GetClassName(int hwnd, char *buf, int n)
 {
 	win_t *w;
 	int r;
 	LOCK;
 	r = (w = window(hwnd)) ? copy_utf8(buf, n, w->cls) : 0;
-	UNLOCK;
-	return r;
-}
-
-int GetClassNameW(int hwnd, unsigned short *buf, int n)
-{
-	win_t *w;
-	int r;
-	LOCK;
-	r = (w = window(hwnd)) ? copy_utf16(buf, n, w->cls) : 0;
 	UNLOCK;
 	return r;
 }
