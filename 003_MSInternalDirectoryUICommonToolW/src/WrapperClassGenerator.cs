@@ -237,7 +237,8 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 			foreach ( ControlMetaDataType child in appMetaData.ChildControls )
 			{
 				// The converted ID is written back into the metadata, so every later use sees the
-				// C# name.
+				// C# name; the constant keeps the metadata's own ID, the key it is looked up by.
+				string metaDataID = child.ID;
 				child.ID = ConvertFrienlyName( child.ID );
 
 				string childID = child.ID;
@@ -253,7 +254,7 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 				string childCtrlName = childID + COMPONENT_NAME;
 
 				string csConstantDecl = string.Format(
-										s_ConstDeclTemplate, child.ID, child.ID );
+										s_ConstDeclTemplate, child.ID, metaDataID );
 				s_ConstantDeclBuilder.Append( csConstantDecl );
 
 
@@ -353,14 +354,15 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 		private static void FillTemplateBuffers( ControlMetaDataType child, string parentVariableName )
 		{
 			// The ID is converted in place, so the constant, field, property and init line all use
-			// the same name.
+			// the same name; the constant's value stays the metadata's own ID.
+			string metaDataID = child.ID;
 			child.ID = ConvertFrienlyName( child.ID );
 			string childID = child.ID;
 			string childVariableName = "m_" + child.ID.Substring( 0, 1 ).ToLower() + child.ID.Substring( 1 );
 
 			// normal constant declaration
 			string csConstantDecl = string.Format(
-				s_ConstDeclTemplate, child.ID, child.ID );
+				s_ConstDeclTemplate, child.ID, metaDataID );
 
 			string csVarInit;
 			string childCtrlName = string.Empty;
@@ -481,9 +483,10 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 			
 			if ( !reg.IsMatch( prefixStringBuilder.ToString() ) )
 			{
-				// The counter goes in first and then "prefix_" in front of it, so with a counter
-				// of 3, "1st" becomes "prefix_31st". The counter keeps fixed names apart even when
-				// the inputs differ only in the rejected characters.
+				// Each rejected character becomes '_', then the counter goes in and "prefix_" in
+				// front of it, so with a counter of 3, "1st#" becomes "prefix_31st_". The counter
+				// keeps fixed names apart even when the inputs differ only in the rejected characters.
+				prefixStringBuilder = new StringBuilder( Regex.Replace( prefixStringBuilder.ToString(), "[^a-zA-Z0-9_]", "_" ) );
 				prefixStringBuilder.Insert( 0, countPrefix++ );
 				prefixStringBuilder.Insert( 0, prefix );
 				Output( "\"" + name + "\" contains invalid characters or illegal variable for C# which has been fixed." );

@@ -66,6 +66,31 @@ namespace Mita.Tests
         }
 
         [Fact]
+        public void IDsThatAreNotCSharpNamesAreConvertedOnceAndKeepTheirKeys()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gen-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string xml = Path.Combine(dir, "Demo.xml");
+            File.WriteAllText(xml, "<Application><Name>Demo</Name><ProcessName>demo</ProcessName><ChildControls>" +
+                "<ControlMetaData ID=\"Window_#32770_\"><Component>true</Component>" +
+                "<Identifier><ClassName>#32770</ClassName><ControlType>Window</ControlType></Identifier><ChildControls>" +
+                "<ControlMetaData ID=\"Ok Button\"><Identifier><AutomationId>1</AutomationId><ControlType>Button</ControlType></Identifier><ChildControls /></ControlMetaData>" +
+                "</ChildControls></ControlMetaData></ChildControls></Application>");
+            Run("-f", xml, "-output", dir);
+
+            string[] files = Directory.GetFiles(dir, "prefix_*.cs");
+            Assert.Single(files);
+            string name = Path.GetFileNameWithoutExtension(files[0]);
+            Assert.Matches("^prefix_[0-9]+Window__32770_$", name);
+            string app = File.ReadAllText(Path.Combine(dir, "DemoApp.cs"));
+            Assert.Contains("new " + name + "Component(m_app, DSControlHelper.GetChild(m_app.AppMetaData, s_" + name + ")", app);
+            Assert.Contains("private const string s_" + name + " = \"Window_#32770_\";", app);
+            string component = File.ReadAllText(files[0]);
+            Assert.Contains("public class " + name + "Component : Object", component);
+            Assert.Contains("private const string s_Ok_Button = \"Ok Button\";", component);
+        }
+
+        [Fact]
         public void MissingFileSwitchPrintsUsage()
         {
             string output = Run("-output", Path.GetTempPath());
