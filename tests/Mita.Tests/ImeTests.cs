@@ -168,6 +168,9 @@ namespace Mita.Tests
             ime.Convert();
             Assert.Equal(ClauseStatus.TargetConverted, ime.Composition.Clauses[0].Status);
             Assert.Equal(ClauseStatus.Converted, ime.Composition.Clauses[1].Status);
+            Assert.Equal(2, ime.Composition.Clauses[1].StartCP);
+            Assert.Equal(new Rectangle(114, 130, 48, 30), ime.Composition.BoundingRectangle);
+            Assert.Equal(new Rectangle(146, 130, 16, 30), ime.Composition.Clauses[1].BoundingRectangle);
         }
 
         [Fact]

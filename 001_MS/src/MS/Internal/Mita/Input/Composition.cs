@@ -163,8 +163,9 @@ namespace MS.Internal.Mita.Input
             get
             {
                 LoadCompositionData();
-                // Read from the native data whatever the Behavior. Under DirectDrive this
-                // structure is never loaded, so it holds whatever it last contained.
+                // Only the native data has a rectangle; under DirectDrive it is loaded here.
+                if (inputMethod.behavior == ExecutionBehavior.DirectDrive)
+                    NativeMethods.IaGetCompositionStatus(inputMethod.Hwnd, out compData);
                 return new Rectangle(compData.rcTextExt.left, compData.rcTextExt.top, compData.rcTextExt.Width, compData.rcTextExt.Height);
             }
         }
@@ -430,7 +431,9 @@ namespace MS.Internal.Mita.Input
             get
             {
                 this.composition.LoadCompositionData();
-                // Native data only, as with Composition.BoundingRectangle.
+                // Native data only; under DirectDrive it is loaded here, as for the composition.
+                if (this.composition.inputMethod.behavior == ExecutionBehavior.DirectDrive)
+                    NativeMethods.IaGetCompositionStatus(this.composition.inputMethod.Hwnd, out this.composition.compData);
                 ImeAutoInternal.NativeMethods.IA_COMPCLAUSE clause =
                     this.composition.compData.GetClause(this.clauseIndex);
 
@@ -462,15 +465,15 @@ namespace MS.Internal.Mita.Input
                 // clause lengths 2 and 3, clause 2 starts at 5 and clause 0 starts at 0.
                 int pos = 0;
                 this.composition.LoadCompositionData();
-                // Checked against the native clause count only, whatever the Behavior, and throws
-                // when the index is out of range.
-                if (0 <= this.clauseIndex && this.clauseIndex < this.composition.compData.cClauses)
+                // Counted and summed from the data the Behavior loaded, and throws when the index
+                // is out of range.
+                bool direct = this.composition.inputMethod.behavior == ExecutionBehavior.DirectDrive;
+                int count = direct ? this.composition.compDataForISI.cClauses : this.composition.compData.cClauses;
+                if (0 <= this.clauseIndex && this.clauseIndex < count)
                 {
                     for (int i = 0; i < this.clauseIndex; i++)
                     {
-                        ImeAutoInternal.NativeMethods.IA_COMPCLAUSE clause =
-                            this.composition.compData.GetClause(i);
-                        pos += clause.cchText;
+                        pos += direct ? this.composition.compDataForISI.GetClause(i).cchText : this.composition.compData.GetClause(i).cchText;
                     }
                 }
                 else
@@ -479,7 +482,7 @@ namespace MS.Internal.Mita.Input
                         String.Format(System.Globalization.CultureInfo.InvariantCulture,
                         "Invalid composition clause index [{0}] - current composition has {1} clauses.",
                         this.clauseIndex,
-                        this.composition.compData.cClauses)
+                        count)
                         );
                 }
                 return pos;
