@@ -99,6 +99,10 @@ namespace Mita.Tests
             InputMethod ime = new InputMethod(edit);
             ime.Behavior = ExecutionBehavior.DirectDrive;
             Assert.Throws<ApplicationException>(() => ime.Activate(MicrosoftIme.JapaneseDefaultIme));
+            // A failed initialisation is tried again, and another IME is initialised anew.
+            ime.Activate(MicrosoftIme.JapaneseMicrosoftImeLonghorn);
+            GC.SuppressFinalize(ime);
+            Assert.Throws<ApplicationException>(() => ime.Activate(MicrosoftIme.KoreanMicrosoftImeLonghorn));
             Assert.Throws<ArgumentOutOfRangeException>(() => new InputMethod(edit, MicrosoftIme.Null));
         }
 

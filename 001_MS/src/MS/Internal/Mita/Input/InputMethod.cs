@@ -166,12 +166,18 @@ namespace MS.Internal.Mita.Input
         ~InputMethod()
         {
             // The shared interface is torn down only after a successful initialisation in
-            // DirectDrive. Hwnd is read here during finalisation, so it still goes through UI
-            // Automation for the associated element.
+            // DirectDrive. Hwnd is read here during finalisation through UI Automation; when the
+            // element has gone there is nothing left to tear down.
             if (this.behavior == ExecutionBehavior.DirectDrive &&
                 this.initStatusForImeSharedInterface == ImeSharedInterfaceInitializeStatus.InitializeSuccess)
             {
-                ImeSharedInterface.InterfaceService.IsiUninitialize(this.Hwnd);
+                try
+                {
+                    ImeSharedInterface.InterfaceService.IsiUninitialize(this.Hwnd);
+                }
+                catch (ElementNotAvailableException)
+                {
+                }
                 this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.NotInitialized;
             }
         }
@@ -932,12 +938,17 @@ namespace MS.Internal.Mita.Input
         public void SendKeys(string text, int delay)
         {
             // The global keyboard delay is changed for the duration of this call and then
-            // restored. If SendKeys throws, the restore line is never reached and the changed
-            // delay stays in effect.
+            // restored, also when SendKeys throws.
             int saveTemp = Keyboard.Instance.SendKeysDelay;
             Keyboard.Instance.SendKeysDelay = delay;
-            this.SendKeys(text);
-            Keyboard.Instance.SendKeysDelay = saveTemp;
+            try
+            {
+                this.SendKeys(text);
+            }
+            finally
+            {
+                Keyboard.Instance.SendKeysDelay = saveTemp;
+            }
         }
 
         /// <summary>
@@ -1578,10 +1589,9 @@ namespace MS.Internal.Mita.Input
 
         private ImeSharedInterfaceInitializeStatus initializeImeSharedInterface(IntPtr Hwnd, MicrosoftIme specifyMsIme)
         {
-            // Initialisation runs at most once per instance. Any later call returns the stored
-            // status even if a different IME is passed in, so a failed or unsupported result stays
-            // in place.
-            if (this.initStatusForImeSharedInterface == ImeSharedInterfaceInitializeStatus.NotInitialized)
+            // Initialisation runs again unless the stored status is a success for the same IME.
+            if (this.initStatusForImeSharedInterface != ImeSharedInterfaceInitializeStatus.InitializeSuccess ||
+                specifyMsIme != this.currentMsImeForImeSharedInterfaceService)
             {
                 switch (specifyMsIme)
                 {
