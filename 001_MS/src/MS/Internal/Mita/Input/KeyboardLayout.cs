@@ -70,14 +70,13 @@ namespace MS.Internal.Mita.Input
             get
             {
                 // The collection is built once and cached for the life of the process, so layouts
-                // registered after the first call never appear in it. If the build fails part-way,
-                // allLayouts stays non-null but partly filled, and later calls return that partial
-                // list.
+                // registered after the first call never appear in it. It is cached only once
+                // complete, so a failed build is tried again on the next call.
                 if (allLayouts == null)
                 {
                     try
                     {
-                        allLayouts = new KeyboardLayoutItemCollection();
+                        KeyboardLayoutItemCollection list = new KeyboardLayoutItemCollection();
                         
                         // Create a list of LCID's of all the cultures supported by Windows.NET Framework.
                         ArrayList cultureList = new ArrayList();
@@ -118,9 +117,10 @@ namespace MS.Internal.Mita.Input
                                 k.name = (string)rk.GetValue("Layout Text");
                                 k.localizedName =
                                     KeyboardLayoutItem.LocalizedNameFromName(k.name);
-                                allLayouts.Add(k);
+                                list.Add(k);
                             }
                         }
+                        allLayouts = list;
                     }
                     catch (Exception)
                     {

@@ -111,9 +111,8 @@ namespace MS.Internal.Mita.Input
         {
             get
             {
-                // Returns true whenever the language bar window handle is found, whatever State
-                // reports.
-                if (NativeMethods.IaFindLangbarWnd() != IntPtr.Zero)
+                // True when the language bar window handle is found and State is not Hidden.
+                if (NativeMethods.IaFindLangbarWnd() != IntPtr.Zero && State != LanguageBarState.Hidden)
                 {
                     return true;
                 }
