@@ -124,7 +124,8 @@ namespace MS.Internal.Mita.Input
 		/// </summary>
 		public void UnregisterAllWords()
 		{
-			// Works only on the cached list; if nothing has been loaded yet, nothing is removed.
+			// Loads the words first when none are loaded yet, as the other word methods do.
+			if( wordCollection == null ){ LoadWords(); }
 			if( wordCollection != null && wordCollection.Count > 0 )
 			{
 				// Always removes index 0, because each successful unregister shifts the remaining

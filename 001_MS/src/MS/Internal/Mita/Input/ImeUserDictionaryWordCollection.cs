@@ -81,10 +81,7 @@ namespace MS.Internal.Mita.Input
 			int index = Find( word );
 			if( index >= 0 ) 
 			{
-				// ArrayList.Remove takes the first element that equals the word by value, which
-				// may differ from the word at the Find index when only case or the comment
-				// differs.
-				wordCollection.Remove( word );
+				wordCollection.RemoveAt( index );
 			}
 		}
 
