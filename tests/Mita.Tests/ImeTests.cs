@@ -99,6 +99,10 @@ namespace Mita.Tests
             InputMethod ime = new InputMethod(edit);
             ime.Behavior = ExecutionBehavior.DirectDrive;
             Assert.Throws<ApplicationException>(() => ime.Activate(MicrosoftIme.JapaneseDefaultIme));
+            // A failed initialisation is tried again, and another IME is initialised anew.
+            ime.Activate(MicrosoftIme.JapaneseMicrosoftImeLonghorn);
+            GC.SuppressFinalize(ime);
+            Assert.Throws<ApplicationException>(() => ime.Activate(MicrosoftIme.KoreanMicrosoftImeLonghorn));
             Assert.Throws<ArgumentOutOfRangeException>(() => new InputMethod(edit, MicrosoftIme.Null));
         }
 
@@ -168,6 +172,9 @@ namespace Mita.Tests
             ime.Convert();
             Assert.Equal(ClauseStatus.TargetConverted, ime.Composition.Clauses[0].Status);
             Assert.Equal(ClauseStatus.Converted, ime.Composition.Clauses[1].Status);
+            Assert.Equal(2, ime.Composition.Clauses[1].StartCP);
+            Assert.Equal(new Rectangle(114, 130, 48, 30), ime.Composition.BoundingRectangle);
+            Assert.Equal(new Rectangle(146, 130, 16, 30), ime.Composition.Clauses[1].BoundingRectangle);
         }
 
         [Fact]
