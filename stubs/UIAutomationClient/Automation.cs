@@ -1,8 +1,9 @@
-// A stand-in for UI Automation's Automation class: the view conditions and the events. While a handler is
+// A stand-in for UI Automation's Automation class: the raw view condition and the events. While a handler is
 // registered, a background thread watches the stand-in desktop; when it changed, the old and the new tree are
 // compared and what changed is raised. Nothing is raised that no change caused. Structure changes are
-// windows added or removed; a window, menu or tooltip opens when it appears or is shown and closes when it
-// goes or is hidden. The sender of an event about a window that went answers its properties as they were.
+// windows added or removed; a window, menu or tooltip opens when it appears or is shown, a window or tooltip
+// closes when it goes or is hidden. The sender of an event about a window that went answers its properties as
+// they were.
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,10 +13,6 @@ namespace System.Windows.Automation
 	public static class Automation
 	{
 		public static readonly Condition RawViewCondition = Condition.TrueCondition;
-		public static readonly Condition ControlViewCondition = new NotCondition(new PropertyCondition(AutomationElement.IsControlElementProperty, false));
-		public static readonly Condition ContentViewCondition = new NotCondition(new OrCondition(
-			new PropertyCondition(AutomationElement.IsControlElementProperty, false),
-			new PropertyCondition(AutomationElement.IsContentElementProperty, false)));
 
 		sealed class Reg
 		{
@@ -68,12 +65,6 @@ namespace System.Windows.Automation
 		public static void RemoveAutomationPropertyChangedEventHandler(AutomationElement element, AutomationPropertyChangedEventHandler eventHandler)
 		{
 			Remove(AutomationElement.AutomationPropertyChangedEvent, element, eventHandler);
-		}
-
-		public static void RemoveAllEventHandlers()
-		{
-			lock (regs)
-				regs.Clear();
 		}
 
 		static void Add(AutomationEvent eventId, AutomationElement element, TreeScope scope, Delegate handler, AutomationProperty[] properties)
@@ -137,29 +128,27 @@ namespace System.Windows.Automation
 				AutomationElement e = new AutomationElement(w.Hwnd);
 				if (o == null && (old.Find(w.Parent) != null || w.Parent == 0))
 				{
-					Raise(current, now, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildAdded, new int[] { 42, w.Hwnd }));
+					Raise(current, now, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildAdded));
 					if (w.Parent != 0)
 						loaded[w.Parent] = true;
 				}
 				if (!w.Hidden && (o == null || o.Hidden))
-					Kind(current, now, w, e, WindowPattern.WindowOpenedEvent, AutomationElement.MenuOpenedEvent, AutomationElement.ToolTipOpenedEvent, null);
+					Kind(current, now, w, e, WindowPattern.WindowOpenedEvent, AutomationElement.MenuOpenedEvent, AutomationElement.ToolTipOpenedEvent);
 			}
 			foreach (int parent in loaded.Keys)
-				Raise(current, now, now.Find(parent), AutomationElement.AsyncContentLoadedEvent, new AutomationElement(parent),
-					new AsyncContentLoadedEventArgs(AsyncContentLoadedState.Completed, 100));
+				Raise(current, now, now.Find(parent), AutomationElement.AsyncContentLoadedEvent, new AutomationElement(parent), new AsyncContentLoadedEventArgs(100));
 			foreach (Win w in old.All)
 			{
 				Win n = now.Find(w.Hwnd);
 				AutomationElement e = new AutomationElement(w.Hwnd, old);
 				if (n == null && (now.Find(w.Parent) != null || w.Parent == 0))
-					Raise(current, old, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildRemoved, new int[] { 42, w.Hwnd }));
+					Raise(current, old, w, AutomationElement.StructureChangedEvent, e, new StructureChangedEventArgs(StructureChangeType.ChildRemoved));
 				if (!w.Hidden && (n == null || n.Hidden))
-					Kind(current, old, w, e, WindowPattern.WindowClosedEvent, AutomationElement.MenuClosedEvent, AutomationElement.ToolTipClosedEvent,
-						new WindowClosedEventArgs(new int[] { 42, w.Hwnd }));
+					Kind(current, old, w, e, WindowPattern.WindowClosedEvent, null, AutomationElement.ToolTipClosedEvent);
 			}
 			Win focus = Focused(now), before = Focused(old);
 			if (focus != null && (before == null || before.Hwnd != focus.Hwnd))
-				Raise(current, now, focus, AutomationElement.AutomationFocusChangedEvent, new AutomationElement(focus.Hwnd), new AutomationFocusChangedEventArgs(-4, 0));
+				Raise(current, now, focus, AutomationElement.AutomationFocusChangedEvent, new AutomationElement(focus.Hwnd), new AutomationFocusChangedEventArgs());
 			foreach (Win w in now.All)
 			{
 				Win o = old.Find(w.Hwnd);
@@ -179,16 +168,13 @@ namespace System.Windows.Automation
 			}
 		}
 
-		// The window, menu or tooltip event of w coming or going (appearing or disappearing, shown or hidden).
-		static void Kind(Reg[] current, Snapshot s, Win w, AutomationElement e, AutomationEvent window, AutomationEvent menu, AutomationEvent tip, AutomationEventArgs windowArgs)
+		// The window, menu or tooltip event of w coming or going (appearing or disappearing, shown or hidden); a null
+		// event raises nothing.
+		static void Kind(Reg[] current, Snapshot s, Win w, AutomationElement e, AutomationEvent window, AutomationEvent menu, AutomationEvent tip)
 		{
 			ControlType t = AutomationElement.TypeOf(w);
-			if (t == ControlType.Menu)
-				Raise(current, s, w, menu, e, new AutomationEventArgs(menu));
-			else if (t == ControlType.ToolTip)
-				Raise(current, s, w, tip, e, new AutomationEventArgs(tip));
-			else if (t == ControlType.Window || w.Parent == 0)
-				Raise(current, s, w, window, e, windowArgs ?? new AutomationEventArgs(window));
+			AutomationEvent kind = t == ControlType.Menu ? menu : t == ControlType.ToolTip ? tip : t == ControlType.Window || w.Parent == 0 ? window : null;
+			Raise(current, s, w, kind, e, new AutomationEventArgs(kind));
 		}
 
 		static Win Focused(Snapshot s)
@@ -202,7 +188,7 @@ namespace System.Windows.Automation
 		static void Raise(Reg[] current, Snapshot s, Win w, AutomationEvent eventId, AutomationElement sender, AutomationEventArgs args)
 		{
 			foreach (Reg r in current)
-				if (r.Event.Id == eventId.Id && InScope(s, w, r, eventId == AutomationElement.StructureChangedEvent))
+				if (r.Event == eventId && InScope(s, w, r, eventId == AutomationElement.StructureChangedEvent))
 					Call(r, sender, args);
 		}
 

@@ -1,6 +1,5 @@
 // A stand-in for UI Automation's AutomationElement: the stand-in desktop's windows, read the way
 // UI Automation reads Win32 windows (handle 0 is the desktop, the root).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace System.Windows.Automation
@@ -33,13 +32,6 @@ namespace System.Windows.Automation
 		public static readonly AutomationEvent AutomationPropertyChangedEvent = new AutomationEvent(20004, "AutomationElementIdentifiers.AutomationPropertyChangedEvent");
 		public static readonly AutomationEvent AutomationFocusChangedEvent = new AutomationEvent(20005, "AutomationElementIdentifiers.AutomationFocusChangedEvent");
 		public static readonly AutomationEvent AsyncContentLoadedEvent = new AutomationEvent(20006, "AutomationElementIdentifiers.AsyncContentLoadedEvent");
-		public static readonly AutomationEvent MenuClosedEvent = new AutomationEvent(20007, "AutomationElementIdentifiers.MenuClosedEvent");
-
-		static readonly AutomationProperty[] properties = {
-			RuntimeIdProperty, BoundingRectangleProperty, ProcessIdProperty, ControlTypeProperty, LocalizedControlTypeProperty,
-			NameProperty, AccessKeyProperty, HasKeyboardFocusProperty, IsKeyboardFocusableProperty, IsEnabledProperty,
-			AutomationIdProperty, ClassNameProperty, IsControlElementProperty, IsContentElementProperty, IsPasswordProperty,
-			NativeWindowHandleProperty, IsOffscreenProperty, FrameworkIdProperty };
 
 		internal readonly int hwnd;
 		readonly Snapshot known;   // for the sender of an event about a window that went: the desktop it was in
@@ -76,15 +68,6 @@ namespace System.Windows.Automation
 			return new AutomationElement(Desktop.mita_from_point((int)Math.Floor(pt.X), (int)Math.Floor(pt.Y)));
 		}
 
-		public static AutomationElement FromHandle(IntPtr hwnd)
-		{
-			if (hwnd == IntPtr.Zero)
-				throw new ArgumentException("hwnd");
-			if (Desktop.Now().Find(hwnd.ToInt32()) == null)
-				throw new ElementNotAvailableException();
-			return new AutomationElement(hwnd.ToInt32());
-		}
-
 		public AutomationElementInformation Current
 		{
 			get { return new AutomationElementInformation(this); }
@@ -104,74 +87,6 @@ namespace System.Windows.Automation
 			if (hwnd != 0 && w == null)
 				throw new ElementNotAvailableException();
 			return Value(s, w, property);
-		}
-
-		public AutomationProperty[] GetSupportedProperties()
-		{
-			return (AutomationProperty[])properties.Clone();
-		}
-
-		public AutomationPattern[] GetSupportedPatterns()
-		{
-			ControlType t = (ControlType)GetCurrentPropertyValue(ControlTypeProperty);
-			if (t == ControlType.Button || t == ControlType.Hyperlink || t == ControlType.MenuItem)
-				return new AutomationPattern[] { InvokePattern.Pattern };
-			if (t == ControlType.Edit)
-				return new AutomationPattern[] { ValuePattern.Pattern, TextPattern.Pattern };
-			if (t == ControlType.ComboBox)
-				return new AutomationPattern[] { ExpandCollapsePattern.Pattern, ValuePattern.Pattern, SelectionPattern.Pattern };
-			if (t == ControlType.List || t == ControlType.Tree)
-				return new AutomationPattern[] { SelectionPattern.Pattern, ScrollPattern.Pattern };
-			if (t == ControlType.Tab)
-				return new AutomationPattern[] { SelectionPattern.Pattern };
-			if (t == ControlType.CheckBox)
-				return new AutomationPattern[] { TogglePattern.Pattern };
-			if (t == ControlType.RadioButton)
-				return new AutomationPattern[] { SelectionItemPattern.Pattern };
-			if (t == ControlType.Window)
-				return new AutomationPattern[] { WindowPattern.Pattern };
-			return new AutomationPattern[0];
-		}
-
-		public AutomationElementCollection FindAll(TreeScope scope, Condition condition)
-		{
-			List<AutomationElement> found = new List<AutomationElement>();
-			Find(scope, condition, found, false);
-			return new AutomationElementCollection(found);
-		}
-
-		public AutomationElement FindFirst(TreeScope scope, Condition condition)
-		{
-			List<AutomationElement> found = new List<AutomationElement>();
-			Find(scope, condition, found, true);
-			return found.Count > 0 ? found[0] : null;
-		}
-
-		void Find(TreeScope scope, Condition condition, List<AutomationElement> found, bool first)
-		{
-			if ((scope & (TreeScope.Parent | TreeScope.Ancestors)) != 0)
-				throw new ArgumentException("scope");
-			Snapshot s = Desktop.Now();
-			if (hwnd != 0 && s.Find(hwnd) == null)
-				throw new ElementNotAvailableException();
-			if ((scope & TreeScope.Element) != 0 && condition.Matches(this))
-				found.Add(this);
-			if ((scope & (TreeScope.Children | TreeScope.Descendants)) != 0)
-				FindBelow(s, hwnd, (scope & TreeScope.Descendants) != 0, condition, found, first);
-		}
-
-		static void FindBelow(Snapshot s, int parent, bool deep, Condition condition, List<AutomationElement> found, bool first)
-		{
-			foreach (Win w in s.Children(parent))
-			{
-				if (first && found.Count > 0)
-					return;
-				AutomationElement e = new AutomationElement(w.Hwnd);
-				if (condition.Matches(e))
-					found.Add(e);
-				if (deep)
-					FindBelow(s, w.Hwnd, true, condition, found, first);
-			}
 		}
 
 		public override bool Equals(object obj)
@@ -330,32 +245,6 @@ namespace System.Windows.Automation
 		public bool IsPassword { get { return (bool)Get(AutomationElement.IsPasswordProperty); } }
 		public ControlType ControlType { get { return (ControlType)Get(AutomationElement.ControlTypeProperty); } }
 		public Rect BoundingRectangle { get { return (Rect)Get(AutomationElement.BoundingRectangleProperty); } }
-		public int ProcessId { get { return (int)Get(AutomationElement.ProcessIdProperty); } }
-		public int NativeWindowHandle { get { return (int)Get(AutomationElement.NativeWindowHandleProperty); } }
-		public bool IsEnabled { get { return (bool)Get(AutomationElement.IsEnabledProperty); } }
-		public bool HasKeyboardFocus { get { return (bool)Get(AutomationElement.HasKeyboardFocusProperty); } }
-		public bool IsOffscreen { get { return (bool)Get(AutomationElement.IsOffscreenProperty); } }
 		public string LocalizedControlType { get { return (string)Get(AutomationElement.LocalizedControlTypeProperty); } }
-		public bool IsKeyboardFocusable { get { return (bool)Get(AutomationElement.IsKeyboardFocusableProperty); } }
-		public bool IsControlElement { get { return (bool)Get(AutomationElement.IsControlElementProperty); } }
-		public bool IsContentElement { get { return (bool)Get(AutomationElement.IsContentElementProperty); } }
-	}
-
-	public class AutomationElementCollection : ICollection
-	{
-		readonly AutomationElement[] items;
-
-		internal AutomationElementCollection(List<AutomationElement> items)
-		{
-			this.items = items.ToArray();
-		}
-
-		public int Count { get { return items.Length; } }
-		public AutomationElement this[int index] { get { return items[index]; } }
-		public bool IsSynchronized { get { return false; } }
-		public object SyncRoot { get { return this; } }
-		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
-		public void CopyTo(Array array, int index) { items.CopyTo(array, index); }
-		public void CopyTo(AutomationElement[] array, int index) { items.CopyTo(array, index); }
 	}
 }

@@ -1,5 +1,4 @@
 // A stand-in for UI Automation's conditions.
-using System.Collections;
 
 namespace System.Windows.Automation
 {
@@ -31,9 +30,6 @@ namespace System.Windows.Automation
 			this.value = value;
 		}
 
-		public AutomationProperty Property { get { return property; } }
-		public object Value { get { return value; } }
-
 		internal override bool Matches(AutomationElement e)
 		{
 			object v;
@@ -45,10 +41,6 @@ namespace System.Windows.Automation
 			{
 				return false;
 			}
-			if (v is ControlType && value is int)
-				return ((ControlType)v).Id == (int)value;
-			if (v is int[] && value is int[])
-				return ((IStructuralEquatable)v).Equals(value, StructuralComparisons.StructuralEqualityComparer);
 			return Object.Equals(v, value);
 		}
 	}
@@ -57,7 +49,6 @@ namespace System.Windows.Automation
 	{
 		readonly Condition[] conditions;
 		public AndCondition(params Condition[] conditions) { this.conditions = (Condition[])conditions.Clone(); }
-		public Condition[] GetConditions() { return (Condition[])conditions.Clone(); }
 
 		internal override bool Matches(AutomationElement e)
 		{
@@ -72,7 +63,6 @@ namespace System.Windows.Automation
 	{
 		readonly Condition[] conditions;
 		public OrCondition(params Condition[] conditions) { this.conditions = (Condition[])conditions.Clone(); }
-		public Condition[] GetConditions() { return (Condition[])conditions.Clone(); }
 
 		internal override bool Matches(AutomationElement e)
 		{
@@ -87,7 +77,6 @@ namespace System.Windows.Automation
 	{
 		readonly Condition condition;
 		public NotCondition(Condition condition) { this.condition = condition; }
-		public Condition Condition { get { return condition; } }
 		internal override bool Matches(AutomationElement e) { return !condition.Matches(e); }
 	}
 }

@@ -1,9 +1,8 @@
-// A stand-in for UI Automation's identifiers (properties, events, patterns, control types).
-using System.Collections.Generic;
+// A stand-in for UI Automation's identifiers (properties, events, control types).
 
 namespace System.Windows.Automation
 {
-	public class AutomationIdentifier : IComparable
+	public class AutomationIdentifier
 	{
 		readonly int id;
 		readonly string name;
@@ -17,11 +16,6 @@ namespace System.Windows.Automation
 		public int Id { get { return id; } }
 		public string ProgrammaticName { get { return name; } }
 
-		public int CompareTo(object obj)
-		{
-			return id - ((AutomationIdentifier)obj).id;
-		}
-
 		public override string ToString()
 		{
 			return name;
@@ -30,18 +24,7 @@ namespace System.Windows.Automation
 
 	public class AutomationProperty : AutomationIdentifier
 	{
-		static readonly Dictionary<int, AutomationProperty> all = new Dictionary<int, AutomationProperty>();
-
-		internal AutomationProperty(int id, string name) : base(id, "AutomationElementIdentifiers." + name + "Property")
-		{
-			all[id] = this;
-		}
-
-		public static AutomationProperty LookupById(int id)
-		{
-			AutomationProperty p;
-			return all.TryGetValue(id, out p) ? p : null;
-		}
+		internal AutomationProperty(int id, string name) : base(id, "AutomationElementIdentifiers." + name + "Property") { }
 	}
 
 	public class AutomationEvent : AutomationIdentifier
@@ -49,14 +32,8 @@ namespace System.Windows.Automation
 		internal AutomationEvent(int id, string programmaticName) : base(id, programmaticName) { }
 	}
 
-	public class AutomationPattern : AutomationIdentifier
-	{
-		internal AutomationPattern(int id, string name) : base(id, name + "PatternIdentifiers.Pattern") { }
-	}
-
 	public class ControlType : AutomationIdentifier
 	{
-		static readonly Dictionary<int, ControlType> all = new Dictionary<int, ControlType>();
 		readonly string localized;
 
 		ControlType(int id, string name) : base(id, "ControlType." + name)
@@ -65,16 +42,9 @@ namespace System.Windows.Automation
 			foreach (char c in name)
 				s += (Char.IsUpper(c) && s.Length > 0 ? " " : "") + Char.ToLowerInvariant(c);
 			localized = s;
-			all[id] = this;
 		}
 
 		public string LocalizedControlType { get { return localized; } }
-
-		public static ControlType LookupById(int id)
-		{
-			ControlType t;
-			return all.TryGetValue(id, out t) ? t : null;
-		}
 
 		public static readonly ControlType Button = new ControlType(50000, "Button");
 		public static readonly ControlType Calendar = new ControlType(50001, "Calendar");
@@ -122,19 +92,9 @@ namespace System.Windows.Automation
 		Element = 1, Children = 2, Descendants = 4, Subtree = 7, Parent = 8, Ancestors = 16
 	}
 
-	public class InvokePattern { internal InvokePattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10000, "Invoke"); }
-	public class SelectionPattern { internal SelectionPattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10001, "Selection"); }
-	public class ValuePattern { internal ValuePattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10002, "Value"); }
-	public class ScrollPattern { internal ScrollPattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10004, "Scroll"); }
-	public class ExpandCollapsePattern { internal ExpandCollapsePattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10005, "ExpandCollapse"); }
-	public class SelectionItemPattern { internal SelectionItemPattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10010, "SelectionItem"); }
-	public class TextPattern { internal TextPattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10014, "Text"); }
-	public class TogglePattern { internal TogglePattern() { } public static readonly AutomationPattern Pattern = new AutomationPattern(10015, "Toggle"); }
-
 	public class WindowPattern
 	{
 		internal WindowPattern() { }
-		public static readonly AutomationPattern Pattern = new AutomationPattern(10009, "Window");
 		public static readonly AutomationEvent WindowOpenedEvent = new AutomationEvent(20016, "WindowPatternIdentifiers.WindowOpenedEvent");
 		public static readonly AutomationEvent WindowClosedEvent = new AutomationEvent(20017, "WindowPatternIdentifiers.WindowClosedEvent");
 	}

@@ -7,8 +7,6 @@ namespace System.Windows.Automation
 	public sealed class TreeWalker
 	{
 		public static readonly TreeWalker RawViewWalker = new TreeWalker(Automation.RawViewCondition);
-		public static readonly TreeWalker ControlViewWalker = new TreeWalker(Automation.ControlViewCondition);
-		public static readonly TreeWalker ContentViewWalker = new TreeWalker(Automation.ContentViewCondition);
 
 		readonly Condition condition;
 
@@ -18,8 +16,6 @@ namespace System.Windows.Automation
 				throw new ArgumentNullException("condition");
 			this.condition = condition;
 		}
-
-		public Condition Condition { get { return condition; } }
 
 		public AutomationElement GetParent(AutomationElement element)
 		{
@@ -42,24 +38,31 @@ namespace System.Windows.Automation
 		{
 			Snapshot s = Desktop.Now();
 			Known(s, element);
-			return First(s, element.hwnd, false);
-		}
-
-		public AutomationElement GetLastChild(AutomationElement element)
-		{
-			Snapshot s = Desktop.Now();
-			Known(s, element);
-			return First(s, element.hwnd, true);
+			return First(s, element.hwnd);
 		}
 
 		public AutomationElement GetNextSibling(AutomationElement element)
 		{
-			return Sibling(element, false);
-		}
-
-		public AutomationElement GetPreviousSibling(AutomationElement element)
-		{
-			return Sibling(element, true);
+			Snapshot s = Desktop.Now();
+			Win w = Known(s, element);
+			while (w != null)
+			{
+				List<Win> siblings = s.Children(w.Parent);
+				for (int i = siblings.IndexOf(w) + 1; i < siblings.Count; i++)
+				{
+					AutomationElement e = new AutomationElement(siblings[i].Hwnd);
+					if (condition.Matches(e))
+						return e;
+					e = First(s, siblings[i].Hwnd);
+					if (e != null)
+						return e;
+				}
+				Win p = s.Find(w.Parent);
+				if (p == null || condition.Matches(new AutomationElement(p.Hwnd)))
+					return null;
+				w = p;
+			}
+			return null;
 		}
 
 		static Win Known(Snapshot s, AutomationElement element)
@@ -70,46 +73,17 @@ namespace System.Windows.Automation
 			return w;
 		}
 
-		// The first (or last) element of the view below parent.
-		AutomationElement First(Snapshot s, int parent, bool last)
+		// The first element of the view below parent.
+		AutomationElement First(Snapshot s, int parent)
 		{
-			List<Win> children = s.Children(parent);
-			if (last)
-				children.Reverse();
-			foreach (Win c in children)
+			foreach (Win c in s.Children(parent))
 			{
 				AutomationElement e = new AutomationElement(c.Hwnd);
 				if (condition.Matches(e))
 					return e;
-				e = First(s, c.Hwnd, last);
+				e = First(s, c.Hwnd);
 				if (e != null)
 					return e;
-			}
-			return null;
-		}
-
-		AutomationElement Sibling(AutomationElement element, bool previous)
-		{
-			Snapshot s = Desktop.Now();
-			Win w = Known(s, element);
-			while (w != null)
-			{
-				List<Win> siblings = s.Children(w.Parent);
-				if (previous)
-					siblings.Reverse();
-				for (int i = siblings.IndexOf(w) + 1; i < siblings.Count; i++)
-				{
-					AutomationElement e = new AutomationElement(siblings[i].Hwnd);
-					if (condition.Matches(e))
-						return e;
-					e = First(s, siblings[i].Hwnd, previous);
-					if (e != null)
-						return e;
-				}
-				Win p = s.Find(w.Parent);
-				if (p == null || condition.Matches(new AutomationElement(p.Hwnd)))
-					return null;
-				w = p;
 			}
 			return null;
 		}
