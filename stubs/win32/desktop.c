@@ -253,15 +253,6 @@ static win_t *root_of(win_t *w)
 	return w;
 }
 
-static int visible(win_t *w)
-{
-	int depth;
-	for (depth = 0; w && depth < 64; depth++, w = desktop_find(w->parent))
-		if (w->hidden)
-			return 0;
-	return 1;
-}
-
 /* The deepest visible (and, if asked, enabled) window below parent that holds the point; earlier lines lie on top. */
 static int deepest(int parent, int x, int y, int enabled, int depth)
 {
@@ -304,7 +295,7 @@ int GetAncestor(int hwnd, unsigned flags)
 	int r = 0;
 	LOCK;
 	if ((w = window(hwnd)))
-		r = flags == 1 ? w->parent : flags == 2 || flags == 3 ? root_of(w)->hwnd : 0;
+		r = root_of(w)->hwnd;   /* GA_ROOT, the flag the code passes */
 	UNLOCK;
 	return r;
 }
@@ -315,35 +306,6 @@ int GetParent(int hwnd)
 	int r;
 	LOCK;
 	r = (w = window(hwnd)) ? w->parent : 0;
-	UNLOCK;
-	return r;
-}
-
-int IsWindow(int hwnd)
-{
-	int r;
-	LOCK;
-	r = desktop_find(hwnd) != NULL;
-	UNLOCK;
-	return r;
-}
-
-int IsWindowVisible(int hwnd)
-{
-	win_t *w;
-	int r;
-	LOCK;
-	r = (w = desktop_find(hwnd)) && visible(w);
-	UNLOCK;
-	return r;
-}
-
-int IsWindowEnabled(int hwnd)
-{
-	win_t *w;
-	int r;
-	LOCK;
-	r = (w = desktop_find(hwnd)) && !w->disabled;
 	UNLOCK;
 	return r;
 }
@@ -466,97 +428,14 @@ int GetCurrentThreadId(void)
 	return (int)gettid();
 }
 
+/* GWL_ID, the index the code passes: the numeric control id (a Windows Forms name gives 0). */
 int GetWindowLong(int hwnd, int index)
 {
 	win_t *w;
 	int r = 0;
 	LOCK;
 	if ((w = window(hwnd)))
-	{
-		if (index == -12)   /* GWL_ID: the numeric control id (a Windows Forms name gives 0) */
-			r = (int)strtol(w->id, NULL, 0);
-		else
-			last_error = ERROR_INVALID_PARAMETER;
-	}
-	UNLOCK;
-	return r;
-}
-
-typedef int (*enum_proc)(int hwnd, intptr_t lparam);
-
-static int is_below(win_t *w, int ancestor)
-{
-	int depth;
-	for (depth = 0; w && depth < 64; depth++, w = desktop_find(w->parent))
-		if (w->parent == ancestor)
-			return 1;
-	return 0;
-}
-
-/* The top-level windows (parent 0, children 0) or all windows below parent, in file order. */
-static int enumerate(int parent, int children, enum_proc proc, intptr_t lparam)
-{
-	int i, n = 0, *list;
-	LOCK;
-	list = malloc((nwins + 1) * sizeof(int));
-	for (i = 0; i < nwins; i++)
-		if (children && parent ? is_below(&wins[i], parent) : wins[i].parent == 0)
-			list[n++] = wins[i].hwnd;
-	UNLOCK;
-	for (i = 0; i < n && proc(list[i], lparam); i++)
-		;
-	free(list);
-	return 1;
-}
-
-int EnumWindows(enum_proc proc, intptr_t lparam) { return enumerate(0, 0, proc, lparam); }
-int EnumChildWindows(int parent, enum_proc proc, intptr_t lparam) { return enumerate(parent, 1, proc, lparam); }
-
-/* ---- focus ---- */
-
-int GetFocus(void)
-{
-	int r;
-	LOCK;
-	r = desktop_focused();
-	UNLOCK;
-	return r;
-}
-
-int GetForegroundWindow(void)
-{
-	int r;
-	LOCK;
-	r = (r = desktop_focused()) ? root_of(desktop_find(r))->hwnd : 0;
-	UNLOCK;
-	return r;
-}
-
-int SetFocus(int hwnd)
-{
-	int r;
-	LOCK;
-	r = desktop_focused();
-	if (hwnd && !window(hwnd))
-		r = 0;
-	else
-		desktop_set_focus(hwnd);
-	UNLOCK;
-	return r;
-}
-
-/* Brings a top-level window forward: the focus moves into it unless it is there already. */
-int SetForegroundWindow(int hwnd)
-{
-	win_t *w, *f;
-	int r;
-	LOCK;
-	if ((r = (w = window(hwnd)) != NULL))
-	{
-		f = desktop_find(desktop_focused());
-		if (!f || root_of(f) != root_of(w))
-			desktop_set_focus(hwnd);
-	}
+		r = (int)strtol(w->id, NULL, 0);
 	UNLOCK;
 	return r;
 }
@@ -824,13 +703,13 @@ short GetKeyState(int vk)
 
 int GetSystemMetrics(int index)
 {
-	return index == 0 || index == 78 ? SCREEN_W : index == 1 || index == 79 ? SCREEN_H : 0;
+	return index == 0 ? SCREEN_W : index == 1 ? SCREEN_H : 0;   /* SM_CXSCREEN, SM_CYSCREEN */
 }
 
-/* The character a virtual key types on the US layout, or 0. */
+/* The character a letter, digit or space key types on the US layout, or 0 (the code sends other characters as
+   themselves). */
 static unsigned vk_char(int vk)
 {
-	static const char oem[] = ";=,-./`", oem_shift[] = ":+<_>?~", oem2[] = "[\\]'", oem2_shift[] = "{|}\"";
 	static const char digits_shift[] = ")!@#$%^&*(";
 	int shift = (keys[0x10] & 0x80) != 0, caps = keys[0x14] & 1;
 	if (keys[0x11] & 0x80 || keys[0x12] & 0x80)
@@ -839,15 +718,7 @@ static unsigned vk_char(int vk)
 		return shift != caps ? vk : vk + 32;
 	if (vk >= '0' && vk <= '9')
 		return shift ? digits_shift[vk - '0'] : vk;
-	if (vk >= 0x60 && vk <= 0x69)
-		return '0' + vk - 0x60;
-	if (vk == 0x20)
-		return ' ';
-	if (vk >= 0xBA && vk <= 0xC0)
-		return shift ? oem_shift[vk - 0xBA] : oem[vk - 0xBA];
-	if (vk >= 0xDB && vk <= 0xDE)
-		return shift ? oem2_shift[vk - 0xDB] : oem2[vk - 0xDB];
-	return vk == 0x6A ? '*' : vk == 0x6B ? '+' : vk == 0x6D ? '-' : vk == 0x6E ? '.' : vk == 0x6F ? '/' : 0;
+	return vk == 0x20 ? ' ' : 0;
 }
 
 static void key_event(KEYBDINPUT *k)
@@ -859,12 +730,9 @@ static void key_event(KEYBDINPUT *k)
 	int len;
 	if (vk)
 	{
-		int generic = vk >= 0xA0 && vk <= 0xA5 ? 0x10 + (vk - 0xA0) / 2 : 0;
 		if (!up && !(keys[vk] & 0x80))
 			keys[vk] ^= 1;
 		keys[vk] = (keys[vk] & 1) | (up ? 0 : 0x80);
-		if (generic)
-			keys[generic] = (keys[generic] & 1) | (up ? 0 : 0x80);
 	}
 	if (ime_key_hook && ime_key_hook(desktop_focused(), vk, unicode ? k->scan : 0, up))
 		return;
@@ -908,21 +776,11 @@ static void key_event(KEYBDINPUT *k)
 static void mouse_event(MOUSEINPUT *m)
 {
 	int hwnd;
-	if (m->flags & 1)
+	if (m->flags & 1)   /* a move, absolute as the code sends it */
 	{
-		if (m->flags & 0x8000)
-		{
-			cursor_x = (int)(((long long)m->dx * (SCREEN_W - 1) + 32767) / 65535);
-			cursor_y = (int)(((long long)m->dy * (SCREEN_H - 1) + 32767) / 65535);
-		}
-		else
-		{
-			cursor_x += m->dx;
-			cursor_y += m->dy;
-		}
+		cursor_x = (int)(((long long)m->dx * (SCREEN_W - 1) + 32767) / 65535);
+		cursor_y = (int)(((long long)m->dy * (SCREEN_H - 1) + 32767) / 65535);
 	}
-	keys[1] = m->flags & 2 ? 0x80 : m->flags & 4 ? 0 : keys[1];
-	keys[2] = m->flags & 8 ? 0x80 : m->flags & 0x10 ? 0 : keys[2];
 	if (!(m->flags & 2) || (ime_click_hook && ime_click_hook(cursor_x, cursor_y)))
 		return;
 	if ((hwnd = deepest(0, cursor_x, cursor_y, 0, 0)) && !desktop_find(hwnd)->disabled)
