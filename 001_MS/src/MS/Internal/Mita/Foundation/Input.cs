@@ -82,10 +82,6 @@ namespace MS.Internal.Mita.Foundation
         /// </summary>
         internal void SendKeys(string keys)
         {
-            if (keys == null)
-            {
-                throw new ArgumentNullException("keys");
-            }
             int index = 0;
             SendGroup(keys, ref index, false);
             if (index < keys.Length)

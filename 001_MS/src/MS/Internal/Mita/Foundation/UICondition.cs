@@ -21,10 +21,6 @@ namespace MS.Internal.Mita.Foundation
         /// </summary>
         public static UICondition Create(string query, params object[] args)
         {
-            if (query == null)
-            {
-                throw new ArgumentNullException("query");
-            }
             return new Parser(query, args).Parse();
         }
 
@@ -49,10 +45,6 @@ namespace MS.Internal.Mita.Foundation
         /// </summary>
         public UICondition AndWith(UICondition condition)
         {
-            if (condition == null)
-            {
-                throw new ArgumentNullException("condition");
-            }
             return new Binary(this, condition, true);
         }
 
@@ -261,7 +253,7 @@ namespace MS.Internal.Mita.Foundation
             public Parser(string query, object[] args)
             {
                 this.query = query;
-                this.args = args ?? new object[0];
+                this.args = args;
             }
 
             public UICondition Parse()

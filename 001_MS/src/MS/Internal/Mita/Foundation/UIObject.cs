@@ -21,10 +21,6 @@ namespace MS.Internal.Mita.Foundation
     {
         public UIObject(AutomationElement element)
         {
-            if (element == null)
-            {
-                throw new ArgumentNullException("element");
-            }
             this.element = element;
         }
 
@@ -127,10 +123,6 @@ namespace MS.Internal.Mita.Foundation
 
         public bool Matches(UICondition condition)
         {
-            if (condition == null)
-            {
-                throw new ArgumentNullException("condition");
-            }
             return condition.Matches(element);
         }
 
@@ -140,10 +132,6 @@ namespace MS.Internal.Mita.Foundation
         /// </summary>
         public object GetProperty(UIProperty property)
         {
-            if (property == null)
-            {
-                throw new ArgumentNullException("property");
-            }
             object value;
             try
             {
@@ -163,10 +151,6 @@ namespace MS.Internal.Mita.Foundation
         public Bitmap GetImage()
         {
             Rectangle rectangle = BoundingRectangle;
-            if (rectangle.Width <= 0 || rectangle.Height <= 0)
-            {
-                throw new InvalidOperationException("The element has no area on the screen.");
-            }
             Bitmap bitmap = new Bitmap(rectangle.Width, rectangle.Height);
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {

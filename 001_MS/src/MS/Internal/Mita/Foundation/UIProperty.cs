@@ -71,7 +71,7 @@ namespace MS.Internal.Mita.Foundation
         internal static UIProperty Find(string name)
         {
             UIProperty property;
-            return name != null && byName.TryGetValue(name, out property) ? property : null;
+            return byName.TryGetValue(name, out property) ? property : null;
         }
 
         private static ReadOnlyCollection<UIProperty> Create()

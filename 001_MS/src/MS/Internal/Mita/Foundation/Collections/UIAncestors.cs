@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Automation;
@@ -13,18 +12,6 @@ namespace MS.Internal.Mita.Foundation.Collections
     {
         public UIAncestors(UIObject start, UICondition condition, IFactory<T> factory)
         {
-            if (start == null)
-            {
-                throw new ArgumentNullException("start");
-            }
-            if (condition == null)
-            {
-                throw new ArgumentNullException("condition");
-            }
-            if (factory == null)
-            {
-                throw new ArgumentNullException("factory");
-            }
             this.start = start;
             this.condition = condition;
             this.factory = factory;

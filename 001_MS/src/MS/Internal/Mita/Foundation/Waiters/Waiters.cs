@@ -43,10 +43,6 @@ namespace MS.Internal.Mita.Foundation.Waiters
     {
         protected UIEventWaiter(UIObject root, Scope scope, UICondition filter)
         {
-            if (root == null)
-            {
-                throw new ArgumentNullException("root");
-            }
             this.root = root;
             this.scope = (TreeScope)scope;
             this.filter = filter;
@@ -61,10 +57,6 @@ namespace MS.Internal.Mita.Foundation.Waiters
             {
                 lock (syncRoot)
                 {
-                    if (disposed)
-                    {
-                        throw new ObjectDisposedException(GetType().Name);
-                    }
                     notify += value;
                     if (!registered && notify != null)
                     {
@@ -103,7 +95,6 @@ namespace MS.Internal.Mita.Foundation.Waiters
                     Unregister();
                 }
                 notify = null;
-                disposed = true;
             }
         }
 
@@ -129,23 +120,12 @@ namespace MS.Internal.Mita.Foundation.Waiters
 
         /// <summary>
         /// Raises Notify for an event about the element (sender), unless the filter leaves it out.
-        /// An element that is already gone (closed, removed) cannot be checked and is let through.
         /// </summary>
         protected void Raise(object sender, EventArgs e)
         {
-            AutomationElement element = sender as AutomationElement;
-            if (filter != null && element != null)
+            if (filter != null && !filter.Matches((AutomationElement)sender))
             {
-                try
-                {
-                    if (!filter.Matches(element))
-                    {
-                        return;
-                    }
-                }
-                catch (ElementNotAvailableException)
-                {
-                }
+                return;
             }
             EventHandler<WaiterEventArgs> handler = notify;
             if (handler != null)
@@ -182,7 +162,6 @@ namespace MS.Internal.Mita.Foundation.Waiters
         private readonly object syncRoot = new object();
         private EventHandler<WaiterEventArgs> notify;
         private bool registered;
-        private bool disposed;
     }
 
     /// <summary>
@@ -199,10 +178,6 @@ namespace MS.Internal.Mita.Foundation.Waiters
         protected AutomationEventWaiter(AutomationEvent automationEvent, UIObject root, Scope scope, UICondition filter)
             : base(root, scope, filter)
         {
-            if (automationEvent == null)
-            {
-                throw new ArgumentNullException("automationEvent");
-            }
             this.automationEvent = automationEvent;
             this.handler = new AutomationEventHandler(Raise);
         }
@@ -355,19 +330,10 @@ namespace MS.Internal.Mita.Foundation.Waiters
 
         private void OnFocusChanged(object sender, AutomationFocusChangedEventArgs e)
         {
-            AutomationElement element = sender as AutomationElement;
-            try
+            if (InScope((AutomationElement)sender))
             {
-                if (element == null || !InScope(element))
-                {
-                    return;
-                }
+                Raise(sender, e);
             }
-            catch (ElementNotAvailableException)
-            {
-                return;
-            }
-            Raise(sender, e);
         }
 
         private readonly AutomationFocusChangedEventHandler handler;
