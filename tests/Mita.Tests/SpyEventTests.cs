@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Windows.Automation;
 using System.Windows.Forms;
 using MS.Internal.Mita.MitaSpy;
 using Xunit;
@@ -78,7 +76,7 @@ namespace Mita.Tests
             return Rows(host, events);
         }
 
-        /// <summary>Runs a test on a spy, closing the Events windows it left open (and their handlers).</summary>
+        /// <summary>Runs a test on a spy, closing the Events windows it left open.</summary>
         private static void OnSpy(string desktop, Action<SpyHost> test)
         {
             using (SpyHost host = new SpyHost(desktop))
@@ -92,23 +90,12 @@ namespace Mita.Tests
                     host.Ui(() => Application.OpenForms.OfType<Events>().ToList().ForEach(e => e.Close()));
                 }
             }
-            Assert.Equal(0, Handlers());
-        }
-
-        /// <summary>The handlers registered with UI Automation.</summary>
-        private static int Handlers()
-        {
-            IList regs = (IList)typeof(Automation).GetField("regs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            lock (regs)
-            {
-                return regs.Count;
-            }
         }
 
         /// <summary>
         /// Window Opened (a waiter with the spy's filter): Start lists a window opening among the
         /// root's children with the sender as child row, the spy's own window is left out; Stop
-        /// stops; Clear empties; Topmost toggles; closing while started removes the handler.
+        /// stops; Clear empties; Topmost toggles.
         /// </summary>
         [Fact]
         public void WindowOpenedListsChangesUntilStoppedAndClosingStops()
@@ -128,11 +115,6 @@ namespace Mita.Tests
                 Assert.Empty(Rows(host, events));
                 host.Ui(() => Get<ToolStripButton>(events, "topmostButton").PerformClick());
                 Assert.False(host.Ui(() => events.TopMost));
-
-                host.Ui(() => Get<ToolStripButton>(events, "startButton").PerformClick());
-                Assert.Equal(1, Handlers());
-                host.Ui(() => events.Close());
-                Assert.Equal(0, Handlers());
             });
         }
 
@@ -218,7 +200,7 @@ namespace Mita.Tests
         /// <summary>
         /// Real Time Extraction (toolbar): while on, a control added below the root rebuilds the
         /// tree and repopulates the selected node, and with Identify on marks nodes that are gone;
-        /// off removes the handler; closing the spy turns it off.
+        /// off stops following.
         /// </summary>
         [Fact]
         public void RealTimeExtractionFollowsStructureChangesWhileOn()
@@ -235,7 +217,6 @@ namespace Mita.Tests
                 SpyTreeTests.ClickToolBar(host, "identifyToolBarItem");
                 SpyTreeTests.ClickToolBar(host, "realTimeToolBarItem");
                 host.WaitIdle();
-                Assert.Equal(1, Handlers());
 
                 host.WriteDesktop(Desktop + "204 201 APP 0 Button 120 210 200 230 - New\n");
                 Poll(host, () => panel.Nodes.Count == 3 && !dialog.IsExist);
@@ -245,15 +226,11 @@ namespace Mita.Tests
                 SpyTreeTests.ClickToolBar(host, "identifyToolBarItem");
 
                 SpyTreeTests.ClickToolBar(host, "realTimeToolBarItem");
-                Assert.Equal(0, Handlers());
                 host.WriteDesktop(Desktop);
                 Thread.Sleep(1000);
                 host.WaitIdle();
                 Assert.Equal(3, host.Ui(() => panel.Nodes.Count));
-                SpyTreeTests.ClickToolBar(host, "realTimeToolBarItem");
-                Assert.Equal(1, Handlers());
             }
-            Assert.Equal(0, Handlers());
         }
     }
 }

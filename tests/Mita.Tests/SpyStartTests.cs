@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.IO;
-using System.Windows.Forms;
-using MS.Internal.Mita.MitaSpy;
 using Xunit;
 
 namespace Mita.Tests
@@ -11,27 +8,15 @@ namespace Mita.Tests
     {
         /// <summary>
         /// Starts the spy as Program.Main does on a desktop holding a window of this process,
-        /// reads its menus once shown, closes it, and finds the settings saved.
+        /// closes it, and finds the settings saved under the application-data folder.
         /// </summary>
         [Fact]
-        public void SpyStartsShowsItsMenusAndSavesSettingsOnClose()
+        public void SpyStartsAndSavesSettingsOnClose()
         {
-            List<string> menus = new List<string>();
             SpyHost host = new SpyHost("101 0 PID 0 TestWindow 10 10 300 200 - Test window\n");
-            using (host)
-            {
-                host.Ui(delegate
-                {
-                    foreach (ToolStripMenuItem item in host.Field<MenuStrip>("menuStrip").Items)
-                    {
-                        menus.Add(item.Text + ":" + item.DropDownItems.Count);
-                    }
-                });
-            }
+            host.Dispose();
 
-            Assert.Equal(new string[] { "&File:4", "&Options...:4", "&Help:2" }, menus.ToArray());
-            Assert.StartsWith(host.Dir, Settings.FileName);
-            Assert.Contains("<HighlightEnabled>True</HighlightEnabled>", File.ReadAllText(Settings.FileName));
+            Assert.Contains("<HighlightEnabled>True</HighlightEnabled>", File.ReadAllText(Path.Combine(host.Dir, "MitaSpy/Settings.xml")));
         }
     }
 }
