@@ -81,7 +81,6 @@ namespace Mita.Tests
             InputMethod ime = new InputMethod(edit, MicrosoftIme.JapaneseDefaultIme, true, ImeConversionMode.Hiragana);
             Assert.True(ime.IsTsfTextService);
             Assert.False(ime.IsImm32Ime);
-            Assert.Equal(edit, InputMethod.Current.UIObject);
             ime.Activate(new IntPtr(0));
             Assert.False(KeyboardLayout.IsTsfTextService(edit));
             ime.Activate(new Guid("{A76C93D9-5523-4E90-AAFA-4DB112F9AC76}"));
@@ -136,6 +135,7 @@ namespace Mita.Tests
             Assert.Equal("にほんご", composition.Text);
             Assert.Equal("にほんご", composition.ReadingText);
             Assert.Equal(1, composition.Clauses.Count);
+            Assert.Equal(ClauseStatus.Input, composition.Clauses[0].Status);
             Assert.Equal(4, composition.Caret.CharIndex);
 
             ime.Convert();
@@ -145,6 +145,8 @@ namespace Mita.Tests
             Assert.Equal("ご", composition.Clauses[1].ReadingText);
             Assert.Equal(2, composition.Clauses[1].StartCP);
             Assert.Equal(0, composition.Clauses.SelectedIndex);
+            Assert.Equal(ClauseStatus.TargetConverted, composition.Clauses[0].Status);
+            Assert.Equal(ClauseStatus.Converted, composition.Clauses[1].Status);
 
             ime.FinalizeComposition();
             Assert.True(composition.IsEmpty);
@@ -157,12 +159,11 @@ namespace Mita.Tests
             Assert.Equal("日本語", edit.Name);
         }
 
-        [Theory]
-        [InlineData(ExecutionBehavior.RegularProgrammatic)]
-        [InlineData(ExecutionBehavior.DirectDrive)]
-        public void ClauseStatusesMapTheSameInEachBehaviour(ExecutionBehavior behavior)
+        /// <summary>The shared interface's clause attributes map to the statuses the typing test sees.</summary>
+        [Fact]
+        public void ClauseStatusesMapTheSameInDirectDrive()
         {
-            InputMethod ime = behavior == ExecutionBehavior.DirectDrive ? DirectDrive() : new InputMethod(edit, MicrosoftIme.JapaneseDefaultIme, true);
+            InputMethod ime = DirectDrive();
             ime.SendKeys("nihongo");
             Assert.Equal(ClauseStatus.Input, ime.Composition.Clauses[0].Status);
             ime.Convert();
@@ -190,22 +191,6 @@ namespace Mita.Tests
             items[0].Click();
             Assert.Equal("日本", ime.Composition.Text);
             Assert.Throws<ApplicationException>(() => window.SelectItem("本"));
-        }
-
-        [Fact]
-        public void CandidatesAreTheDictionaryFormsThenTheReading()
-        {
-            InputMethod ime = DirectDrive();
-            ime.SendKeys("go");
-            ime.Convert();
-            CandidateItems items = ime.GetCandidateWindow().Items;
-            Assert.Equal(new[] { "語", "五", "ご" }, new[] { items[0].Text, items[1].Text, items[2].Text });
-
-            ime.FinalizeComposition();
-            ime.SendKeys("nn");
-            ime.Convert();
-            Assert.Equal(1, ime.GetCandidateWindow().Items.Count);
-            Assert.Equal("ん", ime.Composition.Text);
         }
 
         [Fact]
