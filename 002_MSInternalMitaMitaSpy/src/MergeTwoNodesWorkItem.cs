@@ -7,7 +7,6 @@ namespace MS.Internal.Mita.MitaSpy
 
     using MS.Internal.Mita.Foundation;
 
-
     // Merge an entire subtree into an existing one
     // Handling two cases
     // Case 1: the target node has the same ID with the source nodes and their parents are the same also. Only friendly name changes.

@@ -83,7 +83,10 @@ namespace MS.Internal.Directory.Common.CommandLineParser
 
 		private Parameter Find( string name )
 		{
-			return Array.Find( m_parameters, p => string.Equals( p.Name, name, StringComparison.OrdinalIgnoreCase ) );
+			return Array.Find( m_parameters, delegate( Parameter p )
+			{
+				return string.Equals( p.Name, name, StringComparison.OrdinalIgnoreCase );
+			} );
 		}
 	}
 }

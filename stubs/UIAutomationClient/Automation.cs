@@ -93,7 +93,7 @@ namespace System.Windows.Automation
 		static void Remove(AutomationEvent eventId, AutomationElement element, Delegate handler)
 		{
 			lock (regs)
-				regs.RemoveAll(r => r.Event.Id == eventId.Id && r.Hwnd == element.hwnd && r.Handler.Equals(handler));
+				regs.RemoveAll(delegate(Reg r) { return r.Event.Id == eventId.Id && r.Hwnd == element.hwnd && r.Handler.Equals(handler); });
 		}
 
 		static void Watch()
