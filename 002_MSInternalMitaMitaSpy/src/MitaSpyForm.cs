@@ -1045,8 +1045,8 @@ namespace MS.Internal.Mita.MitaSpy
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            // The queue is static and shared. After the form closes, WorkQueue returns null, so a
-            // second MitaSpyForm in the same process would have no queue.
+            // The queue is static and shared. After the form closes, WorkQueue returns null until
+            // the next MitaSpyForm's Init makes a new one.
             workQueue.Dispose();
             workQueue = null;
         }

@@ -327,7 +327,7 @@ namespace MS.Internal.Mita.MitaSpy {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred while retrieving property value {0}..
+        ///   Looks up a localized string similar to Error occurred while retrieving property value..
         /// </summary>
         internal static string ErrorRetrievingProperty {
             get {
@@ -401,7 +401,7 @@ namespace MS.Internal.Mita.MitaSpy {
         
         /// <summary>
         ///   Looks up a localized string similar to Meta Data Id is not valid!
-        ///Is there any space between the leading and tailing {}?.
+        ///Is there any space between the leading and tailing {{{1}}}?.
         /// </summary>
         internal static string ExportErrorTextMetaDataIDInvalid {
             get {
@@ -794,7 +794,7 @@ namespace MS.Internal.Mita.MitaSpy {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} with action: {1}.
+        ///   Looks up a localized string similar to {0}.
         /// </summary>
         internal static string Sender_1 {
             get {

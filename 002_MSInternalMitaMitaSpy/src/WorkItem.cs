@@ -431,8 +431,8 @@ namespace MS.Internal.Mita.MitaSpy
                 bool match = !node.Forked;
 
                 // IsPassword is always compared; the other fields are compared only when the
-                // meta-data sets them, so an entry with every field empty matches any node with
-                // the same IsPassword.
+                // meta-data sets them, so an entry with every field empty matches any node but a
+                // forked copy with the same IsPassword.
                 match &= (node.UIObjInfo.IsPassword == metaData.Identifier.IsPassword);
                 if (!string.IsNullOrEmpty(metaData.Identifier.AutomationId))
                 {

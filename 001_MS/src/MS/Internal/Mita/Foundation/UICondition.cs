@@ -49,7 +49,7 @@ namespace MS.Internal.Mita.Foundation
         }
 
         /// <summary>
-        /// The same condition as a UI Automation Condition (for TreeWalker, FindAll, FindFirst).
+        /// The same condition as a UI Automation Condition (for a TreeWalker).
         /// </summary>
         public abstract Condition AutomationCondition { get; }
 

@@ -114,9 +114,6 @@ namespace  MS.Internal.Mita.Input
         // Summary:
         //     Default.
         RegularProgrammatic = 1,
-        /// <summary>
-        /// The chosen behaviours start at 1, so default(ExecutionBehavior), which is 0, is Empty.
-        /// </summary>
         DirectDrive = 2,
     }
     /// <summary>
