@@ -1362,29 +1362,25 @@ BOOL IsiSetImeOnOff(void *h, int on)
 BOOL IsiGetImeConversionMode(void *h, int *m)
 {
 	ISI(h);
-	*m = w->conv;
-	return 1;
+	return IaGetImeConversionMode(h, m);
 }
 
 BOOL IsiSetImeConversionMode(void *h, int m)
 {
 	ISI(h);
-	w->conv = m;
-	return 1;
+	return IaSetImeConversionMode(h, m);
 }
 
 BOOL IsiGetImeSentenceMode(void *h, int *m)
 {
 	ISI(h);
-	*m = w->sent;
-	return 1;
+	return IaGetImeSentenceMode(h, m);
 }
 
 BOOL IsiSetImeSentenceMode(void *h, int m)
 {
 	ISI(h);
-	w->sent = m;
-	return 1;
+	return IaSetImeSentenceMode(h, m);
 }
 
 BOOL IsiGetImeClientType(void *h, long long *t)
