@@ -128,7 +128,6 @@ namespace MS.Internal.Mita.MitaSpy
 			// 
 			// okButton
 			// 
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Location = new System.Drawing.Point(146, 115);
 			this.okButton.Name = "okButton";
 			this.okButton.TabIndex = 1;
@@ -192,12 +191,13 @@ namespace MS.Internal.Mita.MitaSpy
                 comboBox.Items.Add(queryString);
 
                 comboBox.AutoCompleteCustomSource.Add(queryString);
+
+                // okButton has no DialogResult: the dialog closes only once the query parses, so
+                // the user can correct an invalid one.
+                DialogResult = DialogResult.OK;
             }
             catch (UIQueryException ex)
             {
-                // okButton's DialogResult would otherwise close the dialog. Setting it to None
-                // keeps the form open so the user can correct the query.
-                DialogResult = DialogResult.None;
                 // The message box uses right-to-left reading only when the form itself is
                 // right-to-left.
                 if (RightToLeft == RightToLeft.Yes)

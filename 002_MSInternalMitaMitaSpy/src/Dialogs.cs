@@ -72,7 +72,6 @@ namespace MS.Internal.Mita.MitaSpy
 
             Button okButton = new Button();
             okButton.Text = SR.Get("OK");
-            okButton.DialogResult = DialogResult.OK;
             okButton.SetBounds(150, 195, 75, 25);
             okButton.Click += new EventHandler(OkButton_Click);
             Button cancelButton = new Button();
@@ -119,11 +118,11 @@ namespace MS.Internal.Mita.MitaSpy
             try
             {
                 treeCondition = SelectedCondition();
+                // Closes only once the query parses, so it can be corrected, as ConditionForm does.
+                DialogResult = DialogResult.OK;
             }
             catch (UIQueryException ex)
             {
-                // Keeps the dialog open so the query can be corrected, as ConditionForm does.
-                DialogResult = DialogResult.None;
                 MessageBox.Show(ex.Message, SR.Get("InvalidQuery"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

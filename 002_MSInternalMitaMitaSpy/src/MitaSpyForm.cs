@@ -242,6 +242,7 @@ namespace MS.Internal.Mita.MitaSpy
             this.permissionStatusLabel.Margin = new System.Windows.Forms.Padding(0, 1, 1, 1);
             this.permissionStatusLabel.Name = "permissionStatusLabel";
             this.permissionStatusLabel.Size = new System.Drawing.Size(164, 20);
+            this.permissionStatusLabel.Text = "Elevated = N/A UIAccess = N/A";
             this.permissionStatusLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // extendStatusBarItem
@@ -1101,6 +1102,8 @@ namespace MS.Internal.Mita.MitaSpy
             int hWnd = Win32API.WindowFromPoint(point);
             intelligencePictureBox.Image = dragBitmap;
             highLightForm.Visible = false;
+            // The frame took the focus when shown (Mono activates it); the tree gets it back.
+            mitaTreeView.Focus();
             // Cleared before the saved location and state are restored. The LocationChanged and
             // SizeChanged events this triggers therefore record those same saved values again.
             m_inSpyMode = false;

@@ -151,7 +151,8 @@ namespace MS.Internal.Mita.MitaSpy
         }
         /// <summary>
         /// Finds a UI object by building its ancestor path and letting a queued search walk the
-        /// tree from the first root.
+        /// tree from the root of its top-level window (the first root if none is). With no tree,
+        /// or for the desktop itself, nothing is searched.
         /// </summary>
         public void FindInTree(UIObject uiObject)
         {
@@ -174,6 +175,10 @@ namespace MS.Internal.Mita.MitaSpy
 
             // There is always a desktop UI node on top of the stack, therefore pop it off
             uiObjects.Pop();
+            if (Nodes.Count == 0 || uiObjects.Count == 0)
+            {
+                return;
+            }
             // The next one is the top-level window: the search starts at its root node.
             MitaTreeNode root = (MitaTreeNode)Nodes[0];
             foreach (MitaTreeNode node in Nodes)
@@ -195,8 +200,6 @@ namespace MS.Internal.Mita.MitaSpy
             // after the search work.
             BeginUpdate();
 
-            // Nodes[0] is assumed to be the root under the desktop; an empty tree would throw
-            // here.
             WorkQueue.Enqueue(
                 new SearchWorkItem(WorkQueue, root, uiObjects)
             );

@@ -17,7 +17,9 @@ namespace MS.Internal.Mita.MitaSpy
         private bool highlightEnabled = true;
         private bool identifyUIObj = false;
         private Point windowLocation = new Point(100, 100);
-        private Size windowSize = new Size(650, 550);
+        // Wide enough for the whole toolbar: Mono does not raise the toolbar's ItemClicked for
+        // buttons in its overflow.
+        private Size windowSize = new Size(860, 550);
         private FormWindowState windowState = FormWindowState.Normal;
         private Color indicationColor = Color.Yellow;
 

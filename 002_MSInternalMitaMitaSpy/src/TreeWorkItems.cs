@@ -81,8 +81,9 @@ namespace MS.Internal.Mita.MitaSpy
         public override void Execute()
         {
             MitaTreeView treeView = treeNode.TreeView as MitaTreeView;
-            // Placeholders have nothing to read; a node already taken out of the tree is left.
-            if (treeNode.UIObject == null || treeView == null)
+            // Placeholders have nothing to read, a forked copy's children live at its root-level
+            // original; a node already taken out of the tree is left.
+            if (treeNode.UIObject == null || treeNode.Forked || treeView == null)
             {
                 return;
             }
@@ -114,7 +115,8 @@ namespace MS.Internal.Mita.MitaSpy
         }
 
         /// <summary>
-        /// The elements under parent in the view of the condition.
+        /// The elements under parent in the view of the condition. When parent is not in the view,
+        /// the view's next sibling can lie past parent's subtree: the walk stops there.
         /// </summary>
         internal static List<UIObject> GetChildren(AutomationElement parent, UICondition condition)
         {
@@ -122,6 +124,15 @@ namespace MS.Internal.Mita.MitaSpy
             TreeWalker walker = new TreeWalker(condition.AutomationCondition);
             for (AutomationElement element = walker.GetFirstChild(parent); element != null; element = walker.GetNextSibling(element))
             {
+                AutomationElement above = element;
+                while (above != null && above != parent)
+                {
+                    above = TreeWalker.RawViewWalker.GetParent(above);
+                }
+                if (above == null)
+                {
+                    break;
+                }
                 children.Add(new UIObject(element));
             }
             return children;

@@ -188,13 +188,17 @@ namespace MS.Internal.Mita.MitaSpy
             {
                 // The whole load runs on the UI thread via Invoke, so a large file blocks the
                 // interface while it is read.
-                StreamReader applicationMetaDataStreamReader = new StreamReader(metaDataFileName);
+                // The old meta-data goes first, so that a file that cannot be read applies nothing.
+                treeView.MetaData = null;
                 XmlSerializer myXmlSerializerObj = new XmlSerializer(typeof(ApplicationMetaDataType));
+                ApplicationMetaDataType applicationMetaData;
                 // Deserializes from the underlying stream rather than the reader, so the XML
                 // declaration, not the reader, decides the encoding. Any read or format error
-                // propagates out of Invoke and the reader is then not closed.
-                ApplicationMetaDataType applicationMetaData = (ApplicationMetaDataType)myXmlSerializerObj.Deserialize(applicationMetaDataStreamReader.BaseStream);
-                applicationMetaDataStreamReader.Close();
+                // propagates out of Invoke once the reader is closed.
+                using (StreamReader applicationMetaDataStreamReader = new StreamReader(metaDataFileName))
+                {
+                    applicationMetaData = (ApplicationMetaDataType)myXmlSerializerObj.Deserialize(applicationMetaDataStreamReader.BaseStream);
+                }
 
                 // Only stores the meta-data; applying it to the tree is the job of
                 // ApplyMetaDataWorkItem.
@@ -334,6 +338,7 @@ namespace MS.Internal.Mita.MitaSpy
                         newCurrentMitaTreeNode = new MitaTreeNode(currentMitaTreeNode.UIObject);
                         newCurrentMitaTreeNode.IsNew = currentMitaTreeNode.IsNew;
                         newCurrentMitaTreeNode.IsExist = currentMitaTreeNode.IsExist;
+                        newCurrentMitaTreeNode.UIObjInfo = currentMitaTreeNode.UIObjInfo;
 
                         newCurrentMitaTreeNode.FriendlyName = currentMitaTreeNode.FriendlyName;
                         newCurrentMitaTreeNode.ForeColor = MitaSpyConstants.FolkedTreeNodeColor;

@@ -184,7 +184,8 @@ namespace Mita.Tests
 
         /// <summary>
         /// Fork puts a checked, forked copy in the node's place and moves the node with its subtree
-        /// to the root level; Fork on the copy puts the node back.
+        /// to the root level (Expand All above leaves the copy without children); Fork on the copy
+        /// puts the node back.
         /// </summary>
         [Fact]
         public void ForkMovesTheNodeToTheRootsAndUnforkPutsItBack()
@@ -201,6 +202,10 @@ namespace Mita.Tests
                 Assert.Equal(1, host.Ui(() => copy.StateImageIndex));
                 Assert.Same(pane, host.Ui(() => tree.Nodes[tree.Nodes.Count - 1]));
                 Assert.Equal(4, host.Ui(() => pane.Nodes.Count));
+                host.Ui(() => tree.SelectedNode = main);
+                SpyTreeTests.ClickToolBar(host, "toolStripButton1");
+                host.WaitIdle();
+                Assert.Equal(0, host.Ui(() => copy.Nodes.Count));
 
                 Menu(host, tree, copy, Fork);
                 Assert.Same(pane, Child(host, main, 0));
@@ -275,8 +280,9 @@ namespace Mita.Tests
 
         /// <summary>
         /// Import (after the process name question) names and checks the nodes an entry matches
-        /// uniquely, forks components, and makes placeholders for entries matching no node or
-        /// two (the two buttons without AutomationId).
+        /// uniquely, forks components (a placeholder's copy keeps its object info), and makes
+        /// placeholders for entries matching no node or two (the two buttons without AutomationId).
+        /// A file that is not metadata then changes nothing, and its reader is closed.
         /// </summary>
         [Fact]
         public void ImportAppliesUniqueMatchesAndMakesPlaceholdersForTheRest()
@@ -289,7 +295,7 @@ namespace Mita.Tests
                 string ok = Entry("Ok", "<AutomationId>okButton</AutomationId><ControlType>Button</ControlType>", "");
                 string options = "<AutomationId>optionsPane</AutomationId><ControlType>Pane</ControlType>";
                 Import(host, "<Application><Name>App</Name><ProcessName>other</ProcessName><ChildControls>" +
-                    Entry("Main", "<AutomationId>MainForm</AutomationId><ControlType>Window</ControlType>", Entry("Options", options, ok, true), true) +
+                    Entry("Main", "<AutomationId>MainForm</AutomationId><ControlType>Window</ControlType>", Entry("Options", options, ok, true) + Entry("Gone", "<AutomationId>gonePane</AutomationId><ControlType>Pane</ControlType>", "", true), true) +
                     Entry("Options", options, ok + Entry("Cancel", "<AutomationId>cancelButton</AutomationId><ControlType>Button</ControlType>", "")) +
                     Entry("Label", "<ClassName>Static</ClassName><ControlType>Text</ControlType>", "") +
                     Entry("Either", "<ClassName>Button</ClassName><ControlType>Button</ControlType>", "") +
@@ -302,7 +308,14 @@ namespace Mita.Tests
                 Assert.Equal(1, host.Ui(() => pane.Nodes[0].StateImageIndex));
                 Func<TreeNodeCollection, string[]> placeholders = nodes => nodes.Cast<MitaTreeNode>().Where(n => n.UIObject == null).Select(n => n.Text + n.StateImageIndex).ToArray();
                 Assert.Equal(new[] { "Cancel2" }, host.Ui(() => placeholders(pane.Nodes)));
-                Assert.Equal(new[] { "Either2" }, host.Ui(() => placeholders(tree.Nodes)));
+                Assert.Equal(new[] { "Gone2", "Either2" }, host.Ui(() => placeholders(tree.Nodes)));
+                Assert.Same(host.Ui(() => ((MitaTreeNode)tree.Nodes[2]).UIObjInfo), Child(host, main, 1).UIObjInfo);
+
+                host.Ui(() => main.FriendlyName = "Renamed");
+                Import(host, "not metadata", null);
+                Assert.Equal("Renamed", main.FriendlyName);
+                // Mono refuses to write a file still open for reading.
+                File.WriteAllText(Path.Combine(host.Dir, "import.xml"), "");
             }
         }
 

@@ -11,7 +11,7 @@ namespace Mita.Tests
     {
         /// <summary>
         /// Starts the spy as Program.Main does on a desktop holding a window of this process,
-        /// reads its menus once shown, closes it, and finds the settings saved.
+        /// reads its menus and permission status once shown, closes it, and finds the settings saved.
         /// </summary>
         [Fact]
         public void SpyStartsShowsItsMenusAndSavesSettingsOnClose()
@@ -27,6 +27,7 @@ namespace Mita.Tests
                         menus.Add(item.Text + ":" + item.DropDownItems.Count);
                     }
                 });
+                Assert.Equal("Elevated = N/A UIAccess = N/A", host.Ui(() => host.Field<ToolStripStatusLabel>("permissionStatusLabel").Text));
             }
 
             Assert.Equal(new string[] { "&File:4", "&Options...:4", "&Help:2" }, menus.ToArray());

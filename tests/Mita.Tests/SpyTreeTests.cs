@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -18,6 +19,7 @@ namespace Mita.Tests
             "203 201 APP 0 Edit 120 180 300 200 - some text\n" +
             "210 0 APP 0 Notepad 420 100 600 200 - Second window\n" +
             "300 0 OTHER 0 Calc 420 250 600 400 - Other process\n" +
+            "301 300 OTHER 0 Edit 430 260 590 280 - 0\n" +
             "400 0 PID 0 Spy 10 10 50 50 - the spy's own window\n";
 
         internal static void Drop(SpyHost host, Point point)
@@ -35,11 +37,18 @@ namespace Mita.Tests
             host.WaitIdle();
         }
 
-        /// <summary>A click on a toolbar button, as the toolbar reports it.</summary>
+        /// <summary>A click on a toolbar button, as its strip reports it (the overflow's, once it is there).</summary>
         internal static void ClickToolBar(SpyHost host, string button)
         {
-            ToolStrip toolBar = host.Field<ToolStrip>("toolBar");
-            host.Ui(() => SpyHost.Call(toolBar, "OnItemClicked", new ToolStripItemClickedEventArgs(host.Field<ToolStripItem>(button))));
+            ToolStripItem item = host.Field<ToolStripItem>(button);
+            host.Ui(() => SpyHost.Call(item.GetCurrentParent(), "OnItemClicked", new ToolStripItemClickedEventArgs(item)));
+        }
+
+        /// <summary>Waits for an open form of that title and clicks its button of that text.</summary>
+        private static void Answer(SpyHost host, string title, string button)
+        {
+            Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == title)));
+            host.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == title).Controls.OfType<Button>().First(b => b.Text == button).PerformClick());
         }
 
         private static string[] Texts(TreeNodeCollection nodes)
@@ -63,16 +72,27 @@ namespace Mita.Tests
                 Assert.True(host.Ui(() => ((MitaTreeNode)tree.Nodes[0]).IsRoot));
                 Assert.Equal(host.App.Id, tree.ProcessID);
                 Assert.Equal("Windows Process ID:" + host.App.Id, host.Ui(() => host.Field<ToolStripStatusLabel>("extendStatusBarItem").Text));
+                Assert.True(host.Ui(() => tree.Focused));
 
                 // A drop on another process first offers to export the old tree (Cancel: dropped).
                 PictureBox finder = host.Field<PictureBox>("intelligencePictureBox");
                 MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                 host.Ui(() => Cursor.Position = new Point(500, 300));
                 host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(finder, "OnMouseUp", e)));
-                Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "Export Dialog")));
-                host.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == "Export Dialog").Controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick());
+                Answer(host, "Export Dialog", "Cancel");
                 host.WaitIdle();
                 Assert.Equal(new string[] { "ControlTypeWindow_Calc_" }, host.Ui(() => Texts(tree.Nodes)));
+
+                // A drop on a window whose process has ended shows OpenProcess's error, and the spy goes
+                // on (Application.Exit there would leave it unable to close).
+                Process ended = Process.Start("true");
+                ended.WaitForExit();
+                host.WriteDesktop(Desktop + "500 0 " + ended.Id + " Gone WindowsForms10.Window.8.app.0.4 20 400 60 440 - Ended\n");
+                host.Ui(() => Cursor.Position = new Point(30, 420));
+                host.Form.BeginInvoke(new MethodInvoker(() => SpyHost.Call(finder, "OnMouseUp", e)));
+                Answer(host, "Dialog Class Maker - Error", "OK");
+                Answer(host, "Export Dialog", "Cancel");
+                host.WaitIdle();
             }
         }
 
@@ -177,7 +197,8 @@ namespace Mita.Tests
 
         /// <summary>
         /// Choose Tree: the content view shows in the status bar and, refreshed, leaves the pane
-        /// out of the tree so its children come up a level.
+        /// out of the tree so its children come up a level. An invalid custom query is refused
+        /// with the dialog left open; a valid one takes no elements of other windows.
         /// </summary>
         [Fact]
         public void ChooseTreeChangesTheConditionAndTheTree()
@@ -197,6 +218,21 @@ namespace Mita.Tests
                 host.Ui(() => tree.ContextMenu.MenuItems[2].PerformClick());
                 host.WaitIdle();
                 Assert.Equal(new string[] { "ControlTypeButton_WindowsForms10BUTTONapp03_okButton", "ControlTypeEdit_Edit_" }, host.Ui(() => Texts(tree.Nodes[0].Nodes)));
+
+                host.Form.BeginInvoke(new MethodInvoker(() => host.Field<ToolStripMenuItem>("chooseTreeMenuItem").PerformClick()));
+                Assert.True(host.WaitFor(() => chooser.Visible));
+                host.Ui(() => Get<RadioButton>(chooser, "customButton").Checked = true);
+                host.Ui(() => Get<TextBox>(chooser, "customText").Text = "@ControlType = ");
+                host.Form.BeginInvoke(new MethodInvoker(chooser.AcceptButton.PerformClick));
+                Answer(host, "&Edit Search Condition... ", "OK");
+                host.WaitIdle();
+                Assert.True(host.Ui(() => chooser.Visible));
+                host.Ui(() => Get<TextBox>(chooser, "customText").Text = "@ControlType = Edit");
+                host.Ui(() => chooser.AcceptButton.PerformClick());
+                Assert.True(host.WaitFor(() => !chooser.Visible));
+                host.Ui(() => tree.ContextMenu.MenuItems[2].PerformClick());
+                host.WaitIdle();
+                Assert.Equal(new string[] { "ControlTypeEdit_Edit_" }, host.Ui(() => Texts(tree.Nodes[0].Nodes)));
                 Dialog(host, () => host.Field<ToolStripMenuItem>("chooseTreeMenuItem").PerformClick(), chooser, delegate
                 {
                     Get<RadioButton>(chooser, "controlButton").Checked = true;
@@ -206,8 +242,8 @@ namespace Mita.Tests
         }
 
         /// <summary>
-        /// Find...: an invalid query is refused with the dialog left open; a valid one colours
-        /// the matching loaded nodes.
+        /// Find...: a valid query colours the matching loaded nodes; an invalid one is refused
+        /// with the dialog left open.
         /// </summary>
         [Fact]
         public void FindColoursMatchingNodesAndRefusesAnInvalidQuery()
@@ -231,9 +267,10 @@ namespace Mita.Tests
                 Assert.True(host.WaitFor(() => find.Visible));
                 host.Ui(() => query.Text = "@AutomationId = ");
                 host.Form.BeginInvoke(new MethodInvoker(find.AcceptButton.PerformClick));
-                Assert.True(host.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "&Edit Search Condition... ")));
+                Answer(host, "&Edit Search Condition... ", "OK");
+                host.WaitIdle();
                 Assert.True(host.Ui(() => find.Visible && find.QueryString == "@AutomationId = 'okButton'"));
-                host.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == "&Edit Search Condition... ").Controls.OfType<Button>().First().PerformClick());
+                host.Ui(() => find.CancelButton.PerformClick());
                 Assert.True(host.WaitFor(() => !find.Visible));
             }
         }
@@ -250,6 +287,7 @@ namespace Mita.Tests
                 MitaTreeView tree = LoadAndSelect(host);
                 // The highlighter form is the frame's top edge, just outside the element at 100,100 300x200.
                 Assert.True(host.Ui(() => HighlightWorkItem.Highlighter.Visible && HighlightWorkItem.Highlighter.Bounds == new Rectangle(97, 97, 306, 3)));
+                Assert.True(host.Ui(() => tree.Focused));
                 host.Ui(() => host.Field<ToolStripMenuItem>("enableHighlightingMenuItem").PerformClick());
                 Assert.False(host.Ui(() => HighlightWorkItem.Highlighter.Visible));
                 Assert.False(Settings.Instance.HighlightEnabled);
@@ -279,6 +317,7 @@ namespace Mita.Tests
         /// <summary>
         /// The capture hotkey's WM_HOTKEY with the cursor over a control finds it in a tree not
         /// yet populated below the root: each level is repopulated once and the node selected.
+        /// With an empty tree, or over no window, nothing is searched.
         /// </summary>
         [Fact]
         public void CaptureHotkeySelectsTheElementUnderTheCursor()
@@ -286,14 +325,19 @@ namespace Mita.Tests
             using (SpyHost host = new SpyHost(Desktop))
             {
                 MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
-                Drop(host, new Point(150, 150));
                 ushort id = Get<ushort>(host.Field<Hotkey>("captureHotkey"), "id");
-                host.Ui(delegate
+                Action<Point> capture = point => host.Ui(delegate
                 {
-                    Cursor.Position = new Point(150, 150);
+                    Cursor.Position = point;
                     Message m = Message.Create(host.Form.Handle, 0x0312, (IntPtr)id, IntPtr.Zero);
                     SpyHost.Call(host.Form, "WndProc", m);
                 });
+                capture(new Point(150, 150));
+                Drop(host, new Point(150, 150));
+                capture(new Point(60, 400));
+                host.WaitIdle();
+                Assert.Null(host.Ui(() => tree.SelectedNode));
+                capture(new Point(150, 150));
                 host.WaitIdle();
                 Assert.Equal("ControlTypeButton_WindowsForms10BUTTONapp03_okButton", host.Ui(() => tree.SelectedNode.Text));
             }

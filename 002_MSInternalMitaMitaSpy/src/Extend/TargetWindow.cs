@@ -222,10 +222,8 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				// Display the error if there is one.
 				if ( strError.Length > 0 )
 				{
-					// Any failure here shows a message and then ends the whole application rather
-					// than returning an empty ID.
+					// Any failure here shows a message; the ID is then returned empty.
 					System.Windows.Forms.MessageBox.Show(strError, "Dialog Class Maker - Error", System.Windows.Forms.MessageBoxButtons.OK);
-					System.Windows.Forms.Application.Exit();
 				}
 
 				return strBA;

@@ -42,6 +42,8 @@ namespace MS.Internal.Mita.Foundation.Utilities
                 edges[i].ShowInTaskbar = false;
                 edges[i].StartPosition = FormStartPosition.Manual;
                 edges[i].TopMost = true;
+                // Mono ignores ShowWithoutActivation but does not activate a disabled form.
+                edges[i].Enabled = false;
                 edges[i].BackColor = HighlighterProperties.Default.Color;
             }
         }
