@@ -1,4 +1,5 @@
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Mita.Tests
@@ -8,13 +9,17 @@ namespace Mita.Tests
     {
         /// <summary>
         /// Starts the spy as Program.Main does on a desktop holding a window of this process,
-        /// closes it, and finds the settings saved under the application-data folder.
+        /// reads its permission status once shown, closes it, and finds the settings saved under
+        /// the application-data folder.
         /// </summary>
         [Fact]
         public void SpyStartsAndSavesSettingsOnClose()
         {
             SpyHost host = new SpyHost("101 0 PID 0 TestWindow 10 10 300 200 - Test window\n");
-            host.Dispose();
+            using (host)
+            {
+                Assert.Equal("Elevated = N/A UIAccess = N/A", host.Ui(() => host.Field<ToolStripStatusLabel>("permissionStatusLabel").Text));
+            }
 
             Assert.Contains("<HighlightEnabled>True</HighlightEnabled>", File.ReadAllText(Path.Combine(host.Dir, "MitaSpy/Settings.xml")));
         }
