@@ -131,9 +131,12 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 				// with a null value removes the placeholder.
 				s_Config.TryGetValue( "namespace", out s_NameSpace );
 
-				Stream stream = new FileStream( xmlFilePath, FileMode.Open, FileAccess.Read );
-				XmlSerializer xSer = new XmlSerializer( typeof( ApplicationMetaDataType ) );
-				ApplicationMetaDataType appObject = ( ApplicationMetaDataType )xSer.Deserialize( stream );
+				ApplicationMetaDataType appObject;
+				using ( Stream stream = new FileStream( xmlFilePath, FileMode.Open, FileAccess.Read ) )
+				{
+					XmlSerializer xSer = new XmlSerializer( typeof( ApplicationMetaDataType ) );
+					appObject = ( ApplicationMetaDataType )xSer.Deserialize( stream );
+				}
 
 				// For example, an app named "Mail" gives the target "MailTestAutomation".
 				s_TargetName = appObject.Name + "TestAutomation";
@@ -168,10 +171,13 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 				{
 					ctrlObject = childControls[i];
 
-					// the child of list element
-					foreach ( ControlMetaDataType child in ctrlObject.ChildControls )
+					// the child of list element; a leaf written without <ChildControls> has none
+					if ( ctrlObject.ChildControls != null )
 					{
-						childControls.Add( child );
+						foreach ( ControlMetaDataType child in ctrlObject.ChildControls )
+						{
+							childControls.Add( child );
+						}
 					}
 
 					// Re-reading Count picks up the children just appended, so they are visited on

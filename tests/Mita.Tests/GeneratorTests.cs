@@ -75,6 +75,7 @@ namespace Mita.Tests
                 "<ControlMetaData ID=\"Window_#32770_\"><Component>true</Component>" +
                 "<Identifier><ClassName>#32770</ClassName><ControlType>Window</ControlType></Identifier><ChildControls>" +
                 "<ControlMetaData ID=\"Ok Button\"><Identifier><AutomationId>1</AutomationId><ControlType>Button</ControlType></Identifier><ChildControls /></ControlMetaData>" +
+                "<ControlMetaData ID=\"Cancel\"><Identifier><AutomationId>2</AutomationId><ControlType>Button</ControlType></Identifier></ControlMetaData>" +
                 "</ChildControls></ControlMetaData></ChildControls></Application>");
             Run("-f", xml, "-output", dir);
 
@@ -88,6 +89,7 @@ namespace Mita.Tests
             string component = File.ReadAllText(files[0]);
             Assert.Contains("public class " + name + "Component : Object", component);
             Assert.Contains("private const string s_Ok_Button = \"Ok Button\";", component);
+            Assert.Contains("private const string s_Cancel = \"Cancel\";", component);
         }
 
         [Fact]
