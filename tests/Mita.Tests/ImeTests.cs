@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using MS.Internal.Mita.Foundation;
 using MS.Internal.Mita.Input;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Mita.Tests
@@ -28,7 +29,7 @@ namespace Mita.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", reg);
             Environment.SetEnvironmentVariable("SystemRoot", Path.Combine(reg, "Windows"));
             CopyTree(Path.Combine(Root, "stubs/registry/CurrentUser"),
-                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono/registry/CurrentUser"), false);
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono/registry/CurrentUser"), true);
         }
 
         public ImeTests()
@@ -170,6 +171,7 @@ namespace Mita.Tests
             InputMethod ime = DirectDrive();
             ime.SendKeys("nihongo");
             Assert.Equal(ClauseStatus.Input, ime.Composition.Clauses[0].Status);
+            Assert.Equal(new Rectangle(114, 130, 64, 30), ime.Composition.Clauses[0].BoundingRectangle);
             ime.Convert();
             Assert.Equal(ClauseStatus.TargetConverted, ime.Composition.Clauses[0].Status);
             Assert.Equal(ClauseStatus.Converted, ime.Composition.Clauses[1].Status);
@@ -216,8 +218,19 @@ namespace Mita.Tests
             Assert.False(KeyboardLayout.IsImm32Ime(edit));
             KeyboardLayoutItem tsf = KeyboardLayout.GetCurrentTsfLayout(edit);
             Assert.Equal("Microsoft IME", tsf.Name);
-            Assert.Equal("e0010411", tsf.InternalPreloadValue);
+            // Its layout 00000411 is listed in Preload; Substitutes maps the ID 00000411 to e0010411.
+            Assert.Equal("00000411", tsf.InternalPreloadValue);
             Assert.Null(KeyboardLayout.GetCurrentLayout(edit));
+            // A user store without Substitutes: the preload value comes from Preload alone.
+            Registry.CurrentUser.DeleteSubKeyTree(@"Keyboard Layout\Substitutes");
+            try
+            {
+                Assert.Equal("00000411", KeyboardLayout.GetCurrentTsfLayout(edit).InternalPreloadValue);
+            }
+            finally
+            {
+                Registry.CurrentUser.CreateSubKey(@"Keyboard Layout\Substitutes").SetValue("00000411", "e0010411");
+            }
 
             CultureInfo japanese = new CultureInfo("ja-JP");
             KeyboardLayout.DisableKeyboard(japanese);
@@ -233,6 +246,11 @@ namespace Mita.Tests
             Assert.False(KeyboardLayout.IsEnabledKeyboard(english, "00000409"));
             KeyboardLayout.EnableKeyboard(english);
             Assert.True(KeyboardLayout.IsEnabledKeyboard(english, "00000409"));
+
+            // A profile over e0010411, the data of Substitutes' 00000411: its preload value is that name.
+            File.AppendAllText(desktop, "profile 0411 e0010411 e0010411 {03B5835F-F03C-411B-9CE2-AA23E1171E36} {A76C93D9-5523-4E90-AAFA-4DB112F9AC77} 1 MS-IME\n");
+            new InputMethod(edit).Activate(new Guid("{A76C93D9-5523-4E90-AAFA-4DB112F9AC77}"));
+            Assert.Equal("00000411", KeyboardLayout.GetCurrentTsfLayout(edit).InternalPreloadValue);
         }
 
         [Fact]

@@ -600,6 +600,7 @@ namespace MS.Internal.Mita.Input
                     if (subKey != null)
                     {
                         object regValueObject = subKey.GetValue("LoadIMM");
+                        subKey.Close();
                         // A LoadIMM value that is present and nonzero means IMM32 is loaded. The
                         // cast assumes the value is a DWORD; any other registry type throws
                         // InvalidCastException.

@@ -119,7 +119,9 @@ namespace MS.Internal.Mita.Input
                                     KeyboardLayoutItem.LocalizedNameFromName(k.name);
                                 list.Add(k);
                             }
+                            rk.Close();
                         }
+                        registryKey.Close();
                         allLayouts = list;
                     }
                     catch (Exception)
@@ -997,6 +999,7 @@ namespace MS.Internal.Mita.Input
             // DevicePath may hold environment variables such as %SystemRoot%, so it is expanded
             // before "\\intl.inf" is appended.
             string devicePath = (string) registryKey.GetValue("DevicePath");
+            registryKey.Close();
             string keyPath = Environment.ExpandEnvironmentVariables(devicePath) + "\\intl.inf";
 
             // The intl.inf Locales key is the LCID written as eight lowercase hex digits, so LCID
@@ -1016,7 +1019,7 @@ namespace MS.Internal.Mita.Input
             // Matching starts at index 4 because the first four fields of the Locales entry, split
             // on both ',' and ':', are not langid/layout pairs. After that, fields alternate as
             // langid then layout, so nR + 1 is read as the layout that goes with the langid at nR.
-            for (nR = 4; nR < strValueNameArray.Length; nR++)
+            for (nR = 4; nR < strValueNameArray.Length; nR += 2)
             {
                 // An exact langid match wins first. If no field matches the LCID, the next loop
                 // falls back to the first pair that passes the English(US) filter.
@@ -1037,7 +1040,7 @@ namespace MS.Internal.Mita.Input
             // in some cases.  We pick up a pair of langid and layout except English(US).
             if (!Success)
             {
-                for (nR = 4; nR < strValueNameArray.Length; nR++)
+                for (nR = 4; nR < strValueNameArray.Length; nR += 2)
                 {
                     // A pair is taken when exclusion is off, when the requested language is itself
                     // English(US), or when the pair's langid is not 0x0409. So 0x0409 is skipped
@@ -1058,7 +1061,7 @@ namespace MS.Internal.Mita.Input
             // we pick English(US) forcibly.
             if (!Success)
             {
-                for (nR = 4; nR < strValueNameArray.Length; nR++)
+                for (nR = 4; nR < strValueNameArray.Length; nR += 2)
                 {
                     if (int.Parse(strValueNameArray[nR], NumberStyles.HexNumber) == 0x0409)
                     {
@@ -1073,9 +1076,9 @@ namespace MS.Internal.Mita.Input
                 }
             }
 
-            // Returns false only when no field from index 4 onward parses to a match in any of the
-            // three passes; this includes the case where the section or key is missing and the
-            // returned string is empty.
+            // Returns false only when no langid field from index 4 onward parses to a match in any
+            // of the three passes; this includes the case where the section or key is missing and
+            // the returned string is empty.
             return Success;
         }
 

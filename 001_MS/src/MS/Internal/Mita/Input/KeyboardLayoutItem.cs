@@ -180,20 +180,21 @@ namespace MS.Internal.Mita.Input
         }
 
         /// <summary>
-        /// Two lookups run in order. First, each Substitutes value name is a layout ID and its data
-        /// is the ID written to Preload; on a match, that data is returned. Second, the data of
-        /// each Preload value is an ID; if the given ID is listed there, it is returned unchanged.
+        /// Two lookups run in order. First, each Substitutes value name is the ID written to Preload
+        /// and its data is a layout ID; on a match of the data, that value name is returned; a
+        /// missing Substitutes key counts as empty. Second, the data of each Preload value is an
+        /// ID; if the given ID is listed there, it is returned unchanged.
         /// The result is null when the ID appears in neither key.
         /// </summary>
         internal static string InternalPreloadValueFromInternalKeyboardLayoutName(string internalKeyboardLayoutName)
         {
             RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"Keyboard Layout\Substitutes");
-            string[] valueNames = registryKey.GetValueNames();
+            string[] valueNames = registryKey == null ? new string[0] : registryKey.GetValueNames();
             foreach(string valueName in valueNames)
             {
-                if (String.Compare(internalKeyboardLayoutName, valueName, true, CultureInfo.InvariantCulture) == 0)
+                if (String.Compare(internalKeyboardLayoutName, (string)registryKey.GetValue(valueName), true, CultureInfo.InvariantCulture) == 0)
                 {
-                    return (string)registryKey.GetValue(valueName);
+                    return valueName;
                 }
             }
                 
