@@ -96,8 +96,8 @@ namespace MS.Internal.Mita.MitaSpy
 		/// </summary>
 		public void Unregister()
 		{
-			// An id of 0 means Register never ran or failed, so there is no atom or hotkey to
-			// release.
+			// An id of 0 means Register never ran or failed, or Unregister already ran, so there
+			// is no atom or hotkey to release.
 			if (0 == this.id)
 			{
 				return;
@@ -120,9 +120,10 @@ namespace MS.Internal.Mita.MitaSpy
 					return;
 				}
 
-				// The id is not reset, so a second Unregister repeats the native calls with the
-				// old id.
+				// The id is reset once it leaves the table, so a second Unregister, or Dispose
+				// after Unregister, does not repeat the native calls.
 				hotkeyTable.Remove(this.id);
+				this.id = 0;
 				if (hotkeyTable.Count == 0)
 				{
 					hotkeyTable = null;
@@ -178,17 +179,17 @@ namespace MS.Internal.Mita.MitaSpy
 		/// <summary>Platform invoked native methods.</summary>
 		internal static class NativeMethods
 		{
-			[DllImport("kernel32.dll", EntryPoint = "GlobalAddAtomW", CharSet = CharSet.Unicode, ExactSpelling = true)]
+			[DllImport("kernel32.dll", EntryPoint = "GlobalAddAtomW", CharSet = CharSet.Unicode, ExactSpelling = true, SetLastError = true)]
 			internal static extern ushort GlobalAddAtom([MarshalAs(UnmanagedType.LPWStr)] string atomName);
 
 			[DllImport("kernel32.dll", ExactSpelling = true)]
 			internal static extern ushort GlobalDeleteAtom(ushort atom);
 
-			[DllImport("user32.dll", EntryPoint = "RegisterHotKey", ExactSpelling = true)]
+			[DllImport("user32.dll", EntryPoint = "RegisterHotKey", ExactSpelling = true, SetLastError = true)]
 			internal static extern bool RegisterHotkey(System.IntPtr hwnd, int id,
 													   uint fsModifiers, uint vk);
 
-			[DllImport("user32.dll", EntryPoint = "UnregisterHotKey", ExactSpelling = true)]
+			[DllImport("user32.dll", EntryPoint = "UnregisterHotKey", ExactSpelling = true, SetLastError = true)]
 			internal static extern bool UnregisterHotkey(System.IntPtr hwnd, int id);
 		}
 

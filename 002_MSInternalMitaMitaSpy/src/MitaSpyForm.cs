@@ -1050,6 +1050,7 @@ namespace MS.Internal.Mita.MitaSpy
             // the next MitaSpyForm's Init makes a new one.
             workQueue.Dispose();
             workQueue = null;
+            base.OnClosed(e);
         }
         #endregion MitaSpyForm EventHandler
 

@@ -83,7 +83,7 @@ namespace MS.Internal.Mita.MitaSpy
                     int pos = metaDataFileName.LastIndexOfAny(new char[] { '\\', '/' });
                     int pos2 = metaDataFileName.LastIndexOf('.');
                     metaDataXMLDoc.Append("<Name>");
-                    metaDataXMLDoc.Append(metaDataFileName.Substring(pos + 1, pos2 - pos - 1));
+                    metaDataXMLDoc.Append(System.Security.SecurityElement.Escape(metaDataFileName.Substring(pos + 1, pos2 - pos - 1)));
                     metaDataXMLDoc.Append("</Name>");
                     metaDataXMLDoc.Append(System.Environment.NewLine);
 
@@ -91,7 +91,7 @@ namespace MS.Internal.Mita.MitaSpy
                     metaDataXMLDoc.Append(System.Environment.NewLine);
 
                     metaDataXMLDoc.Append("<ProcessName>");
-                    metaDataXMLDoc.Append(m_mitaTreeView.ProcessName);
+                    metaDataXMLDoc.Append(System.Security.SecurityElement.Escape(m_mitaTreeView.ProcessName));
                     metaDataXMLDoc.Append("</ProcessName>");
                     metaDataXMLDoc.Append(System.Environment.NewLine);
 
@@ -196,7 +196,7 @@ namespace MS.Internal.Mita.MitaSpy
                 // If the checked node is forked or root node, a Component="true" is needed
                 metaData.Append(GenerateSpacesString(leadingSpaceCount));
                 // The ID may be empty when the node has neither a friendly name nor object info.
-                metaData.Append(string.Format("<ControlMetaData ID=\"{0}\">", metaDataId));
+                metaData.Append(string.Format("<ControlMetaData ID=\"{0}\">", System.Security.SecurityElement.Escape(metaDataId)));
                 metaData.Append(Environment.NewLine);
 
                 if (node.IsRoot || node.Forked)
@@ -217,7 +217,7 @@ namespace MS.Internal.Mita.MitaSpy
                 {
                     metaData.Append(GenerateSpacesString(leadingSpaceCount + 8));
                     metaData.Append("<AutomationId>");
-                    metaData.Append(node.UIObjInfo.AutomationId);
+                    metaData.Append(System.Security.SecurityElement.Escape(node.UIObjInfo.AutomationId));
                     metaData.Append("</AutomationId>");
                     metaData.Append(Environment.NewLine);
                     targetCompliant = true;
@@ -228,7 +228,7 @@ namespace MS.Internal.Mita.MitaSpy
                 {
                     metaData.Append(GenerateSpacesString(leadingSpaceCount + 8));
                     metaData.Append("<ClassName>");
-                    metaData.Append(node.UIObjInfo.ClassName);
+                    metaData.Append(System.Security.SecurityElement.Escape(node.UIObjInfo.ClassName));
                     metaData.Append("</ClassName>");
                     metaData.Append(Environment.NewLine);
                 }
@@ -320,10 +320,11 @@ namespace MS.Internal.Mita.MitaSpy
             {
                 foreach (MitaTreeNode rootNode in m_mitaTreeView.Nodes)
                 {
-                    // The match is by automation id only, and roots or nodes without object info
-                    // never match. Two null automation ids compare equal.
+                    // The match is by automation id only, and roots or nodes without object info,
+                    // or without an automation id, never match.
                     if (rootNode.UIObjInfo != null
                         && node.UIObjInfo != null
+                        && !string.IsNullOrEmpty(node.UIObjInfo.AutomationId)
                         && rootNode.UIObjInfo.AutomationId == node.UIObjInfo.AutomationId)
                     {
                         return rootNode;
@@ -534,7 +535,7 @@ namespace MS.Internal.Mita.MitaSpy
 	/// </summary>
 
 	[Serializable]
-	public class PropertyItem : ListViewItem
+	public class PropertyItem : ListViewItem, System.Runtime.Serialization.ISerializable
 	{
 		public PropertyItem(params string[] items)
             : base(items)
@@ -622,6 +623,7 @@ namespace MS.Internal.Mita.MitaSpy
 			{
 				throw new System.ArgumentNullException("info");
 			}
+			Serialize(info, context);
 			info.AddValue("exception", this.exception);
 		}
 

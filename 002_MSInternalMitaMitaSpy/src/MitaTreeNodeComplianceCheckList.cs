@@ -71,7 +71,7 @@ namespace MS.Internal.Mita.MitaSpy
         public void RunChecks()
         {
             MitaTreeNodeComplianceCheck check;
-            // All checks start as unrun, and each executed check moves one count out of unrun. If
+            // All checks start as unrun, and each check's result moves one count out of unrun. If
             // an Abort failure stops the loop, the checks after it stay counted as unrun. For
             // example, with 5 checks where the third fails with Abort, the counts are passed 2,
             // failed 1, unrun 2.
@@ -89,15 +89,19 @@ namespace MS.Internal.Mita.MitaSpy
             {                
                 check = (MitaTreeNodeComplianceCheck)check2;
                 check.RunCheck();
+                // CheckResult is nullable here. A check that ran but left no result stays counted
+                // as unrun, as Add and Remove count it.
+                if (check.CheckResult == null)
+                {
+                    continue;
+                }
                 m_unrunCheckCount--;
 
-                // CheckResult is nullable here. A check that ran but left no result counts as
-                // failed, not unrun.
                 if (check.CheckResult == true)
                 {
                     m_passedCheckCount++;
                 }
-                else /* false or no result */
+                else /* false */
                 {
                     m_failedCheckCount++;
                     if (check.FailureAction == MitaTreeNodeComplianceCheck.FailureActions.Abort)

@@ -322,8 +322,8 @@ namespace MS.Internal.Mita.MitaSpy
         }
 
         /// <summary>
-        /// Sets the state on a node and on every descendant already in the tree; children not yet
-        /// populated are not reached.
+        /// Sets the state on a node and on every descendant already in the tree, but for disabled
+        /// ones; children not yet populated are not reached.
         /// </summary>
         private void CheckSubTreeNode(MitaTreeNode node, StateImageIndex nodeChecked)
         {
@@ -334,7 +334,10 @@ namespace MS.Internal.Mita.MitaSpy
 
             // Each node raises its own check events, so a cancelled BeforeCheck skips that node
             // but its children are still visited.
-            OnCustomizedCheck(node, nodeChecked, TreeViewAction.Unknown);
+            if (node.StateImageIndex != (int)StateImageIndex.DisabledState)
+            {
+                OnCustomizedCheck(node, nodeChecked, TreeViewAction.Unknown);
+            }
 
             // Recursion to check all child node 
             foreach (MitaTreeNode childNode in node.Nodes)

@@ -111,8 +111,8 @@ namespace MS.Internal.Mita.MitaSpy
                 // Color the newly reached node.
             Color newColor = Color.White;
             // The match test runs on the calling thread, before marshaling; only the tree node
-            // changes happen on the UI thread.
-            if (treeNode.UIObject.Matches(indicationCondition)) {
+            // changes happen on the UI thread. A placeholder, with no UI object, never matches.
+            if (treeNode.UIObject != null && treeNode.UIObject.Matches(indicationCondition)) {
                 newColor = Settings.Instance.IndicationColor;
             }
 
@@ -311,6 +311,11 @@ namespace MS.Internal.Mita.MitaSpy
         /// </summary>
         private void ApplyMetaData(MitaTreeNode parentNode, ControlMetaDataType parentMetaData)
         {
+            // A leaf entry may have no ChildControls element, which leaves the array null.
+            if (parentMetaData.ChildControls == null)
+            {
+                return;
+            }
             foreach (ControlMetaDataType childMetaData in parentMetaData.ChildControls)
             {
                 MitaTreeNode currentMitaTreeNode = null;

@@ -213,9 +213,18 @@ namespace Mita.Tests
             }
         }
 
+        /// <summary>A check that leaves no result.</summary>
+        private sealed class NoResultCheck : MitaTreeNodeComplianceCheck
+        {
+            public NoResultCheck() : base(null) { }
+            protected override bool? Check() { return null; }
+            protected override void LogFailureResult() { }
+        }
+
         /// <summary>
         /// The checks of a node with a valid id pass; a node without AutomationId and with an
         /// invalid metadata id fails both, and each failure is listed in the Error List tab.
+        /// A check that leaves no result counts as unrun, also when it is removed after the run.
         /// </summary>
         [Fact]
         public void ComplianceChecksPassAValidNodeAndListTheFailuresOfAnInvalidOne()
@@ -235,10 +244,14 @@ namespace Mita.Tests
                     bad.Add(new MitaTreeNodeMetaDataIDCheck(label));
                     bad.Add(new MitaTreeNodeAutomationIDCheck(label));
                 });
+                NoResultCheck none = new NoResultCheck();
+                good.Add(none);
                 good.RunChecks();
                 bad.RunChecks();
+                Assert.Equal(new[] { 2, 0, 1 }, new[] { good.PassedCheckCount, good.FailedCheckCount, good.UnrunCheckCount });
+                good.Remove(none);
 
-                Assert.Equal(new[] { 2, 0, 0, 2 }, new[] { good.PassedCheckCount, good.FailedCheckCount, bad.PassedCheckCount, bad.FailedCheckCount });
+                Assert.Equal(new[] { 2, 0, 0, 0, 2 }, new[] { good.PassedCheckCount, good.FailedCheckCount, good.UnrunCheckCount, bad.PassedCheckCount, bad.FailedCheckCount });
                 string errors = host.Ui(() => host.Field<RichTextBox>("richTextBoxErrorList").Text);
                 Assert.Contains("Meta Data Id is not valid!", errors);
                 Assert.Contains("The automation ID is empty!", errors);
@@ -247,12 +260,14 @@ namespace Mita.Tests
 
         /// <summary>
         /// Export writes the checked nodes as metadata named after the chosen file; with a failed
-        /// check it lists the failure and asks first, and No writes nothing.
+        /// check it lists the failure and asks first, and No writes nothing. Values are escaped,
+        /// so import reads them back; a forked copy with neither friendly name nor AutomationId
+        /// takes the children of no root (not those of the label's, the first root without one).
         /// </summary>
         [Fact]
         public void ExportWritesCheckedNodesAndAsksWhenACheckFails()
         {
-            using (SpyHost host = new SpyHost(Desktop))
+            using (SpyHost host = new SpyHost(Desktop + "206 203 APP 0 Edit 125 212 150 228 - C\n"))
             {
                 MitaTreeView tree = host.Field<MitaTreeView>("mitaTreeView");
                 MitaTreeNode main = Load(host, tree);
@@ -275,14 +290,32 @@ namespace Mita.Tests
                 Assert.Contains("<ControlMetaData ID=\"ControlTypeWindow_WindowsForms10Window8app01_MainForm\">" + Environment.NewLine + "        <Component>true</Component>", xml);
                 Assert.Contains("<AutomationId>okButton</AutomationId>", xml);
                 Assert.DoesNotContain("Static", xml);
+
+                MitaTreeNode label = Child(host, pane, 1), a = Child(host, pane, 2);
+                host.Ui(() => main.FriendlyName = "A&\"<'B'>");
+                host.Ui(() => a.FriendlyName = "");
+                Menu(host, tree, label, Fork);
+                Menu(host, tree, a, Fork);
+                Menu(host, tree, Child(host, label, 0), SelectAll);
+                path = Path.Combine(host.Dir, "Escaped.xml");
+                Later(host, () => SpyTreeTests.ClickToolBar(host, "exportXMLToolBarItem"));
+                ChooseFile(host, path);
+                Answer(host, "Yes");
+                Assert.Equal("Export successfully", Answer(host, "OK"));
+                host.WaitIdle();
+                Assert.Equal(3, File.ReadAllText(path).Split(new[] { "ID=\"ControlTypeEdit_Edit_\"" }, StringSplitOptions.None).Length);
+                host.Ui(() => main.FriendlyName = "Renamed");
+                Import(host, File.ReadAllText(path), null);
+                Assert.Equal("A&\"<'B'>", main.FriendlyName);
             }
         }
 
         /// <summary>
         /// Import (after the process name question) names and checks the nodes an entry matches
         /// uniquely, forks components (a placeholder's copy keeps its object info), and makes
-        /// placeholders for entries matching no node or two (the two buttons without AutomationId).
-        /// A file that is not metadata then changes nothing, and its reader is closed.
+        /// placeholders for entries matching no node or two (the two buttons without AutomationId);
+        /// an entry may leave out ChildControls. A file that is not metadata then changes nothing,
+        /// and its reader is closed.
         /// </summary>
         [Fact]
         public void ImportAppliesUniqueMatchesAndMakesPlaceholdersForTheRest()
@@ -297,7 +330,7 @@ namespace Mita.Tests
                 Import(host, "<Application><Name>App</Name><ProcessName>other</ProcessName><ChildControls>" +
                     Entry("Main", "<AutomationId>MainForm</AutomationId><ControlType>Window</ControlType>", Entry("Options", options, ok, true) + Entry("Gone", "<AutomationId>gonePane</AutomationId><ControlType>Pane</ControlType>", "", true), true) +
                     Entry("Options", options, ok + Entry("Cancel", "<AutomationId>cancelButton</AutomationId><ControlType>Button</ControlType>", "")) +
-                    Entry("Label", "<ClassName>Static</ClassName><ControlType>Text</ControlType>", "") +
+                    "<ControlMetaData ID=\"Label\"><Identifier><ClassName>Static</ClassName><ControlType>Text</ControlType></Identifier></ControlMetaData>" +
                     Entry("Either", "<ClassName>Button</ClassName><ControlType>Button</ControlType>", "") +
                     "</ChildControls></Application>", "Yes");
 
@@ -320,7 +353,8 @@ namespace Mita.Tests
         }
 
         /// <summary>
-        /// Dropping a placeholder node on a live node merges them: the live node takes the
+        /// Select/Deselect all valid items leave a placeholder node disabled, and Find goes
+        /// through it. Dropping it on a live node merges them: the live node takes the
         /// placeholder's friendly name and check, and the placeholder goes.
         /// </summary>
         [Fact]
@@ -336,6 +370,23 @@ namespace Mita.Tests
                 MitaTreeNode placeholder = Child(host, main, 1);
                 MitaTreeNode label = Child(host, Child(host, main, 0), 1);
                 Assert.Null(placeholder.UIObject);
+                Menu(host, tree, main, SelectAll);
+                Assert.Equal(2, host.Ui(() => placeholder.StateImageIndex));
+                Menu(host, tree, main, DeselectAll);
+                Assert.Equal(2, host.Ui(() => placeholder.StateImageIndex));
+                Later(host, delegate
+                {
+                    tree.SelectedNode = main;
+                    tree.ContextMenu.MenuItems[6].PerformClick();
+                });
+                Dialog(host, "ConditionForm", delegate(Form form)
+                {
+                    ((ComboBox)Field(form, typeof(ConditionForm), "comboBox")).Text = "@AutomationId = 'okButton'";
+                    form.AcceptButton.PerformClick();
+                    return 0;
+                });
+                host.WaitIdle();
+                Assert.Equal(Color.White, host.Ui(() => placeholder.BackColor));
 
                 Point drop = host.Ui(() => tree.PointToScreen(new Point(label.Bounds.X + 5, label.Bounds.Y + label.Bounds.Height / 2)));
                 host.Ui(() => SpyHost.Call(host.Form, "mitaTreeView_DragDrop", tree, new DragEventArgs(new DataObject(placeholder), 0, drop.X, drop.Y, DragDropEffects.Move, DragDropEffects.Move)));
