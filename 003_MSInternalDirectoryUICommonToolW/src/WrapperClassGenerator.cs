@@ -465,9 +465,7 @@ namespace MS.Internal.Directory.UI.Common.Tool.WrapperClassGenerator
 				};
 
 
-			ParameterParser parameterParser = new ParameterParser( validParameters );
-
-			return parameterParser;
+			return new ParameterParser( validParameters );
 		}
 		#endregion
 
