@@ -392,25 +392,25 @@ namespace MS.Internal.Mita.Input
 					// native branch.
 					switch (clause.attr)
 					{
-						case 0:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_INPUT:
 							st = ClauseStatus.Input;
 							break;
-						case 1:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_TARGET_CONVERTED:
 							st = ClauseStatus.TargetConverted;
 							break;
-						case 2:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_CONVERTED:
 							st = ClauseStatus.Converted;
 							break;
-						case 3:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_TARGET_NOTCONVERTED:
 							st = ClauseStatus.TargetNotConverted;
 							break;
-						case 4:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_INPUT_ERROR:
 							st = ClauseStatus.InputError;
 							break;
-						case 5:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_FIXEDCONVERTED:
 							st = ClauseStatus.FixedConverted;
 							break;
-						case -1:
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_NONE:
 							st = ClauseStatus.Other;
 							break;
 					}
