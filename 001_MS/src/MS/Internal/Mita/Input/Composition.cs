@@ -352,7 +352,7 @@ namespace MS.Internal.Mita.Input
             get
             {
                // Any attribute value without a matching case keeps this default of Input.
-               ClauseStatus st = ClauseStatus.Input;
+               ClauseStatus status = ClauseStatus.Input;
                this.composition.LoadCompositionData();
 				if (composition.inputMethod.behavior == ExecutionBehavior.RegularProgrammatic)
 				{
@@ -361,28 +361,28 @@ namespace MS.Internal.Mita.Input
 					switch (clause.attr)
 					{
 						case 1:
-							st = ClauseStatus.Input;
+							status = ClauseStatus.Input;
 							break;
 						case 2:
-							st = ClauseStatus.TargetConverted;
+							status = ClauseStatus.TargetConverted;
 							break;
 						case 3:
-							st = ClauseStatus.Converted;
+							status = ClauseStatus.Converted;
 							break;
 						case 4:
-							st = ClauseStatus.TargetNotConverted;
+							status = ClauseStatus.TargetNotConverted;
 							break;
 						case 5:
-							st = ClauseStatus.InputError;
+							status = ClauseStatus.InputError;
 							break;
 						case 6:
-							st = ClauseStatus.FixedConverted;
+							status = ClauseStatus.FixedConverted;
 							break;
 						case 7:
-							st = ClauseStatus.Other;
+							status = ClauseStatus.Other;
 							break;
 					}
-                    return st;
+                    return status;
 				}
 				else if (composition.inputMethod.behavior == ExecutionBehavior.DirectDrive)
 				{
@@ -393,30 +393,30 @@ namespace MS.Internal.Mita.Input
 					switch (clause.attr)
 					{
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_INPUT:
-							st = ClauseStatus.Input;
+							status = ClauseStatus.Input;
 							break;
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_TARGET_CONVERTED:
-							st = ClauseStatus.TargetConverted;
+							status = ClauseStatus.TargetConverted;
 							break;
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_CONVERTED:
-							st = ClauseStatus.Converted;
+							status = ClauseStatus.Converted;
 							break;
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_TARGET_NOTCONVERTED:
-							st = ClauseStatus.TargetNotConverted;
+							status = ClauseStatus.TargetNotConverted;
 							break;
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_INPUT_ERROR:
-							st = ClauseStatus.InputError;
+							status = ClauseStatus.InputError;
 							break;
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_FIXEDCONVERTED:
-							st = ClauseStatus.FixedConverted;
+							status = ClauseStatus.FixedConverted;
 							break;
 						case ImeSharedInterface.InterfaceService.ISI_ATTR_NONE:
-							st = ClauseStatus.Other;
+							status = ClauseStatus.Other;
 							break;
 					}
-					return st;
+					return status;
 				}
-				return st;
+				return status;
 			}
             // Assignments are accepted and ignored; Status always reflects the input method.
             set
