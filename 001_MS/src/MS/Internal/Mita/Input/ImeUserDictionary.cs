@@ -130,7 +130,7 @@ namespace MS.Internal.Mita.Input
 			{
 				// Always removes index 0, because each successful unregister shifts the remaining
 				// words down; the count is taken before the loop since Count shrinks.
-				for( int count = wordCollection.Count, wcnt = 0; wcnt < count; wcnt++ )
+				for( int count = wordCollection.Count, removed = 0; removed < count; removed++ )
 				{ UnregisterWord( wordCollection[0] ); }
 			}
 		}
@@ -154,37 +154,37 @@ namespace MS.Internal.Mita.Input
 			// size.
 			if( wordCollection != null )
 			{
-				NativeMethods.IA_DICTIONARYINFO ImeDictionaryInfo = new NativeMethods.IA_DICTIONARYINFO(); // parameter 1
-				ImeDictionaryInfo.clsid = new System.Guid( clsidIme.ToString() );
-				ImeDictionaryInfo.szFilePath = "";
+				NativeMethods.IA_DICTIONARYINFO dictionaryInfo = new NativeMethods.IA_DICTIONARYINFO(); // parameter 1
+				dictionaryInfo.clsid = new System.Guid( clsidIme.ToString() );
+				dictionaryInfo.szFilePath = "";
 
 				// get the count of dictionary records
 				// parameter 2 (obtain the count of words)
-				int lcount = 0;
+				int wordCount = 0;
 
 				// call function to obtain the count of words
-				if( NativeMethods.IaGetImeDictionaryWordCount( ref ImeDictionaryInfo, out lcount ) )
+				if( NativeMethods.IaGetImeDictionaryWordCount( ref dictionaryInfo, out wordCount ) )
 				{
 					// get Word data on content of the user dictionary
 					// parameter 2
-					if( lcount > 0 )
+					if( wordCount > 0 )
 					{
-						// lt may come back smaller than lcount, so only the first lt entries are
-						// read.
-						NativeMethods.IA_DICTIONARYWORD[] ImeDictionaryWord = new NativeMethods.IA_DICTIONARYWORD[lcount];
+						// fetched may come back smaller than wordCount, so only the first fetched
+						// entries are read.
+						NativeMethods.IA_DICTIONARYWORD[] dictionaryWords = new NativeMethods.IA_DICTIONARYWORD[wordCount];
 
 						// parameter 4 (a property that stores how many words could have actually been obtained)
-						int lt = 0;
+						int fetched = 0;
 
 						// call function to obtain words
-						if( NativeMethods.IaGetImeDictionaryWords( ref ImeDictionaryInfo,
-							ImeDictionaryWord, lcount, out lt ) )
+						if( NativeMethods.IaGetImeDictionaryWords( ref dictionaryInfo,
+							dictionaryWords, wordCount, out fetched ) )
 						{
 							// A count of zero leaves the collection empty without requesting any
 							// words.
-							for( int i = 0; i < lt; i++ )
+							for( int i = 0; i < fetched; i++ )
 							{
-								ImeUserDictionaryWord word = new ImeUserDictionaryWord( ImeDictionaryWord[i] );
+								ImeUserDictionaryWord word = new ImeUserDictionaryWord( dictionaryWords[i] );
 								wordCollection.Add( word );
 							}
 						}
