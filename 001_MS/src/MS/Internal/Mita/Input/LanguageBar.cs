@@ -197,12 +197,12 @@ namespace MS.Internal.Mita.Input
             // positions are clamped at 0; for example, a work-area right edge of 1920 and a bar
             // width of 300 give X = 1620. None and any unlisted alignment keep the current
             // location. The final Move ignores bars that are not floating.
-            Rectangle     does_not_exist        = LanguageBar.BoundingRectangle;
+            Rectangle     langBarRectangle      = LanguageBar.BoundingRectangle;
             NativeMethods.RECT       desktop_work_area     = new NativeMethods.RECT();
-            Point         newLangBarLocation    = does_not_exist.Location;
+            Point         newLangBarLocation    = langBarRectangle.Location;
 
             // Retrieve desktop work area info of the monitor the language bar is on.
-            NativeMethods.GetDesktopWorkAreaRect(does_not_exist.Left, does_not_exist.Top, out desktop_work_area);
+            NativeMethods.GetDesktopWorkAreaRect(langBarRectangle.Left, langBarRectangle.Top, out desktop_work_area);
             switch(alignment)
             {
                 case LanguageBarAlignment.TopLeft:
@@ -210,16 +210,16 @@ namespace MS.Internal.Mita.Input
                     newLangBarLocation.Y = 0;
                     break;
                 case LanguageBarAlignment.TopRight:
-                    newLangBarLocation.X = Math.Max(0, desktop_work_area.right - does_not_exist.Width);
+                    newLangBarLocation.X = Math.Max(0, desktop_work_area.right - langBarRectangle.Width);
                     newLangBarLocation.Y = 0;
                     break;
                 case LanguageBarAlignment.BottomLeft:
                     newLangBarLocation.X = 0;
-                    newLangBarLocation.Y = Math.Max(0, desktop_work_area.bottom - does_not_exist.Height);
+                    newLangBarLocation.Y = Math.Max(0, desktop_work_area.bottom - langBarRectangle.Height);
                     break;
                 case LanguageBarAlignment.BottomRight:
-                    newLangBarLocation.X = Math.Max(0, desktop_work_area.right - does_not_exist.Width);
-                    newLangBarLocation.Y = Math.Max(0, desktop_work_area.bottom - does_not_exist.Height);
+                    newLangBarLocation.X = Math.Max(0, desktop_work_area.right - langBarRectangle.Width);
+                    newLangBarLocation.Y = Math.Max(0, desktop_work_area.bottom - langBarRectangle.Height);
                     break;
             }
 
