@@ -390,7 +390,7 @@ namespace  MS.Internal.Mita.Input
         //
         // Summary:
         //     WA Row.
-        Japanese_5danAwa = unchecked((int)0x00c8),
+        Japanese_5danAwa = 0x00c8,
         //
         // Summary:
         //     KA Row.

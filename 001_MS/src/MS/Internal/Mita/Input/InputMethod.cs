@@ -353,7 +353,7 @@ namespace MS.Internal.Mita.Input
                     // 0xE0010411 masked with 0xF0000000 gives 0xE0000000, so the result is true,
                     // while a plain layout such as 0x04090409 gives 0x00000000. TSF profiles are
                     // ruled out before this test.
-                    if ((((IntPtr)profile.hkl).ToInt32() & unchecked((int)0xf0000000)) == unchecked((int)0xe0000000))
+                    if ((profile.hkl.ToInt32() & unchecked((int)0xf0000000)) == unchecked((int)0xe0000000))
                     {
                         return true;
                     }
@@ -1014,7 +1014,7 @@ namespace MS.Internal.Mita.Input
                         throw new System.ApplicationException("Failed on NativeMethods.IaStartCorrection().");
                     }
                 }
-                else if ((((IntPtr)profile.hkl).ToInt32() & unchecked((int)0xf0000000)) == unchecked((int)0xe0000000))
+                else if ((profile.hkl.ToInt32() & unchecked((int)0xf0000000)) == unchecked((int)0xe0000000))
                 {
                     // When there is no composition, the IMM reconversion call is used. When text
                     // is under composition, a key press is simulated instead, and simulated input

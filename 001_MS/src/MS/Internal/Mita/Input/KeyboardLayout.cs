@@ -565,7 +565,7 @@ namespace MS.Internal.Mita.Input
         {
             // The HKL is cut to 32 bits and formatted as an eight-digit hex name. On a 64-bit
             // process, a handle that does not fit in Int32 makes the cast throw OverflowException.
-            string name = String.Format("{0:x8}", (System.Int32) hkl);
+            string name = String.Format("{0:x8}", (int)hkl);
             IntPtr newHkl = NativeMethods.LoadKeyboardLayout(name, 
                 2u
                 );

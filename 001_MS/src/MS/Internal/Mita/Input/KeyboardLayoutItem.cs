@@ -296,7 +296,7 @@ namespace MS.Internal.Mita.Input
                 keyboardLayoutItem.hkl = keyboardProfile.hkl;
                 // langid alone is used as the LCID, so the sort ID bits above the low 16 bits are
                 // zero.
-                keyboardLayoutItem.cultureInfo = new CultureInfo((int)keyboardProfile.langid);
+                keyboardLayoutItem.cultureInfo = new CultureInfo(keyboardProfile.langid);
                 keyboardLayoutItem.localizedName = keyboardLayoutItem.name;
                 // hklSubstitute is formatted as eight hex digits to match the registry subkey
                 // names; for example, 0x409 becomes "00000409".

@@ -555,7 +555,7 @@ namespace MS.Internal.Mita.Input
 
             if (!rect.IsEmpty)
             {
-                Mouse.Instance.Click(MouseButtons.Left, (double)(rect.Left + rect.Width/2), (double)(rect.Top + rect.Height/2), ModifierKeys.None);
+                Mouse.Instance.Click(MouseButtons.Left, rect.Left + rect.Width/2, rect.Top + rect.Height/2, ModifierKeys.None);
             }
             NativeMethods.IaWaitForInputIdle(hwnd);
         }
@@ -742,7 +742,7 @@ namespace MS.Internal.Mita.Input
 
             if (!rect.IsEmpty)
             {
-                Mouse.Instance.Click(MouseButtons.Left, (double)(rect.Left + rect.Width/2), (double)(rect.Top + rect.Height/2), ModifierKeys.None);
+                Mouse.Instance.Click(MouseButtons.Left, rect.Left + rect.Width/2, rect.Top + rect.Height/2, ModifierKeys.None);
             }
             NativeMethods.IaWaitForInputIdle(hwnd);
         }
