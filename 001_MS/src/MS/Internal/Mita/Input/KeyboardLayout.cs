@@ -93,33 +93,33 @@ namespace MS.Internal.Mita.Input
                                 );
 
                         string[] subKeyNames = registryKey.GetSubKeyNames();
-                        foreach (string s in subKeyNames)
+                        foreach (string subKeyName in subKeyNames)
                         {
                             // Subkeys whose language id is not a .NET specific culture are
                             // skipped, so AllLayouts can hold fewer entries than the registry.
-                            RegistryKey rk = registryKey.OpenSubKey(s);
+                            RegistryKey layoutKey = registryKey.OpenSubKey(subKeyName);
 
                             // Check if the LCID of the subkey natches any of the ones in the list.
                             if (cultureList.Contains(
-                                    int.Parse(s, NumberStyles.HexNumber) & 0xffff)
+                                    int.Parse(subKeyName, NumberStyles.HexNumber) & 0xffff)
                                 )
                             {
-                                KeyboardLayoutItem k =
+                                KeyboardLayoutItem layoutItem =
                                     new KeyboardLayoutItem();
-                                k.cultureInfo =
+                                layoutItem.cultureInfo =
                                     new CultureInfo(
-                                        int.Parse(s, NumberStyles.HexNumber) & 0xffff);
+                                        int.Parse(subKeyName, NumberStyles.HexNumber) & 0xffff);
                                 // Registry entries have no HKL of their own, so hkl stays zero.
                                 // That means Find(IntPtr) on AllLayouts only matches IntPtr.Zero.
-                                k.hkl = IntPtr.Zero;
-                                k.internalPreloadValue = null;
-                                k.internalKeyboardLayoutName = s;
-                                k.name = (string)rk.GetValue("Layout Text");
-                                k.localizedName =
-                                    KeyboardLayoutItem.LocalizedNameFromName(k.name);
-                                list.Add(k);
+                                layoutItem.hkl = IntPtr.Zero;
+                                layoutItem.internalPreloadValue = null;
+                                layoutItem.internalKeyboardLayoutName = subKeyName;
+                                layoutItem.name = (string)layoutKey.GetValue("Layout Text");
+                                layoutItem.localizedName =
+                                    KeyboardLayoutItem.LocalizedNameFromName(layoutItem.name);
+                                list.Add(layoutItem);
                             }
-                            rk.Close();
+                            layoutKey.Close();
                         }
                         registryKey.Close();
                         allLayouts = list;
@@ -447,17 +447,17 @@ namespace MS.Internal.Mita.Input
 
             if (hwnd != IntPtr.Zero)
             {
-                bool boolValue = false;
+                bool isTextService = false;
 
                 // The TSF check runs first because a current profile is only read for TSF text
                 // services. Non-TSF layouts throw instead of returning null.
-                if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out boolValue))
+                if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out isTextService))
                 {
                     throw new KeyboardLayoutException(
                         "Failed to get the information of the current keyboard layout.");
                 }
 
-                if (boolValue)
+                if (isTextService)
                 {
                     NativeMethods.IA_KEYBOARDPROFILE keyboardProfile = new NativeMethods.IA_KEYBOARDPROFILE();
 
@@ -988,7 +988,7 @@ namespace MS.Internal.Mita.Input
             (CultureInfo language, bool excludeEnglishUS, out short langid, out string internalKeyboardLayoutName)
         {
             int nR;
-            bool Success = false;
+            bool success = false;
             langid = 0;
             internalKeyboardLayoutName = "";
 
@@ -1025,7 +1025,7 @@ namespace MS.Internal.Mita.Input
                 // falls back to the first pair that passes the English(US) filter.
                 if (language.LCID == int.Parse(strValueNameArray[nR], NumberStyles.HexNumber))
                 {
-                    Success = true;
+                    success = true;
                     langid = (short)int.Parse(strValueNameArray[nR], NumberStyles.HexNumber);
                     // When the last field is a langid with no layout after it, nR + 1 runs past
                     // the end of the array and throws IndexOutOfRangeException instead of
@@ -1038,7 +1038,7 @@ namespace MS.Internal.Mita.Input
             // If we don't get a layout file name by the langid, we pick up langid and layout from the 
             // lists.  Usually the first pair of them should work. but English(US) is a wrong layout
             // in some cases.  We pick up a pair of langid and layout except English(US).
-            if (!Success)
+            if (!success)
             {
                 for (nR = 4; nR < strValueNameArray.Length; nR += 2)
                 {
@@ -1049,7 +1049,7 @@ namespace MS.Internal.Mita.Input
                         (language.LCID == 0x0409) || 
                         (int.Parse(strValueNameArray[nR], NumberStyles.HexNumber) != 0x00000409))
                     {
-                        Success = true;
+                        success = true;
                         langid = (short)int.Parse(strValueNameArray[nR], NumberStyles.HexNumber);
                         internalKeyboardLayoutName = strValueNameArray[nR + 1];
                         break;
@@ -1059,13 +1059,13 @@ namespace MS.Internal.Mita.Input
 
             // If the list of layouts doesn't have any match except English(US), 
             // we pick English(US) forcibly.
-            if (!Success)
+            if (!success)
             {
                 for (nR = 4; nR < strValueNameArray.Length; nR += 2)
                 {
                     if (int.Parse(strValueNameArray[nR], NumberStyles.HexNumber) == 0x0409)
                     {
-                        Success = true;
+                        success = true;
                         // In this last resort the requested LCID is kept as the langid, paired
                         // with the English(US) layout, rather than 0x0409 being returned as the
                         // langid.
@@ -1079,7 +1079,7 @@ namespace MS.Internal.Mita.Input
             // Returns false only when no langid field from index 4 onward parses to a match in any
             // of the three passes; this includes the case where the section or key is missing and
             // the returned string is empty.
-            return Success;
+            return success;
         }
 
         /// <summary>
@@ -1103,14 +1103,14 @@ namespace MS.Internal.Mita.Input
                     "Failed to get the information of the current keyboard layout.");
             }
 
-            bool boolValue = false;
-            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out boolValue))
+            bool isTextService = false;
+            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out isTextService))
             {
                 throw new KeyboardLayoutException(
                     "Failed to get the information of the current keyboard layout.");
             }
 
-            return boolValue;
+            return isTextService;
         }
 
         /// <summary>
@@ -1135,9 +1135,9 @@ namespace MS.Internal.Mita.Input
                     "Failed to get the information of the current keyboard layout.");
             }
 
-            IntPtr Hkl = NativeMethods.IaGetKeyboardLayout(hwnd);
+            IntPtr hkl = NativeMethods.IaGetKeyboardLayout(hwnd);
 
-            if (Hkl == IntPtr.Zero)
+            if (hkl == IntPtr.Zero)
             {
                 throw new KeyboardLayoutException(
                     "Failed to get the information of the current keyboard layout.");
@@ -1147,13 +1147,13 @@ namespace MS.Internal.Mita.Input
             // other HKL is a plain keyboard layout, so the TSF check is skipped and false is
             // returned at once. Example: 0xE0010411 passes this test, while 0x04090409 returns
             // false.
-            if (((int)Hkl & 0xF0000000L) != 0xE0000000L)
+            if (((int)hkl & 0xF0000000L) != 0xE0000000L)
             {
                 return false;
             }
 
-            bool boolValue = false;
-            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out boolValue))
+            bool isTextService = false;
+            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out isTextService))
             {
                 throw new KeyboardLayoutException(
                     "Failed to get the information of the current keyboard layout.");
@@ -1161,7 +1161,7 @@ namespace MS.Internal.Mita.Input
 
             // An 0xE HKL counts as an IMM32 IME only while no TSF text service is current for the
             // window, so the TSF answer is inverted here.
-            return !boolValue;
+            return !isTextService;
         }
 
         /// <summary>
@@ -1246,9 +1246,9 @@ namespace MS.Internal.Mita.Input
         {
             foreach (InputLanguage inputLanguage in InputLanguage.InstalledInputLanguages)
             {
-                KeyboardLayoutItem k = KeyboardLayoutItem.FromInputLanguage(inputLanguage);
+                KeyboardLayoutItem installedItem = KeyboardLayoutItem.FromInputLanguage(inputLanguage);
 
-                if (keyboardLayoutItem.Equals(k))
+                if (keyboardLayoutItem.Equals(installedItem))
                 {
                     return inputLanguage;
                 }
