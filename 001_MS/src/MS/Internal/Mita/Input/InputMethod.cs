@@ -613,13 +613,13 @@ namespace MS.Internal.Mita.Input
                 }
                 if (this.behavior == ExecutionBehavior.DirectDrive)
                 {
-                    ImeSharedInterface.InterfaceService.IsiImeClientType impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_OTHER;
+                    ImeSharedInterface.InterfaceService.IsiImeClientType clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_OTHER;
                     InputPlatform inputPlatform = InputPlatform.Other;
-                    if (!ImeSharedInterface.InterfaceService.IsiGetImeClientType(this.Hwnd, out impletype))
+                    if (!ImeSharedInterface.InterfaceService.IsiGetImeClientType(this.Hwnd, out clientType))
                     {
                         throw new System.ApplicationException("Failed on InterfaceService.IsiGetImeClientType()");
                     }
-                    switch (impletype)
+                    switch (clientType)
                     {
                         case ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_TSF_NATIVE:
                             inputPlatform = InputPlatform.TextServicesFramework;
@@ -655,28 +655,28 @@ namespace MS.Internal.Mita.Input
                 }
                 if (this.behavior == ExecutionBehavior.DirectDrive)
                 {
-                    ImeSharedInterface.InterfaceService.IsiImeClientType impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_OTHER;
+                    ImeSharedInterface.InterfaceService.IsiImeClientType clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_OTHER;
                     if (value == InputPlatform.TextServicesFramework)
                     {
-                        impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_TSF_NATIVE;
+                        clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_TSF_NATIVE;
                     }
                     else if (value == InputPlatform.ExtendedTsfService)
                     {
-                        impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_TSF_TRANSITORY;
+                        clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_TSF_TRANSITORY;
                     }
                     else if (value == InputPlatform.InputMethodManager)
                     {
-                        impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_IMM_TRUEINLINE;
+                        clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_IMM_TRUEINLINE;
                     }
                     else if (value == InputPlatform.User32Only)
                     {
-                        impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_IMM_PSEUDO;
+                        clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_IMM_PSEUDO;
                     }
                     else if (value == InputPlatform.Other)
                     {
-                        impletype = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_OTHER;
+                        clientType = ImeSharedInterface.InterfaceService.IsiImeClientType.EAIME_CLIENT_OTHER;
                     }
-                    if (!ImeSharedInterface.InterfaceService.IsiSetImeClientType(Hwnd, impletype))
+                    if (!ImeSharedInterface.InterfaceService.IsiSetImeClientType(Hwnd, clientType))
                     {
                         throw new System.ApplicationException("Failed on InterfaceService.IsiGetImeClientType()");
                     }
@@ -818,27 +818,27 @@ namespace MS.Internal.Mita.Input
         /// <param name="guidTsfProfile">Profile GUID refering the target Microsoft IME.</param>
         public void Activate(Guid guidTsfProfile)
         {
-            // The buffer holds at most 256 profiles, and cch is the count the call reports. Only
-            // entries below cch are examined.
-            ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[] profile = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[256];
-            int cch;
-            if (ImeAutoInternal.NativeMethods.IaGetEnabledKeyboardProfiles(0, profile, 256, out cch))
+            // The buffer holds at most 256 profiles, and fetched is the count the call reports.
+            // Only entries below fetched are examined.
+            ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[] profiles = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[256];
+            int fetched;
+            if (ImeAutoInternal.NativeMethods.IaGetEnabledKeyboardProfiles(0, profiles, 256, out fetched))
             {
                 int index;
-                for (index = 0; index < cch; index++)
+                for (index = 0; index < fetched; index++)
                 {
-                    if (profile[index].guidProfile == guidTsfProfile)
+                    if (profiles[index].guidProfile == guidTsfProfile)
                     {
-                        if (ImeAutoInternal.NativeMethods.IaActivateKeyboardProfile(Hwnd, ref profile[index], true))
+                        if (ImeAutoInternal.NativeMethods.IaActivateKeyboardProfile(Hwnd, ref profiles[index], true))
                         {
                             break;
                         }
                         throw new System.ApplicationException("Failed on NativeMethods.IaActivateKeyboardProfile()");
                     }
                 }
-                // The loop ends with index equal to cch only when no profile matched. A match that
-                // fails to activate throws from inside the loop.
-                if (index >= cch)
+                // The loop ends with index equal to fetched only when no profile matched. A match
+                // that fails to activate throws from inside the loop.
+                if (index >= fetched)
                 {
                     throw new System.ApplicationException(string.Format(CultureInfo.InvariantCulture, "Cannot find enabled keyboard profile for GUID {0}", guidTsfProfile));
                 }
@@ -856,26 +856,26 @@ namespace MS.Internal.Mita.Input
         /// <param name="guidTsfProfile">Profile GUID for the target Microsoft IME.</param>
         public void Activate(Guid clsidTextService, Guid guidTsfProfile)
         {
-            ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[] profile = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[256];
-            int cch;
-            if (ImeAutoInternal.NativeMethods.IaGetEnabledKeyboardProfiles(0, profile, 256, out cch))
+            ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[] profiles = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[256];
+            int fetched;
+            if (ImeAutoInternal.NativeMethods.IaGetEnabledKeyboardProfiles(0, profiles, 256, out fetched))
             {
                 int index;
-                for (index = 0; index < cch; index++)
+                for (index = 0; index < fetched; index++)
                 {
                     // Both the text service CLSID and the profile GUID must match. Several text
                     // services can share a profile GUID, as the lookup table shows.
-                    if (profile[index].clsid == clsidTextService &&
-                        profile[index].guidProfile == guidTsfProfile)
+                    if (profiles[index].clsid == clsidTextService &&
+                        profiles[index].guidProfile == guidTsfProfile)
                     {
-                        if (ImeAutoInternal.NativeMethods.IaActivateKeyboardProfile(Hwnd, ref profile[index], true))
+                        if (ImeAutoInternal.NativeMethods.IaActivateKeyboardProfile(Hwnd, ref profiles[index], true))
                         {
                             break;
                         }
                         throw new System.ApplicationException("Failed on NativeMethods.IaActivateKeyboardProfile()");
                     }
                 }
-                if (index >= cch)
+                if (index >= fetched)
                 {
                     throw new System.ApplicationException(string.Format(CultureInfo.InvariantCulture, "Cannot find enabled keyboard profile for GUID {0}", guidTsfProfile));
                 }
@@ -940,7 +940,7 @@ namespace MS.Internal.Mita.Input
         {
             // The global keyboard delay is changed for the duration of this call and then
             // restored, also when SendKeys throws.
-            int saveTemp = Keyboard.Instance.SendKeysDelay;
+            int savedDelay = Keyboard.Instance.SendKeysDelay;
             Keyboard.Instance.SendKeysDelay = delay;
             try
             {
@@ -948,7 +948,7 @@ namespace MS.Internal.Mita.Input
             }
             finally
             {
-                Keyboard.Instance.SendKeysDelay = saveTemp;
+                Keyboard.Instance.SendKeysDelay = savedDelay;
             }
         }
 
@@ -1299,17 +1299,17 @@ namespace MS.Internal.Mita.Input
 
                 profile = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE();
                 ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[] installed = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[256];
-                int cch_installed;
+                int fetched;
                 // Use IaGetEnabledKeyboardProfiles() instead of IaGetInstalledKeyboardProfiles()
                 // to always be able to accept manually activated IME profile.
-                if (ImeAutoInternal.NativeMethods.IaGetEnabledKeyboardProfiles(0, installed, installed.Length, out cch_installed))
+                if (ImeAutoInternal.NativeMethods.IaGetEnabledKeyboardProfiles(0, installed, installed.Length, out fetched))
                 {
                     ArrayList lookups = GetImeLookupArrayFromMicrosoftIme(msIme);
                     // The lookups are taken in the order the mapping lists them, so the first
                     // enabled match wins. Newer releases are listed first.
                     for (int i = 0; i < lookups.Count && !returnValue; i++)
                     {
-                        for (int j = 0; j < cch_installed && !returnValue; j++)
+                        for (int j = 0; j < fetched && !returnValue; j++)
                         {
                             // Only TSF profiles are compared here, because the lookup table holds
                             // only text service CLSID and profile GUID pairs.
@@ -1339,13 +1339,13 @@ namespace MS.Internal.Mita.Input
 
                 profile = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE();
                 ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[] installed = new ImeAutoInternal.NativeMethods.IA_KEYBOARDPROFILE[256];
-                int cch_installed;
-                if (ImeAutoInternal.NativeMethods.IaGetInstalledKeyboardProfiles(0, installed, installed.Length, out cch_installed))
+                int fetched;
+                if (ImeAutoInternal.NativeMethods.IaGetInstalledKeyboardProfiles(0, installed, installed.Length, out fetched))
                 {
                     ArrayList lookups = GetImeLookupArrayFromMicrosoftIme(msIme);
                     for (int i = 0; i < lookups.Count && !returnValue; i++)
                     {
-                        for (int j = 0; j < cch_installed && !returnValue; j++)
+                        for (int j = 0; j < fetched && !returnValue; j++)
                         {
                             if (installed[j].fTextService)
                             {
