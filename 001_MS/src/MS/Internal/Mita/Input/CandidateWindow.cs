@@ -251,8 +251,7 @@ namespace MS.Internal.Mita.Input
 				{
 					if (ImeSharedInterface.InterfaceService.IsiIsCandidateWindowVisible())
 					{
-						int selected = ImeSharedInterface.InterfaceService.IsiGetCandidateItemsSelectedIndex();
-						return selected;
+						return ImeSharedInterface.InterfaceService.IsiGetCandidateItemsSelectedIndex();
 					}
 					else
 						throw new ApplicationException("There is no candidate window.");

@@ -129,7 +129,7 @@ namespace MS.Internal.Mita.Input
                         // Any failure while reading the registry or parsing a subkey name ends up
                         // here. The original exception is not kept as the inner exception.
                         throw new KeyboardLayoutException(
-                            "Failed to collect all layouts in the system.");;
+                            "Failed to collect all layouts in the system.");
                     }
                 }
                 return allLayouts;
@@ -160,14 +160,14 @@ namespace MS.Internal.Mita.Input
                         else
                         {
                             throw new KeyboardLayoutException(
-                                "Failed to collect the enabled layouts.");;
+                                "Failed to collect the enabled layouts.");
                         }
                     }
                 }
                 else
                 {
                     throw new KeyboardLayoutException(
-                        "Failed to collect the enabled layouts.");;
+                        "Failed to collect the enabled layouts.");
                 }
                 return keyboardLayoutItemCollection;
             }
@@ -1260,13 +1260,12 @@ namespace MS.Internal.Mita.Input
         {
             // NativeWindowHandleProperty is boxed as an int and is 0 for elements with no window
             // handle. Callers treat IntPtr.Zero as failure.
-            IntPtr hwnd = new IntPtr(
+            return new IntPtr(
                 (int)uiObject
                     .AutomationElement
                     .GetCurrentPropertyValue(
                         AutomationElement.NativeWindowHandleProperty
                             ));
-            return hwnd;
         }
         private static KeyboardLayoutItemCollection allLayouts;
     }
