@@ -261,7 +261,7 @@ namespace ImeSharedInterface
         {
             // The capacity is passed as the buffer size, so the native side may write up to 260
             // characters including the terminator.
-            StringBuilder textBuf = new StringBuilder(260);
+            StringBuilder textBuf = new StringBuilder(Win32.MAX_PATH);
 
             // This overload differs from the extern only in its parameters, and it is the one that
             // manages the buffer.

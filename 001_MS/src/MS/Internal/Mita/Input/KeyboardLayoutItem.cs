@@ -237,7 +237,7 @@ namespace MS.Internal.Mita.Input
                     StringBuilder buff = new StringBuilder(MAX_PATH);
                     // SHLoadIndirectString returns S_OK (0) on success. Any other HRESULT makes
                     // this method return null.
-                    if (0 == NativeMethods.SHLoadIndirectString(multiLanguageLayoutName, buff, buff.Capacity+1, IntPtr.Zero))
+                    if (ImeSharedInterface.Win32.S_OK == NativeMethods.SHLoadIndirectString(multiLanguageLayoutName, buff, buff.Capacity+1, IntPtr.Zero))
                     {
                         return buff.ToString();
                     }
