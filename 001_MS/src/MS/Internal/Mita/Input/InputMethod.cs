@@ -1588,7 +1588,7 @@ namespace MS.Internal.Mita.Input
             NotSupported,
         }
 
-        private ImeSharedInterfaceInitializeStatus initializeImeSharedInterface(IntPtr Hwnd, MicrosoftIme specifyMsIme)
+        private ImeSharedInterfaceInitializeStatus initializeImeSharedInterface(IntPtr hwnd, MicrosoftIme specifyMsIme)
         {
             // Initialisation runs again unless the stored status is a success for the same IME.
             if (this.initStatusForImeSharedInterface != ImeSharedInterfaceInitializeStatus.InitializeSuccess ||
@@ -1597,7 +1597,7 @@ namespace MS.Internal.Mita.Input
                 switch (specifyMsIme)
                 {
                     case MicrosoftIme.JapaneseMicrosoftImeOffice12:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_JAPANESE))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_JAPANESE))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1608,7 +1608,7 @@ namespace MS.Internal.Mita.Input
                         }
                         break;
                     case MicrosoftIme.JapaneseMicrosoftImeLonghorn:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_JAPANESE_VISTA))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_JAPANESE_VISTA))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1619,7 +1619,7 @@ namespace MS.Internal.Mita.Input
                         }
                         break;
                     case MicrosoftIme.KoreanMicrosoftImeOffice12:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_KOREAN))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_KOREAN))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1631,7 +1631,7 @@ namespace MS.Internal.Mita.Input
                         break;
                     case MicrosoftIme.KoreanMicrosoftImeLonghorn:
                         // UILANG_KOREAN_VISTA = 3
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_KOREAN_VISTA))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_KOREAN_VISTA))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1643,7 +1643,7 @@ namespace MS.Internal.Mita.Input
                         break;
                     case MicrosoftIme.ChineseSimplifiedMicrosoftPinyinImeOffice12:
                     case MicrosoftIme.ChineseSimplifiedMicrosoftABCImeOffice12:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_PRC))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_PRC))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1655,7 +1655,7 @@ namespace MS.Internal.Mita.Input
                         break;
                     case MicrosoftIme.ChineseSimplifiedMicrosoftPinyinIme50:
                     case MicrosoftIme.ChineseSimplifiedMicrosoftABCImeLonghorn:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_PRC_VISTA))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_PRC_VISTA))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1669,7 +1669,7 @@ namespace MS.Internal.Mita.Input
                     case MicrosoftIme.ChineseTraditionalMicrosoftNewChangJieImeOffice12:
                     case MicrosoftIme.ChineseTraditionalMicrosoftNewQuickChangJieImeOffice12:
                     case MicrosoftIme.ChineseTraditionalMicrosoftNewCantoneseImeOffice12:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_TAIWAN))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_TAIWAN))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1680,7 +1680,7 @@ namespace MS.Internal.Mita.Input
                         }
                         break;
                     case MicrosoftIme.ChineseTraditionalMicrosoftNewPhoneticIme70:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_TAIWAN_4))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_TAIWAN_4))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
@@ -1692,7 +1692,7 @@ namespace MS.Internal.Mita.Input
                         break;
                     case MicrosoftIme.ChineseTraditionalMicrosoftNewChangJieIme70:
                     case MicrosoftIme.ChineseTraditionalMicrosoftNewQuickChangJieIme70:
-                        if (ImeSharedInterface.InterfaceService.IsiInitialize(Hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_TAIWAN_4))
+                        if (ImeSharedInterface.InterfaceService.IsiInitialize(hwnd, (int)ImeSharedInterface.InterfaceService.IsiUiLanguage.EAIME_UILANG_TAIWAN_4))
                         {
                             this.initStatusForImeSharedInterface = ImeSharedInterfaceInitializeStatus.InitializeSuccess;
                             this.currentMsImeForImeSharedInterfaceService = specifyMsIme;
