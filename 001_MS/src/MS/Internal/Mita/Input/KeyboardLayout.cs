@@ -1014,8 +1014,7 @@ namespace MS.Internal.Mita.Input
 
             // The layout files are divided lists by ','.
             // Get a layout file name by searching a target from the lists. 
-            string[] strValueNameArray = null;
-            strValueNameArray = strReturnedString.ToString().Split(new char[] {',', ':'});
+            string[] strValueNameArray = strReturnedString.ToString().Split(new char[] {',', ':'});
             // Matching starts at index 4 because the first four fields of the Locales entry, split
             // on both ',' and ':', are not langid/layout pairs. After that, fields alternate as
             // langid then layout, so nR + 1 is read as the layout that goes with the langid at nR.
