@@ -352,7 +352,7 @@ namespace MS.Internal.Mita.Input
             get
             {
                // Any attribute value without a matching case keeps this default of Input.
-               ClauseStatus st = ClauseStatus.Input;
+               ClauseStatus status = ClauseStatus.Input;
                this.composition.LoadCompositionData();
 				if (composition.inputMethod.behavior == ExecutionBehavior.RegularProgrammatic)
 				{
@@ -361,28 +361,28 @@ namespace MS.Internal.Mita.Input
 					switch (clause.attr)
 					{
 						case 1:
-							st = ClauseStatus.Input;
+							status = ClauseStatus.Input;
 							break;
 						case 2:
-							st = ClauseStatus.TargetConverted;
+							status = ClauseStatus.TargetConverted;
 							break;
 						case 3:
-							st = ClauseStatus.Converted;
+							status = ClauseStatus.Converted;
 							break;
 						case 4:
-							st = ClauseStatus.TargetNotConverted;
+							status = ClauseStatus.TargetNotConverted;
 							break;
 						case 5:
-							st = ClauseStatus.InputError;
+							status = ClauseStatus.InputError;
 							break;
 						case 6:
-							st = ClauseStatus.FixedConverted;
+							status = ClauseStatus.FixedConverted;
 							break;
 						case 7:
-							st = ClauseStatus.Other;
+							status = ClauseStatus.Other;
 							break;
 					}
-                    return st;
+                    return status;
 				}
 				else if (composition.inputMethod.behavior == ExecutionBehavior.DirectDrive)
 				{
@@ -392,31 +392,31 @@ namespace MS.Internal.Mita.Input
 					// native branch.
 					switch (clause.attr)
 					{
-						case 0:
-							st = ClauseStatus.Input;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_INPUT:
+							status = ClauseStatus.Input;
 							break;
-						case 1:
-							st = ClauseStatus.TargetConverted;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_TARGET_CONVERTED:
+							status = ClauseStatus.TargetConverted;
 							break;
-						case 2:
-							st = ClauseStatus.Converted;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_CONVERTED:
+							status = ClauseStatus.Converted;
 							break;
-						case 3:
-							st = ClauseStatus.TargetNotConverted;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_TARGET_NOTCONVERTED:
+							status = ClauseStatus.TargetNotConverted;
 							break;
-						case 4:
-							st = ClauseStatus.InputError;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_INPUT_ERROR:
+							status = ClauseStatus.InputError;
 							break;
-						case 5:
-							st = ClauseStatus.FixedConverted;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_FIXEDCONVERTED:
+							status = ClauseStatus.FixedConverted;
 							break;
-						case -1:
-							st = ClauseStatus.Other;
+						case ImeSharedInterface.InterfaceService.ISI_ATTR_NONE:
+							status = ClauseStatus.Other;
 							break;
 					}
-					return st;
+					return status;
 				}
-				return st;
+				return status;
 			}
             // Assignments are accepted and ignored; Status always reflects the input method.
             set

@@ -93,33 +93,33 @@ namespace MS.Internal.Mita.Input
                                 );
 
                         string[] subKeyNames = registryKey.GetSubKeyNames();
-                        foreach (string s in subKeyNames)
+                        foreach (string subKeyName in subKeyNames)
                         {
                             // Subkeys whose language id is not a .NET specific culture are
                             // skipped, so AllLayouts can hold fewer entries than the registry.
-                            RegistryKey rk = registryKey.OpenSubKey(s);
+                            RegistryKey layoutKey = registryKey.OpenSubKey(subKeyName);
 
                             // Check if the LCID of the subkey natches any of the ones in the list.
                             if (cultureList.Contains(
-                                    int.Parse(s, NumberStyles.HexNumber) & 0xffff)
+                                    int.Parse(subKeyName, NumberStyles.HexNumber) & 0xffff)
                                 )
                             {
-                                KeyboardLayoutItem k =
+                                KeyboardLayoutItem layoutItem =
                                     new KeyboardLayoutItem();
-                                k.cultureInfo =
+                                layoutItem.cultureInfo =
                                     new CultureInfo(
-                                        int.Parse(s, NumberStyles.HexNumber) & 0xffff);
+                                        int.Parse(subKeyName, NumberStyles.HexNumber) & 0xffff);
                                 // Registry entries have no HKL of their own, so hkl stays zero.
                                 // That means Find(IntPtr) on AllLayouts only matches IntPtr.Zero.
-                                k.hkl = IntPtr.Zero;
-                                k.internalPreloadValue = null;
-                                k.internalKeyboardLayoutName = s;
-                                k.name = (string)rk.GetValue("Layout Text");
-                                k.localizedName =
-                                    KeyboardLayoutItem.LocalizedNameFromName(k.name);
-                                list.Add(k);
+                                layoutItem.hkl = IntPtr.Zero;
+                                layoutItem.internalPreloadValue = null;
+                                layoutItem.internalKeyboardLayoutName = subKeyName;
+                                layoutItem.name = (string)layoutKey.GetValue("Layout Text");
+                                layoutItem.localizedName =
+                                    KeyboardLayoutItem.LocalizedNameFromName(layoutItem.name);
+                                list.Add(layoutItem);
                             }
-                            rk.Close();
+                            layoutKey.Close();
                         }
                         registryKey.Close();
                         allLayouts = list;
@@ -129,7 +129,7 @@ namespace MS.Internal.Mita.Input
                         // Any failure while reading the registry or parsing a subkey name ends up
                         // here. The original exception is not kept as the inner exception.
                         throw new KeyboardLayoutException(
-                            "Failed to collect all layouts in the system.");;
+                            "Failed to collect all layouts in the system.");
                     }
                 }
                 return allLayouts;
@@ -160,14 +160,14 @@ namespace MS.Internal.Mita.Input
                         else
                         {
                             throw new KeyboardLayoutException(
-                                "Failed to collect the enabled layouts.");;
+                                "Failed to collect the enabled layouts.");
                         }
                     }
                 }
                 else
                 {
                     throw new KeyboardLayoutException(
-                        "Failed to collect the enabled layouts.");;
+                        "Failed to collect the enabled layouts.");
                 }
                 return keyboardLayoutItemCollection;
             }
@@ -447,17 +447,17 @@ namespace MS.Internal.Mita.Input
 
             if (hwnd != IntPtr.Zero)
             {
-                bool boolValue = false;
+                bool isTextService = false;
 
                 // The TSF check runs first because a current profile is only read for TSF text
                 // services. Non-TSF layouts throw instead of returning null.
-                if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out boolValue))
+                if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out isTextService))
                 {
                     throw new KeyboardLayoutException(
                         "Failed to get the information of the current keyboard layout.");
                 }
 
-                if (boolValue)
+                if (isTextService)
                 {
                     NativeMethods.IA_KEYBOARDPROFILE keyboardProfile = new NativeMethods.IA_KEYBOARDPROFILE();
 
@@ -565,7 +565,7 @@ namespace MS.Internal.Mita.Input
         {
             // The HKL is cut to 32 bits and formatted as an eight-digit hex name. On a 64-bit
             // process, a handle that does not fit in Int32 makes the cast throw OverflowException.
-            string name = String.Format("{0:x8}", (System.Int32) hkl);
+            string name = String.Format("{0:x8}", (int)hkl);
             IntPtr newHkl = NativeMethods.LoadKeyboardLayout(name, 
                 2u
                 );
@@ -988,7 +988,7 @@ namespace MS.Internal.Mita.Input
             (CultureInfo language, bool excludeEnglishUS, out short langid, out string internalKeyboardLayoutName)
         {
             int nR;
-            bool Success = false;
+            bool success = false;
             langid = 0;
             internalKeyboardLayoutName = "";
 
@@ -1014,8 +1014,7 @@ namespace MS.Internal.Mita.Input
 
             // The layout files are divided lists by ','.
             // Get a layout file name by searching a target from the lists. 
-            string[] strValueNameArray = null;
-            strValueNameArray = strReturnedString.ToString().Split(new char[] {',', ':'});
+            string[] strValueNameArray = strReturnedString.ToString().Split(new char[] {',', ':'});
             // Matching starts at index 4 because the first four fields of the Locales entry, split
             // on both ',' and ':', are not langid/layout pairs. After that, fields alternate as
             // langid then layout, so nR + 1 is read as the layout that goes with the langid at nR.
@@ -1025,7 +1024,7 @@ namespace MS.Internal.Mita.Input
                 // falls back to the first pair that passes the English(US) filter.
                 if (language.LCID == int.Parse(strValueNameArray[nR], NumberStyles.HexNumber))
                 {
-                    Success = true;
+                    success = true;
                     langid = (short)int.Parse(strValueNameArray[nR], NumberStyles.HexNumber);
                     // When the last field is a langid with no layout after it, nR + 1 runs past
                     // the end of the array and throws IndexOutOfRangeException instead of
@@ -1038,7 +1037,7 @@ namespace MS.Internal.Mita.Input
             // If we don't get a layout file name by the langid, we pick up langid and layout from the 
             // lists.  Usually the first pair of them should work. but English(US) is a wrong layout
             // in some cases.  We pick up a pair of langid and layout except English(US).
-            if (!Success)
+            if (!success)
             {
                 for (nR = 4; nR < strValueNameArray.Length; nR += 2)
                 {
@@ -1049,7 +1048,7 @@ namespace MS.Internal.Mita.Input
                         (language.LCID == 0x0409) || 
                         (int.Parse(strValueNameArray[nR], NumberStyles.HexNumber) != 0x00000409))
                     {
-                        Success = true;
+                        success = true;
                         langid = (short)int.Parse(strValueNameArray[nR], NumberStyles.HexNumber);
                         internalKeyboardLayoutName = strValueNameArray[nR + 1];
                         break;
@@ -1059,13 +1058,13 @@ namespace MS.Internal.Mita.Input
 
             // If the list of layouts doesn't have any match except English(US), 
             // we pick English(US) forcibly.
-            if (!Success)
+            if (!success)
             {
                 for (nR = 4; nR < strValueNameArray.Length; nR += 2)
                 {
                     if (int.Parse(strValueNameArray[nR], NumberStyles.HexNumber) == 0x0409)
                     {
-                        Success = true;
+                        success = true;
                         // In this last resort the requested LCID is kept as the langid, paired
                         // with the English(US) layout, rather than 0x0409 being returned as the
                         // langid.
@@ -1079,7 +1078,7 @@ namespace MS.Internal.Mita.Input
             // Returns false only when no langid field from index 4 onward parses to a match in any
             // of the three passes; this includes the case where the section or key is missing and
             // the returned string is empty.
-            return Success;
+            return success;
         }
 
         /// <summary>
@@ -1103,14 +1102,14 @@ namespace MS.Internal.Mita.Input
                     "Failed to get the information of the current keyboard layout.");
             }
 
-            bool boolValue = false;
-            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out boolValue))
+            bool isTextService = false;
+            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out isTextService))
             {
                 throw new KeyboardLayoutException(
                     "Failed to get the information of the current keyboard layout.");
             }
 
-            return boolValue;
+            return isTextService;
         }
 
         /// <summary>
@@ -1135,9 +1134,9 @@ namespace MS.Internal.Mita.Input
                     "Failed to get the information of the current keyboard layout.");
             }
 
-            IntPtr Hkl = NativeMethods.IaGetKeyboardLayout(hwnd);
+            IntPtr hkl = NativeMethods.IaGetKeyboardLayout(hwnd);
 
-            if (Hkl == IntPtr.Zero)
+            if (hkl == IntPtr.Zero)
             {
                 throw new KeyboardLayoutException(
                     "Failed to get the information of the current keyboard layout.");
@@ -1147,13 +1146,13 @@ namespace MS.Internal.Mita.Input
             // other HKL is a plain keyboard layout, so the TSF check is skipped and false is
             // returned at once. Example: 0xE0010411 passes this test, while 0x04090409 returns
             // false.
-            if (((int)Hkl & 0xF0000000L) != 0xE0000000L)
+            if (((int)hkl & 0xF0000000L) != 0xE0000000L)
             {
                 return false;
             }
 
-            bool boolValue = false;
-            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out boolValue))
+            bool isTextService = false;
+            if (!NativeMethods.IaIsCurrentKeyboardTsfTextService(hwnd, out isTextService))
             {
                 throw new KeyboardLayoutException(
                     "Failed to get the information of the current keyboard layout.");
@@ -1161,7 +1160,7 @@ namespace MS.Internal.Mita.Input
 
             // An 0xE HKL counts as an IMM32 IME only while no TSF text service is current for the
             // window, so the TSF answer is inverted here.
-            return !boolValue;
+            return !isTextService;
         }
 
         /// <summary>
@@ -1246,9 +1245,9 @@ namespace MS.Internal.Mita.Input
         {
             foreach (InputLanguage inputLanguage in InputLanguage.InstalledInputLanguages)
             {
-                KeyboardLayoutItem k = KeyboardLayoutItem.FromInputLanguage(inputLanguage);
+                KeyboardLayoutItem installedItem = KeyboardLayoutItem.FromInputLanguage(inputLanguage);
 
-                if (keyboardLayoutItem.Equals(k))
+                if (keyboardLayoutItem.Equals(installedItem))
                 {
                     return inputLanguage;
                 }
@@ -1260,13 +1259,12 @@ namespace MS.Internal.Mita.Input
         {
             // NativeWindowHandleProperty is boxed as an int and is 0 for elements with no window
             // handle. Callers treat IntPtr.Zero as failure.
-            IntPtr hwnd = new IntPtr(
+            return new IntPtr(
                 (int)uiObject
                     .AutomationElement
                     .GetCurrentPropertyValue(
                         AutomationElement.NativeWindowHandleProperty
                             ));
-            return hwnd;
         }
         private static KeyboardLayoutItemCollection allLayouts;
     }
