@@ -1119,7 +1119,7 @@ namespace MS.Internal.Mita.MitaSpy
             if (hWnd != 0)
             {                
                 //get the root
-                hWnd = Win32API.GetAncestor(hWnd, 2);
+                hWnd = Win32API.GetAncestor(hWnd, Win32API.GA_ROOT);
 
                 // Get data from the window being spied.
                 StringBuilder title = new StringBuilder(256);
@@ -1177,7 +1177,7 @@ namespace MS.Internal.Mita.MitaSpy
             if (hWnd.ToInt32() != 0)
             {                
                 //get the root
-                hWnd = new IntPtr(Win32API.GetAncestor(hWnd.ToInt32(), 2));
+                hWnd = new IntPtr(Win32API.GetAncestor(hWnd.ToInt32(), Win32API.GA_ROOT));
                 RECT rt;
                 Win32API.GetWindowRect(hWnd.ToInt32(), out rt);
                 Rectangle rect = 
