@@ -169,10 +169,10 @@ namespace MS.Internal.Mita.MitaSpy
 
             StringBuilder metaData = new StringBuilder();
 
-            // A state image index of 1 marks a checked node. An unchecked node writes no element
+            // The checked state image marks a checked node. An unchecked node writes no element
             // of its own, but its children are still visited at the same indent, so checked
             // descendants move up to the nearest checked ancestor.
-            if (node.StateImageIndex == 1)
+            if (node.StateImageIndex == (int)MitaTreeView.StateImageIndex.CheckedState)
             {
                 // Check the node's compliance first and count the errors
                 CheckMitaTreeNodeCompliance(node);
@@ -276,7 +276,7 @@ namespace MS.Internal.Mita.MitaSpy
             {
                 // Children of a checked node sit inside its ChildControls element. For a node at
                 // indent 4, ChildControls is at 8 and the children are at 12.
-                int s = (node.StateImageIndex == 1) ? leadingSpaceCount + 8 : leadingSpaceCount;
+                int s = (node.StateImageIndex == (int)MitaTreeView.StateImageIndex.CheckedState) ? leadingSpaceCount + 8 : leadingSpaceCount;
                 string childContent = GenerateXMLContent(childNode, s);
 
                 if (!string.IsNullOrEmpty(childContent))
@@ -285,7 +285,7 @@ namespace MS.Internal.Mita.MitaSpy
                 }
             }
 
-            if (node.StateImageIndex == 1)
+            if (node.StateImageIndex == (int)MitaTreeView.StateImageIndex.CheckedState)
             {
                 metaData.Append(GenerateSpacesString(leadingSpaceCount + 4) + "</ChildControls>");
                 metaData.Append(Environment.NewLine);

@@ -85,9 +85,11 @@ namespace MS.Internal.Mita.MitaSpy
 				ForeColor = MitaSpyConstants.UIObjectNotExistColor;
 				ToolTipText = SR.Get("UIObjectNotFoundErrorText");			
 			}
-			// State image 2 marks a missing element and 0 an existing one; this is decided by the
-			// null check alone, not by whether property reads succeeded.
-			StateImageIndex = this.uiObject == null ? 2 : 0;
+			// A missing element gets the disabled state image and an existing one the unchecked one;
+			// this is decided by the null check alone, not by whether property reads succeeded.
+			StateImageIndex = this.uiObject == null
+				? (int)MitaTreeView.StateImageIndex.DisabledState
+				: (int)MitaTreeView.StateImageIndex.UncheckedState;
 		}
 
 		/// <summary>
