@@ -47,28 +47,28 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 			WM_GETCONTROLNAME		= Win32API.RegisterWindowMessage("WM_GETCONTROLNAME");
 
 			dictRoles = new StringDictionary();
-			// Keys are role numbers written as decimal strings, so 0x14 is stored as "20";
-			// StringDictionary lowercases keys, which leaves these digit keys unchanged, and a
-			// duplicate key would throw.
-			dictRoles.Add( ((int)0x14).ToString(), "InternalGroupBox");		// Group Box (container)
-			dictRoles.Add( ((int)0x16).ToString(), "Toolbar");				// Toolbar
-			dictRoles.Add( ((int)0x17).ToString(), "StatusBar");			// Statusbar
-			dictRoles.Add( ((int)0x18).ToString(), "PropertyGridView");		// property grid
-			dictRoles.Add( ((int)0x19).ToString(), "ColumnHeader");			// column header
-			dictRoles.Add( ((int)0x1A).ToString(), "RowHeader");			// row header
-			dictRoles.Add( ((int)0x2C).ToString(), "CheckBox");				// Checkbox
-			dictRoles.Add( ((int)0x2D).ToString(), "RadioButton");			// Radio button
-			dictRoles.Add( ((int)0x2E).ToString(), "EditComboBox");			// editable combo
-			dictRoles.Add( ((int)0x2F).ToString(), "ComboBox");				// combo
-			dictRoles.Add( ((int)0x33).ToString(), "Slider");				// slider
-			dictRoles.Add( ((int)0x34).ToString(), "Spinner");				// spinner
-			dictRoles.Add( ((int)0x2B).ToString(), "Button");				// Button
-			dictRoles.Add( ((int)0x2A).ToString(), "Edit");					// Text box
-			dictRoles.Add( ((int)0x23).ToString(), "TreeView");				// Treeview
-			dictRoles.Add( ((int)0x21).ToString(), "ListBox");				// Listbox
-			dictRoles.Add( ((int)0x29).ToString(), "StaticControl");		// Static text
+			// Keys are role numbers written as decimal strings, so ROLE_SYSTEM_GROUPING is stored
+			// as "20"; StringDictionary lowercases keys, which leaves these digit keys unchanged,
+			// and a duplicate key would throw.
+			dictRoles.Add( Win32API.ROLE_SYSTEM_GROUPING.ToString(), "InternalGroupBox");	// Group Box (container)
+			dictRoles.Add( Win32API.ROLE_SYSTEM_TOOLBAR.ToString(), "Toolbar");			// Toolbar
+			dictRoles.Add( Win32API.ROLE_SYSTEM_STATUSBAR.ToString(), "StatusBar");		// Statusbar
+			dictRoles.Add( Win32API.ROLE_SYSTEM_TABLE.ToString(), "PropertyGridView");	// property grid
+			dictRoles.Add( Win32API.ROLE_SYSTEM_COLUMNHEADER.ToString(), "ColumnHeader");	// column header
+			dictRoles.Add( Win32API.ROLE_SYSTEM_ROWHEADER.ToString(), "RowHeader");		// row header
+			dictRoles.Add( Win32API.ROLE_SYSTEM_CHECKBUTTON.ToString(), "CheckBox");	// Checkbox
+			dictRoles.Add( Win32API.ROLE_SYSTEM_RADIOBUTTON.ToString(), "RadioButton");	// Radio button
+			dictRoles.Add( Win32API.ROLE_SYSTEM_COMBOBOX.ToString(), "EditComboBox");	// editable combo
+			dictRoles.Add( Win32API.ROLE_SYSTEM_DROPLIST.ToString(), "ComboBox");		// combo
+			dictRoles.Add( Win32API.ROLE_SYSTEM_SLIDER.ToString(), "Slider");			// slider
+			dictRoles.Add( Win32API.ROLE_SYSTEM_SPINBUTTON.ToString(), "Spinner");		// spinner
+			dictRoles.Add( Win32API.ROLE_SYSTEM_PUSHBUTTON.ToString(), "Button");		// Button
+			dictRoles.Add( Win32API.ROLE_SYSTEM_TEXT.ToString(), "Edit");				// Text box
+			dictRoles.Add( Win32API.ROLE_SYSTEM_OUTLINE.ToString(), "TreeView");		// Treeview
+			dictRoles.Add( Win32API.ROLE_SYSTEM_LIST.ToString(), "ListBox");			// Listbox
+			dictRoles.Add( Win32API.ROLE_SYSTEM_STATICTEXT.ToString(), "StaticControl");	// Static text
 			// Why is this 0x3C?  tab is supposed to be page tab list (0x28), page tab (0x3c), and property page (0x25)
-			dictRoles.Add( ((int)0x3C).ToString(), "Tab");					// Tab control
+			dictRoles.Add( Win32API.ROLE_SYSTEM_PAGETABLIST.ToString(), "Tab");			// Tab control
 
 			// These names are matched as exact strings, so they must keep the spelling used as the
 			// friendly names above.
