@@ -143,7 +143,7 @@ namespace MS.Internal.Mita.MitaSpy
                             , SR.Get("GeneralErrorDialogTitle")
                             , MessageBoxButtons.OK, MessageBoxIcon.Error);
                         CleanUp();
-                        return; ;
+                        return;
                     }
 
                     // Successfully saved to the file

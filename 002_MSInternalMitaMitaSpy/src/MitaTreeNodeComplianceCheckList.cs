@@ -70,7 +70,6 @@ namespace MS.Internal.Mita.MitaSpy
         /// </summary>
         public void RunChecks()
         {
-            MitaTreeNodeComplianceCheck check;
             // All checks start as unrun, and each check's result moves one count out of unrun. If
             // an Abort failure stops the loop, the checks after it stay counted as unrun. For
             // example, with 5 checks where the third fails with Abort, the counts are passed 2,
@@ -79,15 +78,13 @@ namespace MS.Internal.Mita.MitaSpy
             m_passedCheckCount = 0;
             m_failedCheckCount = 0;
 
-            foreach (MitaTreeNodeComplianceCheck check2 in m_checkList)
+            foreach (MitaTreeNodeComplianceCheck check in m_checkList)
             {
-                check = (MitaTreeNodeComplianceCheck)check2;
                 check.ResetCheckResult();
             }
 
-            foreach (MitaTreeNodeComplianceCheck check2 in m_checkList)
+            foreach (MitaTreeNodeComplianceCheck check in m_checkList)
             {                
-                check = (MitaTreeNodeComplianceCheck)check2;
                 check.RunCheck();
                 // CheckResult is nullable here. A check that ran but left no result stays counted
                 // as unrun, as Add and Remove count it.

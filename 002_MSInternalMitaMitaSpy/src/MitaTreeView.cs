@@ -79,9 +79,9 @@ namespace MS.Internal.Mita.MitaSpy
             // StateImageIndex values; the tree's own checkboxes are not used, the state image
             // drawn here stands for the check.
             StateImageList = new ImageList();
-            StateImageList.Images.Add((Image)ImageResource.uncheckedState);
-            StateImageList.Images.Add((Image)ImageResource.checkedState);
-            StateImageList.Images.Add((Image)ImageResource.disabledState);
+            StateImageList.Images.Add(ImageResource.uncheckedState);
+            StateImageList.Images.Add(ImageResource.checkedState);
+            StateImageList.Images.Add(ImageResource.disabledState);
 
             // The queue is taken from the form, so the form's queue must exist before this tree is
             // constructed.

@@ -668,15 +668,12 @@ namespace MS.Internal.Mita.MitaSpy
             // Nodes are copied to a list first, since removing from the collection while
             // enumerating it would throw.
             List<MitaTreeNode> nodes = new List<MitaTreeNode>();
-            MitaTreeNode mitaNode;
-            foreach (object obj in treeView.Nodes)
+            foreach (MitaTreeNode mitaNode in treeView.Nodes)
             {
-                mitaNode = (MitaTreeNode)obj;
                 nodes.Add(mitaNode);
             }
-            foreach (MitaTreeNode node in nodes)
+            foreach (MitaTreeNode mitaNode in nodes)
             {
-                mitaNode = (MitaTreeNode)node;
                 // A placeholder is removed with its whole subtree; live nodes are searched
                 // recursively.
                 if (mitaNode.UIObject == null)
@@ -693,15 +690,12 @@ namespace MS.Internal.Mita.MitaSpy
         private void RemoveEmptyNodes(MitaTreeNode node)
         {
             List<MitaTreeNode> nodes = new List<MitaTreeNode>();
-            MitaTreeNode mitaNode;
-            foreach (object obj in node.Nodes)
+            foreach (MitaTreeNode mitaNode in node.Nodes)
             {
-                mitaNode = (MitaTreeNode)obj;
                 nodes.Add(mitaNode);
             }
-            foreach (MitaTreeNode childmNode in nodes)
+            foreach (MitaTreeNode mitaNode in nodes)
             {
-                mitaNode = (MitaTreeNode)childmNode;
                 if (mitaNode.UIObject == null)
                 {
                     node.Nodes.Remove(mitaNode);

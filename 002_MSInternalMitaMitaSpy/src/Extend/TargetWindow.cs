@@ -143,7 +143,7 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				int err = 0, hreturn = 0, hmem = 0;
 				// One fixed 1024-byte buffer is used for allocation, message and read, so these
 				// three sizes always stay equal.
-				int procIdChild = 0, preAlocatedBufferLength = 1024;
+				int preAlocatedBufferLength = 1024;
 
 				// Open the control's process.
 				hreturn = Win32API.OpenProcess(Win32API.PROCESS_VM_READ |
