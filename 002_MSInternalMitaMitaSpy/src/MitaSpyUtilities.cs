@@ -80,10 +80,10 @@ namespace MS.Internal.Mita.MitaSpy
 
                     // The name runs from the last '\' or '/' to the last '.': "C:\a\App.xml" and
                     // "/a/App.xml" both give "App".
-                    int pos = metaDataFileName.LastIndexOfAny(new char[] { '\\', '/' });
-                    int pos2 = metaDataFileName.LastIndexOf('.');
+                    int slashPos = metaDataFileName.LastIndexOfAny(new char[] { '\\', '/' });
+                    int dotPos = metaDataFileName.LastIndexOf('.');
                     metaDataXMLDoc.Append("<Name>");
-                    metaDataXMLDoc.Append(System.Security.SecurityElement.Escape(metaDataFileName.Substring(pos + 1, pos2 - pos - 1)));
+                    metaDataXMLDoc.Append(System.Security.SecurityElement.Escape(metaDataFileName.Substring(slashPos + 1, dotPos - slashPos - 1)));
                     metaDataXMLDoc.Append("</Name>");
                     metaDataXMLDoc.Append(System.Environment.NewLine);
 
@@ -269,15 +269,15 @@ namespace MS.Internal.Mita.MitaSpy
             }
 
             // Treat the forked node's counter part in the tree view as its forked substitution
-            MitaTreeNode fromeNode = (linkedSameNode == null) ? node : linkedSameNode;
+            MitaTreeNode fromNode = (linkedSameNode == null) ? node : linkedSameNode;
 
             // Recursively go through the node's children to collect the writable child meta data
-            foreach (MitaTreeNode childNode in fromeNode.Nodes)
+            foreach (MitaTreeNode childNode in fromNode.Nodes)
             {
                 // Children of a checked node sit inside its ChildControls element. For a node at
                 // indent 4, ChildControls is at 8 and the children are at 12.
-                int s = (node.StateImageIndex == (int)MitaTreeView.StateImageIndex.CheckedState) ? leadingSpaceCount + 8 : leadingSpaceCount;
-                string childContent = GenerateXMLContent(childNode, s);
+                int childIndent = (node.StateImageIndex == (int)MitaTreeView.StateImageIndex.CheckedState) ? leadingSpaceCount + 8 : leadingSpaceCount;
+                string childContent = GenerateXMLContent(childNode, childIndent);
 
                 if (!string.IsNullOrEmpty(childContent))
                 {
@@ -361,9 +361,9 @@ namespace MS.Internal.Mita.MitaSpy
             if (m_needCleanUp)
             {
                 // Each root is reported as removed before the collection is cleared.
-                foreach (MitaTreeNode mt in m_mitaTreeView.Nodes)
+                foreach (MitaTreeNode rootNode in m_mitaTreeView.Nodes)
                 {
-                    m_mitaTreeView.RootNodesChanged(mt, false);
+                    m_mitaTreeView.RootNodesChanged(rootNode, false);
                 }
 
                 m_mitaTreeView.Nodes.Clear();

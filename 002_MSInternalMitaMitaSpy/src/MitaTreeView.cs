@@ -814,12 +814,12 @@ namespace MS.Internal.Mita.MitaSpy
             MitaTreeNode mitaTreeNode = SelectedNode as MitaTreeNode;
             if (mitaTreeNode != null)
             {
-                EventMenuItem metaItem = sender as EventMenuItem;
-                if (metaItem != null)
+                EventMenuItem eventMenuItem = sender as EventMenuItem;
+                if (eventMenuItem != null)
                 {
                     // Each menu item carries its own reporter factory, so the event kind comes
                     // from the clicked item and one handler serves them all.
-                    Events events = new Events(metaItem.ReporterFactory.Create(mitaTreeNode.UIObject));
+                    Events events = new Events(eventMenuItem.ReporterFactory.Create(mitaTreeNode.UIObject));
                     events.Show();
                 }
             }

@@ -138,20 +138,20 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				// pass it with the message, and then extract the value from the
 				// buffer back in our process's context.
 
-				string strBA = "";
+				string strID = "";
 				string strError = "";
-				int err = 0, hreturn = 0, hmem = 0;
+				int err = 0, hProcess = 0, hmem = 0;
 				// One fixed 1024-byte buffer is used for allocation, message and read, so these
 				// three sizes always stay equal.
 				int preAlocatedBufferLength = 1024;
 
 				// Open the control's process.
-				hreturn = Win32API.OpenProcess(Win32API.PROCESS_VM_READ |
+				hProcess = Win32API.OpenProcess(Win32API.PROCESS_VM_READ |
 										 Win32API.PROCESS_VM_OPERATION,
 										 0, processID);
 				// On failure each later step is skipped by testing strError, so only the first
 				// error is reported.
-				if ( hreturn == 0 )  // that didn't work...
+				if ( hProcess == 0 )  // that didn't work...
 				{
 					err = Win32API.GetLastError();
 					strError = String.Format("WinformID[get] : Error {0} occurred during in call to OpenProcess.", err);
@@ -163,7 +163,7 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				{
 					// The buffer must live in the target's address space, because a pointer into
 					// this process means nothing to the receiving window.
-					hmem = Win32API.VirtualAllocEx(hreturn, 
+					hmem = Win32API.VirtualAllocEx(hProcess, 
 												   0, 
 												   preAlocatedBufferLength, 
 												   Win32API.MEM_RESERVE|Win32API.MEM_COMMIT, 
@@ -178,25 +178,25 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				// Ask the control to write its ID into the allocated memory.
 				if ( strError.Length == 0 )
 				{
-					int  numOfBytes = 0, err2 = 0;
+					int  numOfBytes = 0, result = 0;
 					byte[] rcBuffer = new byte[preAlocatedBufferLength];
 
 					// The buffer size in bytes goes in wParam and the address inside the target
 					// process goes in lParam, so the target writes its name straight into memory
 					// allocated there; the return value is overwritten unread.
-					err2 = Win32API.SendMessage(hwndControl, 
+					result = Win32API.SendMessage(hwndControl, 
 											 WM_GETCONTROLNAME, 
 											 preAlocatedBufferLength, 
 											 hmem);
 
 					// This call reads the data on the child memory address
 					// and copies it into our rcBuffer for reading.
-					err2 = Win32API.ReadProcessMemory(hreturn, 
+					result = Win32API.ReadProcessMemory(hProcess, 
 													  hmem, 
 													  rcBuffer, 
 													  preAlocatedBufferLength, 
 													  ref numOfBytes);
-					if ( err2 == 0 )  // death...
+					if ( result == 0 )  // death...
 					{
 						err = Win32API.GetLastError();
 						strError = String.Format("WinformID[get] : Error {0} occurred when calling ReadProcessMemory.", err);
@@ -205,19 +205,19 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 					{
 						// All 1024 bytes are decoded, 512 UTF-16 characters, whatever the control
 						// actually wrote; numOfBytes is not used to limit it.
-						strBA = System.Text.Encoding.Unicode.GetString(rcBuffer);
+						strID = System.Text.Encoding.Unicode.GetString(rcBuffer);
 						// The reply is read as UTF-16 and cut at the first NUL; if the buffer
 						// holds no NUL, IndexOf returns -1 and Substring throws.
-						strBA = strBA.Substring(0, strBA.IndexOf('\0'));
-						strBA = strBA.Trim();
+						strID = strID.Substring(0, strID.IndexOf('\0'));
+						strID = strID.Trim();
 					}
 				}
 
 				// Close the handles we're using.
-				if ( hmem != 0 ) Win32API.VirtualFreeEx(hreturn, hmem, 0, Win32API.MEM_RELEASE);
+				if ( hmem != 0 ) Win32API.VirtualFreeEx(hProcess, hmem, 0, Win32API.MEM_RELEASE);
 				// Handles are released whether or not a step failed; the memory is freed before
 				// the process handle that owns it is closed.
-				if ( hreturn != 0 ) Win32API.CloseHandle(hreturn);
+				if ( hProcess != 0 ) Win32API.CloseHandle(hProcess);
 
 				// Display the error if there is one.
 				if ( strError.Length > 0 )
@@ -226,7 +226,7 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 					System.Windows.Forms.MessageBox.Show(strError, "Dialog Class Maker - Error", System.Windows.Forms.MessageBoxButtons.OK);
 				}
 
-				return strBA;
+				return strID;
 			}
 		}
 		
