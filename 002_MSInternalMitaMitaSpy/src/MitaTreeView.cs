@@ -79,9 +79,9 @@ namespace MS.Internal.Mita.MitaSpy
             // StateImageIndex values; the tree's own checkboxes are not used, the state image
             // drawn here stands for the check.
             StateImageList = new ImageList();
-            StateImageList.Images.Add((Image)ImageResource.uncheckedState);
-            StateImageList.Images.Add((Image)ImageResource.checkedState);
-            StateImageList.Images.Add((Image)ImageResource.disabledState);
+            StateImageList.Images.Add(ImageResource.uncheckedState);
+            StateImageList.Images.Add(ImageResource.checkedState);
+            StateImageList.Images.Add(ImageResource.disabledState);
 
             // The queue is taken from the form, so the form's queue must exist before this tree is
             // constructed.
@@ -814,12 +814,12 @@ namespace MS.Internal.Mita.MitaSpy
             MitaTreeNode mitaTreeNode = SelectedNode as MitaTreeNode;
             if (mitaTreeNode != null)
             {
-                EventMenuItem metaItem = sender as EventMenuItem;
-                if (metaItem != null)
+                EventMenuItem eventMenuItem = sender as EventMenuItem;
+                if (eventMenuItem != null)
                 {
                     // Each menu item carries its own reporter factory, so the event kind comes
                     // from the clicked item and one handler serves them all.
-                    Events events = new Events(metaItem.ReporterFactory.Create(mitaTreeNode.UIObject));
+                    Events events = new Events(eventMenuItem.ReporterFactory.Create(mitaTreeNode.UIObject));
                     events.Show();
                 }
             }

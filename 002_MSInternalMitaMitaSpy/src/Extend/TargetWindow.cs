@@ -47,28 +47,28 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 			WM_GETCONTROLNAME		= Win32API.RegisterWindowMessage("WM_GETCONTROLNAME");
 
 			dictRoles = new StringDictionary();
-			// Keys are role numbers written as decimal strings, so 0x14 is stored as "20";
-			// StringDictionary lowercases keys, which leaves these digit keys unchanged, and a
-			// duplicate key would throw.
-			dictRoles.Add( ((int)0x14).ToString(), "InternalGroupBox");		// Group Box (container)
-			dictRoles.Add( ((int)0x16).ToString(), "Toolbar");				// Toolbar
-			dictRoles.Add( ((int)0x17).ToString(), "StatusBar");			// Statusbar
-			dictRoles.Add( ((int)0x18).ToString(), "PropertyGridView");		// property grid
-			dictRoles.Add( ((int)0x19).ToString(), "ColumnHeader");			// column header
-			dictRoles.Add( ((int)0x1A).ToString(), "RowHeader");			// row header
-			dictRoles.Add( ((int)0x2C).ToString(), "CheckBox");				// Checkbox
-			dictRoles.Add( ((int)0x2D).ToString(), "RadioButton");			// Radio button
-			dictRoles.Add( ((int)0x2E).ToString(), "EditComboBox");			// editable combo
-			dictRoles.Add( ((int)0x2F).ToString(), "ComboBox");				// combo
-			dictRoles.Add( ((int)0x33).ToString(), "Slider");				// slider
-			dictRoles.Add( ((int)0x34).ToString(), "Spinner");				// spinner
-			dictRoles.Add( ((int)0x2B).ToString(), "Button");				// Button
-			dictRoles.Add( ((int)0x2A).ToString(), "Edit");					// Text box
-			dictRoles.Add( ((int)0x23).ToString(), "TreeView");				// Treeview
-			dictRoles.Add( ((int)0x21).ToString(), "ListBox");				// Listbox
-			dictRoles.Add( ((int)0x29).ToString(), "StaticControl");		// Static text
+			// Keys are role numbers written as decimal strings, so ROLE_SYSTEM_GROUPING is stored
+			// as "20"; StringDictionary lowercases keys, which leaves these digit keys unchanged,
+			// and a duplicate key would throw.
+			dictRoles.Add( Win32API.ROLE_SYSTEM_GROUPING.ToString(), "InternalGroupBox");	// Group Box (container)
+			dictRoles.Add( Win32API.ROLE_SYSTEM_TOOLBAR.ToString(), "Toolbar");			// Toolbar
+			dictRoles.Add( Win32API.ROLE_SYSTEM_STATUSBAR.ToString(), "StatusBar");		// Statusbar
+			dictRoles.Add( Win32API.ROLE_SYSTEM_TABLE.ToString(), "PropertyGridView");	// property grid
+			dictRoles.Add( Win32API.ROLE_SYSTEM_COLUMNHEADER.ToString(), "ColumnHeader");	// column header
+			dictRoles.Add( Win32API.ROLE_SYSTEM_ROWHEADER.ToString(), "RowHeader");		// row header
+			dictRoles.Add( Win32API.ROLE_SYSTEM_CHECKBUTTON.ToString(), "CheckBox");	// Checkbox
+			dictRoles.Add( Win32API.ROLE_SYSTEM_RADIOBUTTON.ToString(), "RadioButton");	// Radio button
+			dictRoles.Add( Win32API.ROLE_SYSTEM_COMBOBOX.ToString(), "EditComboBox");	// editable combo
+			dictRoles.Add( Win32API.ROLE_SYSTEM_DROPLIST.ToString(), "ComboBox");		// combo
+			dictRoles.Add( Win32API.ROLE_SYSTEM_SLIDER.ToString(), "Slider");			// slider
+			dictRoles.Add( Win32API.ROLE_SYSTEM_SPINBUTTON.ToString(), "Spinner");		// spinner
+			dictRoles.Add( Win32API.ROLE_SYSTEM_PUSHBUTTON.ToString(), "Button");		// Button
+			dictRoles.Add( Win32API.ROLE_SYSTEM_TEXT.ToString(), "Edit");				// Text box
+			dictRoles.Add( Win32API.ROLE_SYSTEM_OUTLINE.ToString(), "TreeView");		// Treeview
+			dictRoles.Add( Win32API.ROLE_SYSTEM_LIST.ToString(), "ListBox");			// Listbox
+			dictRoles.Add( Win32API.ROLE_SYSTEM_STATICTEXT.ToString(), "StaticControl");	// Static text
 			// Why is this 0x3C?  tab is supposed to be page tab list (0x28), page tab (0x3c), and property page (0x25)
-			dictRoles.Add( ((int)0x3C).ToString(), "Tab");					// Tab control
+			dictRoles.Add( Win32API.ROLE_SYSTEM_PAGETABLIST.ToString(), "Tab");			// Tab control
 
 			// These names are matched as exact strings, so they must keep the spelling used as the
 			// friendly names above.
@@ -138,20 +138,20 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				// pass it with the message, and then extract the value from the
 				// buffer back in our process's context.
 
-				string strBA = "";
+				string strID = "";
 				string strError = "";
-				int err = 0, hreturn = 0, hmem = 0;
+				int err = 0, hProcess = 0, hmem = 0;
 				// One fixed 1024-byte buffer is used for allocation, message and read, so these
 				// three sizes always stay equal.
-				int procIdChild = 0, preAlocatedBufferLength = 1024;
+				int preAlocatedBufferLength = 1024;
 
 				// Open the control's process.
-				hreturn = Win32API.OpenProcess(Win32API.PROCESS_VM_READ |
+				hProcess = Win32API.OpenProcess(Win32API.PROCESS_VM_READ |
 										 Win32API.PROCESS_VM_OPERATION,
 										 0, processID);
 				// On failure each later step is skipped by testing strError, so only the first
 				// error is reported.
-				if ( hreturn == 0 )  // that didn't work...
+				if ( hProcess == 0 )  // that didn't work...
 				{
 					err = Win32API.GetLastError();
 					strError = String.Format("WinformID[get] : Error {0} occurred during in call to OpenProcess.", err);
@@ -163,7 +163,7 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				{
 					// The buffer must live in the target's address space, because a pointer into
 					// this process means nothing to the receiving window.
-					hmem = Win32API.VirtualAllocEx(hreturn, 
+					hmem = Win32API.VirtualAllocEx(hProcess, 
 												   0, 
 												   preAlocatedBufferLength, 
 												   Win32API.MEM_RESERVE|Win32API.MEM_COMMIT, 
@@ -178,25 +178,25 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 				// Ask the control to write its ID into the allocated memory.
 				if ( strError.Length == 0 )
 				{
-					int  numOfBytes = 0, err2 = 0;
+					int  numOfBytes = 0, result = 0;
 					byte[] rcBuffer = new byte[preAlocatedBufferLength];
 
 					// The buffer size in bytes goes in wParam and the address inside the target
 					// process goes in lParam, so the target writes its name straight into memory
 					// allocated there; the return value is overwritten unread.
-					err2 = Win32API.SendMessage(hwndControl, 
+					result = Win32API.SendMessage(hwndControl, 
 											 WM_GETCONTROLNAME, 
 											 preAlocatedBufferLength, 
 											 hmem);
 
 					// This call reads the data on the child memory address
 					// and copies it into our rcBuffer for reading.
-					err2 = Win32API.ReadProcessMemory(hreturn, 
+					result = Win32API.ReadProcessMemory(hProcess, 
 													  hmem, 
 													  rcBuffer, 
 													  preAlocatedBufferLength, 
 													  ref numOfBytes);
-					if ( err2 == 0 )  // death...
+					if ( result == 0 )  // death...
 					{
 						err = Win32API.GetLastError();
 						strError = String.Format("WinformID[get] : Error {0} occurred when calling ReadProcessMemory.", err);
@@ -205,19 +205,19 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 					{
 						// All 1024 bytes are decoded, 512 UTF-16 characters, whatever the control
 						// actually wrote; numOfBytes is not used to limit it.
-						strBA = System.Text.Encoding.Unicode.GetString(rcBuffer);
+						strID = System.Text.Encoding.Unicode.GetString(rcBuffer);
 						// The reply is read as UTF-16 and cut at the first NUL; if the buffer
 						// holds no NUL, IndexOf returns -1 and Substring throws.
-						strBA = strBA.Substring(0, strBA.IndexOf('\0'));
-						strBA = strBA.Trim();
+						strID = strID.Substring(0, strID.IndexOf('\0'));
+						strID = strID.Trim();
 					}
 				}
 
 				// Close the handles we're using.
-				if ( hmem != 0 ) Win32API.VirtualFreeEx(hreturn, hmem, 0, Win32API.MEM_RELEASE);
+				if ( hmem != 0 ) Win32API.VirtualFreeEx(hProcess, hmem, 0, Win32API.MEM_RELEASE);
 				// Handles are released whether or not a step failed; the memory is freed before
 				// the process handle that owns it is closed.
-				if ( hreturn != 0 ) Win32API.CloseHandle(hreturn);
+				if ( hProcess != 0 ) Win32API.CloseHandle(hProcess);
 
 				// Display the error if there is one.
 				if ( strError.Length > 0 )
@@ -226,7 +226,7 @@ namespace MS.Internal.Mita.MitaSpy.Extend
 					System.Windows.Forms.MessageBox.Show(strError, "Dialog Class Maker - Error", System.Windows.Forms.MessageBoxButtons.OK);
 				}
 
-				return strBA;
+				return strID;
 			}
 		}
 		
